@@ -1,0 +1,52 @@
+using System.Text;
+
+/// <summary>Big-endian reader over the bytes of a Photoshop (PSD/ABR) file.</summary>
+public class AbrBinaryReader
+{
+    private readonly byte[] data;
+    private int pos;
+
+    public AbrBinaryReader(byte[] bytes)
+    {
+        data = bytes ?? new byte[0];
+    }
+
+    public int Length { get { return data.Length; } }
+
+    /// <summary>True when count more bytes remain from the current position.</summary>
+    public bool CanRead(int count)
+    {
+        return count >= 0 && pos + (long)count <= data.Length;
+    }
+
+    public void Seek(int offset)
+    {
+        pos = offset;
+    }
+
+    public void Skip(int count)
+    {
+        pos += count;
+    }
+
+    public string ReadAscii(int count)
+    {
+        string s = Encoding.Latin1.GetString(data, pos, count);
+        pos += count;
+        return s;
+    }
+
+    public ushort ReadUInt16()
+    {
+        ushort v = (ushort)((data[pos] << 8) | data[pos + 1]);
+        pos += 2;
+        return v;
+    }
+
+    public int ReadInt32()
+    {
+        int v = (data[pos] << 24) | (data[pos + 1] << 16) | (data[pos + 2] << 8) | data[pos + 3];
+        pos += 4;
+        return v;
+    }
+}

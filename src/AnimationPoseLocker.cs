@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AnimationPoseLocker : MonoBehaviour
+{
+    public ModelAnimationController modelAnimation;
+    public SkinnedMeshSnapshot skinnedSnapshot;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class AutoSelectSettingsPanel : MonoBehaviour
+{
+    public SelectedSubmeshHighlight highlight;
+
+    public void Initialize(UIDocument doc, SubmeshSelectionController submeshSelectionController) { }
+}

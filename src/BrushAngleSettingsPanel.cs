@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class BrushAngleSettingsPanel : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, BrushAngleCutoff brushAngleCutoff) { }
+}

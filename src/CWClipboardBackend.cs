@@ -1,0 +1,6 @@
+public enum CWClipboardBackend
+{
+    None = 0,
+    MacBundle,
+    WindowsDLL
+}

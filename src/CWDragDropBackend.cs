@@ -1,0 +1,6 @@
+public enum CWDragDropBackend
+{
+    None = 0,
+    MacBundle,
+    WindowsDLL
+}

@@ -1,0 +1,6 @@
+public enum CWFastOBJBackend
+{
+    None = 0,
+    MacBundle,
+    WindowsDLL
+}

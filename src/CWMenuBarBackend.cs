@@ -1,0 +1,5 @@
+public enum CWMenuBarBackend
+{
+    None = 0,
+    MacBundle
+}

@@ -1,0 +1,4 @@
+public static class CWMenuBarShortcutGate
+{
+    public static bool SuppressMenuOwnedShortcuts;
+}

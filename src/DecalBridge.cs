@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DecalBridge : MonoBehaviour
+{
+    public PaintEngine paintEngine;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DecalCompositor : MonoBehaviour
+{
+    public Shader alphaOverShader;
+}

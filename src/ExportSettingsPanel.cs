@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class ExportSettingsPanel : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, ExportTargetSettings exportTargetSettings, ExportWindowController exportWindowController) { }
+}

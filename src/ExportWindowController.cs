@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class ExportWindowController : MonoBehaviour
+{
+    public ExportTargetSettings exportTargetSettings;
+    public PaintEngine paintEngine;
+    public SaveDialogController saveDialog;
+    public PbrExporter pbrExporter;
+    public RobloxExportDialogController robloxExportDialog;
+    public RobloxAvatarController robloxAvatar;
+    public RobloxR15ExportDialogController r15ExportDialog;
+    public RobloxR15AvatarController r15Avatar;
+    public PolytoriaClothingExporter polytoriaExporter;
+    public PolytoriaAvatarController polytoriaAvatar;
+    public GrassExporter grassExporter;
+    public GrassController grassController;
+    public StatusBarController statusBar;
+    public UVPreviewController uvPreview;
+    public TextureExportLink exportLink;
+    public LayeredTextureExporter layeredExporter;
+    public CopyImageController copyImage;
+    public bool exportAllSubmeshes = true;
+    public bool mergeLayers = true;
+
+    public void Initialize(UIDocument doc) { }
+
+    // Writes to the linked file; without a link it asks where, like Export As.
+    public void Export()
+    {
+        if (layeredExporter != null && !layeredExporter.ExportToLink()) ExportAs();
+    }
+
+    public void ExportAs()
+    {
+        if (layeredExporter != null) layeredExporter.Export(exportAllSubmeshes, mergeLayers, true);
+    }
+
+    public void ExportVisibleTextureOnce()
+    {
+        if (layeredExporter != null) layeredExporter.ExportVisibleSubmeshOnce();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GhostMarkOverlay : MonoBehaviour
+{
+    public void Initialize(MeshGhoster meshGhoster) { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GhostPaintStore : MonoBehaviour
+{
+    public MeshGhoster ghoster;
+}

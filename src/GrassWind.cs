@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GrassWind : MonoBehaviour
+{
+    public GrassCardBuilder builder;
+    public GrassController grass;
+}

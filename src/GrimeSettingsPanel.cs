@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class GrimeSettingsPanel : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, DirtBaker dirtBaker, DirtToolController dirtToolController) { }
+}

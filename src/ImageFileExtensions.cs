@@ -1,0 +1,11 @@
+using TriLibCore.SFB;
+
+public static class ImageFileExtensions
+{
+    public static readonly string[] All = { "png", "jpg", "jpeg", "tga", "bmp", "psd", "gif" };
+
+    public static ExtensionFilter[] Filters()
+    {
+        return new[] { new ExtensionFilter("Images", All) };
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class LODResolver : MonoBehaviour
+{
+    public event Action OnLODsChanged;
+}

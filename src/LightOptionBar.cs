@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class LightOptionBar : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, ToolsPanel toolsPanel, PaintEngine paintEngine, LightingPanel lightingPanel) { }
+}

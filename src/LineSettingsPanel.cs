@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class LineSettingsPanel : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, LineToolController lineToolController) { }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LwoContentAnnouncer : MonoBehaviour
+{
+    public ModelImporter modelImporter;
+    public StatusBarController statusBar;
+
+    public void Subscribe() { }
+}

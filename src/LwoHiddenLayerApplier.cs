@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LwoHiddenLayerApplier : MonoBehaviour
+{
+    public PaintEngine paintEngine;
+    public SubmeshVisibilityController submeshVisibility;
+
+    public void Initialize() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MaskHistory : MonoBehaviour
+{
+    public PaintMask paintMask;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MechaPaint.PBR
+{
+    public class MaterialSetLoader : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class MeshDiagnosisWindowController : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, AppManager appManager, MeshDiagnostics meshDiagnostics) { }
+}

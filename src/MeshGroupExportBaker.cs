@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MeshGroupExportBaker : MonoBehaviour
+{
+    public AppManager appManager;
+    public PaintEngine paintEngine;
+    public LayeredTextureExporter layeredExporter;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MeshGroupKeepUVBaker : MonoBehaviour
+{
+    public AppManager appManager;
+    public PaintEngine paintEngine;
+    public LayeredTextureExporter layeredExporter;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MeshGroupViewportHighlight : MonoBehaviour
+{
+    public PaintEngine paintEngine;
+    public MeshGroupAssignment assignment;
+}

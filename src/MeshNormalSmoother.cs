@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MeshNormalSmoother : MonoBehaviour
+{
+    public ModelImporter modelImporter;
+    public AppManager appManager;
+}

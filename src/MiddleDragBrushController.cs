@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MiddleDragBrushController : MonoBehaviour
+{
+    public void Initialize(OrbitCamera orbitCamera, ViewportBrushSliders viewportBrushSliders) { }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class MirrorBrushController : MonoBehaviour
+{
+    public bool mirrorActive;
+    public AppManager appManager;
+    public Camera viewCamera;
+    public PaintEngine paintEngine;
+    public LayerManager layerManager;
+    public OrbitCamera orbitCamera;
+    public PaintInputBlocker paintInputBlocker;
+    public UIDocument uiDocument;
+    public DecalSettings brushSettings;
+    public DecalBrushController seamFixBrush;
+    public SymmetrizeController symmetrize;
+
+    public void SetActive(bool active) { mirrorActive = active; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MechaPaint.PatternMaker
+{
+    public class MirrorTileMaker : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class ModelAnimationController : MonoBehaviour
+{
+    public event Action OnPoseChanged;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ModelFileWatcher : MonoBehaviour
+{
+    public AppManager appManager;
+    public ModelImporter modelImporter;
+}

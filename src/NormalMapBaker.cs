@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NormalMapBaker : MonoBehaviour
+{
+    public AOSeamDilator seamDilator;
+}

@@ -1,0 +1,10 @@
+namespace MechaPaint.AssetForge
+{
+    public enum PaintChannel
+    {
+        Albedo,
+        Normal,
+        Rough,
+        Metallic,
+    }
+}

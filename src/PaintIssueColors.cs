@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+
+public static class PaintIssueColors
+{
+    public static readonly int Count = Enum.GetValues(typeof(PaintIssueKind)).Length;
+
+    // Later kinds paint over earlier ones.
+    public static readonly PaintIssueKind[] PaintOrder =
+    {
+        PaintIssueKind.UvOverlap, PaintIssueKind.UvUnmapped, PaintIssueKind.Geometry
+    };
+
+    public static Color For(PaintIssueKind kind)
+    {
+        switch (kind)
+        {
+            case PaintIssueKind.Geometry: return Color.red;
+            case PaintIssueKind.UvUnmapped: return Color.magenta;
+            case PaintIssueKind.UvOverlap: return new Color(1f, 0.5f, 0f);
+            case PaintIssueKind.FlippedNormal: return Color.cyan;
+            case PaintIssueKind.NonManifold: return Color.yellow;
+            case PaintIssueKind.Unpainted: return Color.green;
+            case PaintIssueKind.Hidden: return Color.black;
+            default: return Color.blue;
+        }
+    }
+
+    public static string Label(PaintIssueKind kind)
+    {
+        switch (kind)
+        {
+            case PaintIssueKind.Geometry: return "Red";
+            case PaintIssueKind.UvUnmapped: return "Magenta";
+            case PaintIssueKind.UvOverlap: return "Orange";
+            case PaintIssueKind.FlippedNormal: return "Cyan";
+            case PaintIssueKind.NonManifold: return "Yellow";
+            case PaintIssueKind.Unpainted: return "Green";
+            case PaintIssueKind.Hidden: return "Black";
+            default: return "Blue";
+        }
+    }
+}

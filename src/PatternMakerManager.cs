@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MechaPaint.PatternMaker
+{
+    public class PatternMakerManager : MonoBehaviour
+    {
+        public void EnsureMakers() { }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PatternProjector : MonoBehaviour
+{
+    public Shader patternShader;
+    public BrushAngleCutoff brushAngle;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class PenInputSettingsPanel : MonoBehaviour
+{
+    public DecalBridge bridge;
+    public DecalBrushController decalBrush;
+
+    public void Initialize(UIDocument doc) { }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MechaPaint.PBR
+{
+    public class PhotoDepthModel : MonoBehaviour
+    {
+        public StatusBarController statusBar;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PhotoMeshCameraHold : MonoBehaviour
+{
+    public OrbitCamera orbitCamera;
+}

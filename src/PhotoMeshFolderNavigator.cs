@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PhotoMeshFolderNavigator : MonoBehaviour
+{
+    public PhotoMeshWindowController photoMeshWindow;
+    public PhotoMeshCameraHold cameraHold;
+    public StatusBarController statusBar;
+}

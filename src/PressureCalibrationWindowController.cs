@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class PressureCalibrationWindowController : MonoBehaviour
+{
+    public PenInputSettingsPanel penInputPanel;
+
+    public void Initialize(UIDocument doc) { }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public static class ProjectMeshIO
+{
+    // One submesh as an OBJ, positions taken through toRootLocal; flipX converts to/from OBJ's right-handed axes.
+    public static bool WriteSubmeshObj(Mesh mesh, int submesh, Matrix4x4 toRootLocal, string objPath, string mtlFileName, string texFileName, bool flipX)
+    {
+        if (mesh == null || submesh < 0 || submesh >= mesh.subMeshCount) return false;
+        var ci = CultureInfo.InvariantCulture;
+        var sb = new StringBuilder();
+        if (!string.IsNullOrEmpty(mtlFileName)) sb.Append("mtllib ").Append(mtlFileName).Append('\n');
+        Vector3[] v = mesh.vertices;
+        Vector3[] n = mesh.normals;
+        Vector2[] uv = mesh.uv;
+        bool hasN = n != null && n.Length == v.Length, hasUv = uv != null && uv.Length == v.Length;
+        float sx = flipX ? -1f : 1f;
+        foreach (var p in v)
+        {
+            Vector3 q = toRootLocal.MultiplyPoint3x4(p);
+            sb.AppendFormat(ci, "v {0} {1} {2}\n", q.x * sx, q.y, q.z);
+        }
+        if (hasUv) foreach (var t in uv) sb.AppendFormat(ci, "vt {0} {1}\n", t.x, t.y);
+        if (hasN)
+            foreach (var d in n)
+            {
+                Vector3 q = toRootLocal.MultiplyVector(d).normalized;
+                sb.AppendFormat(ci, "vn {0} {1} {2}\n", q.x * sx, q.y, q.z);
+            }
+        if (!string.IsNullOrEmpty(mtlFileName)) sb.Append("usemtl ").Append(Path.GetFileNameWithoutExtension(objPath)).Append('\n');
+        int[] tri = mesh.GetTriangles(submesh);
+        for (int i = 0; i + 2 < tri.Length; i += 3)
+        {
+            int a = tri[i] + 1, b = tri[i + 1] + 1, c = tri[i + 2] + 1;
+            if (flipX) { int t = b; b = c; c = t; }
+            sb.Append('f').Append(Corner(a, hasUv, hasN)).Append(Corner(b, hasUv, hasN)).Append(Corner(c, hasUv, hasN)).Append('\n');
+        }
+        try
+        {
+            File.WriteAllText(objPath, sb.ToString());
+            return true;
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning("[ProjectMeshIO] " + e.Message);
+            return false;
+        }
+    }
+
+    static string Corner(int i, bool uv, bool n)
+    {
+        return " " + i + (uv || n ? "/" + (uv ? i.ToString() : "") : "") + (n ? "/" + i : "");
+    }
+
+    // A model root with one child per OBJ, each textured from its MTL's colour map.
+    public static GameObject BuildModelFromObjPaths(List<string> objPaths, List<string> mtlNames, string name, bool flipX)
+    {
+        if (objPaths == null || objPaths.Count == 0) return null;
+        var root = new GameObject(name);
+        for (int i = 0; i < objPaths.Count; i++)
+        {
+            CWFastOBJBridge.MeshData data;
+            string error;
+            if (!CWFastOBJBridge.TryLoad(objPaths[i], out data, out error))
+            {
+                Debug.LogWarning("[ProjectMeshIO] " + objPaths[i] + ": " + error);
+                UnityEngine.Object.Destroy(root);
+                return null;
+            }
+            var idx = data.indices;
+            if (flipX)
+            {
+                for (int k = 0; k < data.positions.Length; k++) data.positions[k].x = -data.positions[k].x;
+                if (data.hasNormals) for (int k = 0; k < data.normals.Length; k++) data.normals[k].x = -data.normals[k].x;
+                for (int k = 0; k + 2 < idx.Length; k += 3) { int t = idx[k + 1]; idx[k + 1] = idx[k + 2]; idx[k + 2] = t; }
+            }
+            var mesh = new Mesh { name = mtlNames != null && i < mtlNames.Count ? mtlNames[i] : Path.GetFileNameWithoutExtension(objPaths[i]) };
+            if (data.positions.Length > 65535) mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+            mesh.vertices = data.positions;
+            if (data.hasUvs) mesh.uv = data.uvs;
+            if (data.hasNormals) mesh.normals = data.normals;
+            mesh.triangles = idx;
+            if (!data.hasNormals) mesh.RecalculateNormals();
+            mesh.RecalculateBounds();
+            var child = new GameObject(mesh.name);
+            child.transform.SetParent(root.transform, false);
+            child.AddComponent<MeshFilter>().sharedMesh = mesh;
+            var mat = new Material(Shader.Find("Standard")) { name = mesh.name };
+            var tex = ImageFileLoader.Load(Path.ChangeExtension(objPaths[i], ".png"));
+            if (tex != null) mat.mainTexture = tex;
+            child.AddComponent<MeshRenderer>().sharedMaterial = mat;
+        }
+        return root;
+    }
+}

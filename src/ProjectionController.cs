@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class ProjectionController : MonoBehaviour
+{
+    public OrbitCamera orbitCamera;
+
+    public void Initialize(UIDocument doc, OrbitCamera orbitCamera) { }
+}

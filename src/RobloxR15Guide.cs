@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RobloxR15Guide : MonoBehaviour
+{
+    public RobloxTemplateGuide templateGuide;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RobloxR15RigBuilder : MonoBehaviour
+{
+    public RobloxDynamicHeadBuilder headBuilder;
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class SeedFillController : MonoBehaviour
+{
+    public bool seedFillActive;
+    public AppManager appManager;
+    public Camera viewCamera;
+    public PaintEngine paintEngine;
+    public LayerManager layerManager;
+    public OrbitCamera orbitCamera;
+    public PaintInputBlocker paintInputBlocker;
+    public UIDocument uiDocument;
+    public DecalSettings settings;
+    public ModelOpacityController modelOpacity;
+    public GradientManager gradientManager;
+    public PaintMask paintMask;
+    public BrushAngleCutoff brushAngle;
+    public ConnectedSelectController connectedSelect;
+    public MeshComponentResolver components;
+    public SymmetrySettings symmetry;
+    public PolygonFillController polygonFill;
+    public SubmeshSelectionController submeshSelection;
+
+    public void SetActive(bool active) { seedFillActive = active; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ShadowAutoScaler : MonoBehaviour
+{
+    public void Initialize(ModelImporter modelImporter) { }
+}

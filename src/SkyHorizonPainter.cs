@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SkyHorizonPainter : MonoBehaviour
+{
+    public LayerManager layerManager;
+    public StatusBarController statusBar;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SkyboxBackgroundController : MonoBehaviour
+{
+    public Camera viewCamera;
+    public StatusBarController statusBar;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SkyboxReferenceCube : MonoBehaviour
+{
+    public SkyboxController skybox;
+    public StatusBarController statusBar;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MechaPaint.SpherePainter
+{
+    public class SphereCanvasBuilder : MonoBehaviour
+    {
+        public bool runValidateOnStart;
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class StampManager : MonoBehaviour
+{
+    public int currentStampIndex = -1;
+    public event Action OnLibraryChanged;
+    public PaintEngine paintEngine;
+    public DecalSettings decalSettings;
+
+    public List<Texture2D> stampTextures = new List<Texture2D>();
+    public List<bool> stampPreserveColor = new List<bool>();
+}

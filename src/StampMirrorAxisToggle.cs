@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StampMirrorAxisToggle : MonoBehaviour
+{
+    public StampToolController stampTool;
+    public SymmetrySettings symmetry;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class StampVAlignToggle : MonoBehaviour
+{
+    public StampToolController stampTool;
+    public SymmetrySettings symmetry;
+
+    public void Initialize(UIDocument doc, SymmetrySettings symmetrySettings) { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SubmeshPriorityController : MonoBehaviour
+{
+    public void Initialize(PaintEngine paintEngine) { }
+}

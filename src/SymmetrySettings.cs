@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SymmetrySettings : MonoBehaviour
+{
+    public void Initialize(ModelImporter modelImporter) { }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class TapeToolbarController : MonoBehaviour
+{
+    public void Initialize(UIDocument doc, PaintMask paintMask, MaskPanel maskPanel) { }
+}

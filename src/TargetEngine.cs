@@ -1,0 +1,10 @@
+namespace MechaPaint.AssetForge
+{
+    public enum TargetEngine
+    {
+        Unity,
+        Unreal,
+        Godot,
+        Roblox
+    }
+}

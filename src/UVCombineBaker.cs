@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UVCombineBaker : MonoBehaviour
+{
+    public AppManager appManager;
+}

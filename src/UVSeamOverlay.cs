@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UVSeamOverlay : MonoBehaviour
+{
+    public void Initialize(PaintEngine paintEngine) { }
+    public void HandlePoseRebuilt() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UvOverlapDetector : MonoBehaviour
+{
+    public SubmeshUvCoverage coverage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class VertexColorInitializer : MonoBehaviour
+{
+    public void Initialize(ModelImporter modelImporter) { }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WireframeBaker : MonoBehaviour
+{
+    public PaintEngine paintEngine;
+    public LayerManager layerManager;
+}
