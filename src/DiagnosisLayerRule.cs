@@ -23,6 +23,11 @@ public static class DiagnosisLayerRule
         if (index < 0) index = layers.AddLayer(LayerName);
         if (index < 0) return false;
         Reveal(layers, index);
-        return true;
+        // The fills paint into the active layer, so the Diagnosis layer becomes the active one.
+        var engine = UnityEngine.Object.FindObjectOfType<PaintEngine>();
+        if (engine != null)
+            foreach (var pm in engine.activePaintManagers)
+                if (pm != null && pm.Initialized) pm.LayersController.SetActiveLayer(index);
+        return layers.GetActiveLayerIndex() == index;
     }
 }

@@ -20,20 +20,19 @@ public class ExportWindowController : MonoBehaviour
     public TextureExportLink exportLink;
     public LayeredTextureExporter layeredExporter;
     public CopyImageController copyImage;
-    public bool exportAllSubmeshes = true;
-    public bool mergeLayers = true;
 
     public void Initialize(UIDocument doc) { }
 
     // Writes to the linked file; without a link it asks where, like Export As.
     public void Export()
     {
-        if (layeredExporter != null && !layeredExporter.ExportToLink()) ExportAs();
+        if (layeredExporter == null || !layeredExporter.ExportToLink()) ExportAs();
     }
 
+    // Reopens the export texture settings (the save dialog) to choose another file or options.
     public void ExportAs()
     {
-        if (layeredExporter != null) layeredExporter.Export(exportAllSubmeshes, mergeLayers, true);
+        if (saveDialog != null) saveDialog.Show();
     }
 
     public void ExportVisibleTextureOnce()

@@ -2,7 +2,7 @@ using TriLibCore.SFB;
 
 public static class ImageFileExtensions
 {
-    public static readonly string[] All = { "png", "jpg", "jpeg", "tga", "bmp", "psd", "gif" };
+    public static readonly string[] All = { "png", "jpg", "jpeg", "tga", "psd" };
 
     public static ExtensionFilter[] Filters()
     {

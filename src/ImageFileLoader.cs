@@ -6,7 +6,7 @@ public static class ImageFileLoader
 {
     public static string LastError;
 
-    // Decodes an image file to an upright texture; null (with LastError) when it cannot.
+    // Decodes an image file to an upright texture named after the file; null (with LastError) when it cannot.
     public static Texture2D Load(string path)
     {
         LastError = null;
@@ -16,29 +16,102 @@ public static class ImageFileLoader
             return null;
         }
         byte[] bytes = File.ReadAllBytes(path);
-        if (string.Equals(Path.GetExtension(path), ".tga", StringComparison.OrdinalIgnoreCase))
+        string ext = Path.GetExtension(path).ToLowerInvariant();
+        Texture2D tex;
+        if (ext == ".tga" || ext == ".psd")
         {
-            var img = TgaDecoder.Decode(bytes);
+            var img = ext == ".tga" ? TgaDecoder.Decode(bytes) : ReadPsd(bytes);
             if (img.error != null)
             {
                 LastError = img.error;
                 return null;
             }
+            // Decoded pixels come top row first; textures keep the bottom row first.
             var flipped = new Color32[img.pixels.Length];
             for (int y = 0; y < img.height; y++)
                 Array.Copy(img.pixels, y * img.width, flipped, (img.height - 1 - y) * img.width, img.width);
-            var tga = new Texture2D(img.width, img.height, TextureFormat.RGBA32, false);
-            tga.SetPixels32(flipped);
-            tga.Apply();
-            return tga;
+            tex = new Texture2D(img.width, img.height, TextureFormat.RGBA32, false);
+            tex.SetPixels32(flipped);
+            tex.Apply();
         }
-        var tex = new Texture2D(2, 2);
-        if (!tex.LoadImage(bytes))
+        else
         {
-            UnityEngine.Object.Destroy(tex);
-            LastError = "Not a readable image: " + Path.GetFileName(path);
-            return null;
+            tex = new Texture2D(2, 2);
+            if (!tex.LoadImage(bytes))
+            {
+                UnityEngine.Object.Destroy(tex);
+                LastError = "Not a readable image: " + Path.GetFileName(path);
+                return null;
+            }
+            tex = TextureOrientation.Correct(tex, bytes);
         }
-        return TextureOrientation.Correct(tex, bytes);
+        tex.name = Path.GetFileNameWithoutExtension(path);
+        return tex;
+    }
+
+    // The flattened composite stored after a PSD's header and its three length-prefixed sections:
+    // RGB or Grayscale at 8, 16 or 32 bits, raw or PackBits, with an optional alpha channel.
+    static DecodedImage ReadPsd(byte[] d)
+    {
+        var h = PsdHeader.Read(new AbrBinaryReader(d));
+        if (!h.ok) return DecodedImage.Fail(h.error);
+        if (h.colourMode != PsdHeader.ModeRgb && h.colourMode != PsdHeader.ModeGrayscale)
+            return DecodedImage.Fail(PsdMessages.UnsupportedMode(h.colourMode, null));
+        int pos = PsdHeader.HeaderBytes;
+        try
+        {
+            for (int s = 0; s < 3; s++) pos += 4 + BE(d, pos, 4);
+            int compression = BE(d, pos, 2), w = h.columns, rows = h.rows, bpc = h.depth / 8;
+            pos += 2;
+            int colour = h.colourMode == PsdHeader.ModeRgb ? 3 : 1, used = Math.Min(h.channels, colour + 1);
+            if (h.channels < colour) return DecodedImage.Fail(PsdMessages.Damaged("This Photoshop image has too few colour channels for its mode.")
+                + "\n\nDetails: channel count " + h.channels + " at byte 12.");
+            if (compression > 1) return DecodedImage.Fail("MechaPaint cannot open this Photoshop image's compression. Save it again with "
+                + "Maximize Compatibility on, or export it as a PNG.\n\nDetails: compression " + compression + " at byte " + (pos - 2) + ".");
+            int rowBytes = w * bpc;
+            var planes = new byte[used][];
+            int counts = pos;
+            if (compression == 1) pos += h.channels * rows * 2;
+            for (int c = 0; c < used; c++)
+            {
+                planes[c] = new byte[rowBytes * rows];
+                for (int y = 0; y < rows; y++)
+                {
+                    if (compression == 0) { Array.Copy(d, pos, planes[c], y * rowBytes, rowBytes); pos += rowBytes; continue; }
+                    int end = pos + BE(d, counts + (c * rows + y) * 2, 2), o = y * rowBytes;
+                    while (pos < end)
+                    {
+                        int n = (sbyte)d[pos++];
+                        if (n >= 0) { Array.Copy(d, pos, planes[c], o, n + 1); pos += n + 1; o += n + 1; }
+                        else if (n > -128) { byte b = d[pos++]; for (int k = 0; k < 1 - n; k++) planes[c][o++] = b; }
+                    }
+                    if (pos > d.Length) throw new IndexOutOfRangeException();
+                }
+            }
+            var px = new Color32[w * rows];
+            for (int i = 0; i < px.Length; i++)
+            {
+                byte r = Sample(planes[0], i, bpc), g = colour == 3 ? Sample(planes[1], i, bpc) : r, b = colour == 3 ? Sample(planes[2], i, bpc) : r;
+                px[i] = new Color32(r, g, b, used > colour ? Sample(planes[colour], i, bpc) : (byte)255);
+            }
+            return DecodedImage.From(w, rows, px);
+        }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException)
+        {
+            return DecodedImage.Fail(PsdMessages.Truncated("image data") + PsdMessages.Detail(Math.Min(pos, d.Length), d.Length));
+        }
+    }
+
+    static int BE(byte[] d, int p, int n)
+    {
+        int v = 0;
+        for (int i = 0; i < n; i++) v = (v << 8) | d[p + i];
+        return v;
+    }
+
+    static byte Sample(byte[] plane, int i, int bpc)
+    {
+        if (bpc == 4) return (byte)Mathf.RoundToInt(Mathf.Clamp01(BitConverter.Int32BitsToSingle(BE(plane, i * 4, 4))) * 255f);
+        return plane[i * bpc];
     }
 }

@@ -71,6 +71,21 @@ public class LayerManager : MonoBehaviour
         return layer != null ? layer.Name : null;
     }
 
+    // Adds a transparent layer on top of every submesh's stack and makes it active; its index, or -1.
+    public int AddLayer(string name)
+    {
+        int index = -1;
+        if (paintEngine == null) return index;
+        foreach (var pm in paintEngine.activePaintManagers)
+        {
+            if (pm == null || !pm.Initialized) continue;
+            pm.LayersController.AddNewLayer(name);
+            index = pm.LayersController.ActiveLayerIndex;
+            pm.Render();
+        }
+        return index;
+    }
+
     public void FillLayer(int layerIndex, Color color, ModelOpacityController opacity, float alpha)
     {
         if (paintEngine == null) return;

@@ -100,7 +100,7 @@ public static class LwoImporter
         error = null;
         var verts = new List<Vector3>();
         var uvs = new List<Vector2>();
-        var vertIndex = new Dictionary<string, int>();
+        var vertIndex = new Dictionary<(int, float, float), int>();
         var bySurface = new SortedDictionary<int, List<int>>();
         for (int f = 0; f < polys.Count; f++)
         {
@@ -118,7 +118,7 @@ public static class LwoImporter
                 Vector2 t;
                 if (!uvCorner.TryGetValue(((long)f << 32) | (uint)v, out t)) uv.TryGetValue(v, out t);
                 if (flipV) t.y = 1f - t.y;
-                string key = v + "/" + t.x + "/" + t.y;
+                var key = (v, t.x, t.y);
                 if (!vertIndex.TryGetValue(key, out corner[i]))
                 {
                     corner[i] = vertIndex[key] = verts.Count;

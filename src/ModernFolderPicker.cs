@@ -1,10 +1,16 @@
-using TriLibCore.SFB;
+using System;
+using System.IO;
 
+// The system folder dialog: on this platform it asks on the console, as the file dialogs do;
+// an empty line cancels (null).
 public static class ModernFolderPicker
 {
     public static string PickFolder(string title, string startDir)
     {
-        var picked = StandaloneFileBrowser.OpenFolderPanel(title, startDir, false);
-        return picked != null && picked.Count > 0 && picked[0].HasData ? picked[0].Name : null;
+        string start = string.IsNullOrEmpty(startDir) ? Directory.GetCurrentDirectory() : startDir;
+        Console.WriteLine("[" + title + "] folder: " + start);
+        Console.Write("  choose a folder; empty line cancels\n> ");
+        string line = Console.In.ReadLine();
+        return string.IsNullOrWhiteSpace(line) ? null : Path.GetFullPath(line.Trim(), Path.GetFullPath(start));
     }
 }

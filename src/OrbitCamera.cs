@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UIElements;
 
 public class OrbitCamera : MonoBehaviour
 {
@@ -15,12 +17,17 @@ public class OrbitCamera : MonoBehaviour
     public bool paintSuppressedByNav;
     public bool interiorMode;
 
+    public float panPerPixel = 0.002f;
+    public float zoomPerPixel = 0.005f;
+    bool rightDragging;
+
     float fromYaw, fromPitch, toYaw, toPitch, animTime, animDuration;
 
     void Start() { Apply(); }
 
     void Update()
     {
+        Navigate();
         if (!isRecentering) return;
         animTime += Time.deltaTime;
         float t = animDuration > 0f ? Mathf.Clamp01(animTime / animDuration) : 1f;
@@ -29,6 +36,44 @@ public class OrbitCamera : MonoBehaviour
         pitch = Mathf.Lerp(fromPitch, toPitch, t);
         Apply();
         if (t >= 1f) isRecentering = false;
+    }
+
+    // Left drag from empty space or with Alt/Cmd orbits; right drag pans, or zooms with Alt/Cmd.
+    // A press over the UI starts nothing.
+    void Navigate()
+    {
+        var mouse = Mouse.current;
+        if (mouse == null) return;
+        var kb = Keyboard.current;
+        bool mod = kb != null && (kb.leftAltKey.isPressed || kb.rightAltKey.isPressed
+            || kb.leftCommandKey.isPressed || kb.rightCommandKey.isPressed);
+        Vector2 pos = mouse.position.ReadValue();
+        if (mouse.leftButton.wasPressedThisFrame && !OverUI(pos) && (mod || !HitsModel(pos))) isRotating = true;
+        if (mouse.rightButton.wasPressedThisFrame && !OverUI(pos)) rightDragging = true;
+        if (!mouse.leftButton.isPressed) isRotating = false;
+        if (!mouse.rightButton.isPressed) rightDragging = false;
+        paintSuppressedByNav = rightDragging || (mod && mouse.leftButton.isPressed);
+
+        Vector2 d = mouse.delta.ReadValue();
+        if (d == Vector2.zero) return;
+        if (isRotating) RotateByPixels(d.x, d.y);
+        else if (rightDragging && mod) { distance = Mathf.Max(0.01f, distance * (1f - d.y * zoomPerPixel)); Apply(); }
+        else if (rightDragging) { target -= (transform.right * d.x + transform.up * d.y) * distance * panPerPixel; Apply(); }
+    }
+
+    bool HitsModel(Vector2 pos)
+    {
+        Camera cam = GetComponent<Camera>();
+        RaycastHit hit;
+        return cam != null && (paintEngine != null ? paintEngine.PaintRaycast(cam.ScreenPointToRay(pos), Mathf.Infinity, Physics.DefaultRaycastLayers, out hit)
+            : Physics.Raycast(cam.ScreenPointToRay(pos)));
+    }
+
+    static bool OverUI(Vector2 pos)
+    {
+        var doc = FindObjectOfType<UIDocument>();
+        IPanel panel = doc != null && doc.rootVisualElement != null ? doc.rootVisualElement.panel : null;
+        return panel != null && panel.Pick(RuntimePanelUtils.ScreenToPanel(panel, new Vector2(pos.x, Screen.height - pos.y))) != null;
     }
 
     // No screen region is reserved for navigation.

@@ -5,10 +5,11 @@ public static class PaintIssueColors
 {
     public static readonly int Count = Enum.GetValues(typeof(PaintIssueKind)).Length;
 
-    // Later kinds paint over earlier ones.
+    // The five Paint Issues checks; later kinds paint over earlier ones, so the worst fault shows.
     public static readonly PaintIssueKind[] PaintOrder =
     {
-        PaintIssueKind.UvOverlap, PaintIssueKind.UvUnmapped, PaintIssueKind.Geometry
+        PaintIssueKind.NonManifold, PaintIssueKind.FlippedNormal, PaintIssueKind.UvOverlap,
+        PaintIssueKind.UvUnmapped, PaintIssueKind.Geometry
     };
 
     public static Color For(PaintIssueKind kind)
@@ -22,7 +23,7 @@ public static class PaintIssueColors
             case PaintIssueKind.NonManifold: return Color.yellow;
             case PaintIssueKind.Unpainted: return Color.green;
             case PaintIssueKind.Hidden: return Color.black;
-            default: return Color.blue;
+            default: return new Color(0.5f, 0f, 1f);
         }
     }
 
@@ -37,7 +38,7 @@ public static class PaintIssueColors
             case PaintIssueKind.NonManifold: return "Yellow";
             case PaintIssueKind.Unpainted: return "Green";
             case PaintIssueKind.Hidden: return "Black";
-            default: return "Blue";
+            default: return "Purple";
         }
     }
 }

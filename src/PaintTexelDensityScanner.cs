@@ -12,11 +12,12 @@ public class PaintTexelDensityScanner : MonoBehaviour
     public float lastMaxDensity;
     public int lastSkipped;
 
-    public static PaintManager ManagerFor(PaintEngine engine, Renderer rend)
+    // The paint manager painting one submesh of a renderer, or null.
+    public static PaintManager ManagerFor(PaintEngine engine, Renderer rend, int submesh)
     {
-        if (engine == null || engine.activePaintManagers == null) return null;
+        if (engine == null || engine.activePaintManagers == null || rend == null) return null;
         foreach (var pm in engine.activePaintManagers)
-            if (pm != null && pm.ObjectForPainting != null && pm.ObjectForPainting.GetComponent<Renderer>() == rend) return pm;
+            if (pm != null && pm.ObjectForPainting == rend.gameObject && pm.SubMesh == submesh) return pm;
         return null;
     }
 
@@ -30,17 +31,17 @@ public class PaintTexelDensityScanner : MonoBehaviour
         var measured = new List<(PaintDensityBands bands, int s, int a, int b, int c, float d)>();
         foreach (var e in PaintDiagnosisTargets.Collect(paintEngine, modelImporter))
         {
-            var pm = ManagerFor(paintEngine, e.renderer);
-            var rt = pm != null && pm.LayersController != null && pm.LayersController.Layers.Count > 0 ? pm.LayersController.Layers[0].RenderTexture : null;
-            if (rt == null) continue;
-            lastNoCanvas = false;
-            var bands = new PaintDensityBands(e.renderer, e.mesh);
-            result.Add(bands);
+            PaintDensityBands bands = null;
             Vector3[] v = e.mesh.vertices;
             Vector2[] uv = e.mesh.uv;
             Matrix4x4 m = e.renderer.transform.localToWorldMatrix;
             for (int s = 0; s < e.mesh.subMeshCount; s++)
             {
+                var pm = ManagerFor(paintEngine, e.renderer, s);
+                var rt = pm != null && pm.Initialized && pm.LayersController.Layers.Count > 0 ? pm.LayersController.Layers[0].RenderTexture : null;
+                if (rt == null) continue;
+                lastNoCanvas = false;
+                if (bands == null) result.Add(bands = new PaintDensityBands(e.renderer, e.mesh));
                 int[] tri = e.mesh.GetTriangles(s);
                 for (int i = 0; i + 2 < tri.Length; i += 3)
                 {
@@ -48,6 +49,7 @@ public class PaintTexelDensityScanner : MonoBehaviour
                     float world = Vector3.Cross(m.MultiplyPoint3x4(v[b]) - m.MultiplyPoint3x4(v[a]), m.MultiplyPoint3x4(v[c]) - m.MultiplyPoint3x4(v[a])).magnitude * 0.5f;
                     float uvArea = uv.Length == v.Length ? Mathf.Abs((uv[b].x - uv[a].x) * (uv[c].y - uv[a].y) - (uv[c].x - uv[a].x) * (uv[b].y - uv[a].y)) * 0.5f : 0f;
                     if (world <= 1e-12f || uvArea <= 1e-12f) { lastSkipped++; continue; }
+                    // Texels per unit of length: the square root of texels per unit of area.
                     measured.Add((bands, s, a, b, c, Mathf.Sqrt(uvArea * rt.width * rt.height / world)));
                 }
             }

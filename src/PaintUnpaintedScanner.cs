@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using XDPaint;
 
 public class PaintUnpaintedScanner : MonoBehaviour
 {
@@ -8,40 +9,70 @@ public class PaintUnpaintedScanner : MonoBehaviour
     public LayerManager layerManager;
     public int lastLayersCounted;
 
-    // A face is unpainted when no paint layer (not the base, not Diagnosis) has alpha at its UV centre.
+    // A face is unpainted when no paint layer (not the base layer, not Diagnosis) has written a
+    // texel it covers; hidden layers count, since this is about work done.
     public List<PaintIssueTarget> Scan()
     {
         var targets = PaintIssueScanner.NewTargets(paintEngine, modelImporter);
         var counted = new HashSet<int>();
         foreach (var t in targets)
         {
-            var pm = PaintTexelDensityScanner.ManagerFor(paintEngine, t.renderer);
-            var layers = new List<Texture2D>();
-            if (pm != null && pm.LayersController != null)
-                for (int i = 1; i < pm.LayersController.Layers.Count; i++)
-                {
-                    if (layerManager != null && layerManager.GetLayerName(i) == DiagnosisLayerRule.LayerName) continue;
-                    var tex = CopyImageController.ReadBack(pm.LayersController.Layers[i].RenderTexture);
-                    if (tex == null) continue;
-                    layers.Add(tex);
-                    foreach (var c in tex.GetPixels32()) if (c.a > 0) { counted.Add(i); break; }
-                }
             Vector2[] uv = t.mesh.uv;
             for (int s = 0; s < t.mesh.subMeshCount; s++)
             {
+                int w, h;
+                bool[] written = Written(PaintTexelDensityScanner.ManagerFor(paintEngine, t.renderer, s), counted, out w, out h);
                 int[] tri = t.mesh.GetTriangles(s);
-                for (int i = 0; i + 2 < tri.Length && uv.Length > 0; i += 3)
-                {
-                    Vector2 p = (uv[tri[i]] + uv[tri[i + 1]] + uv[tri[i + 2]]) / 3f;
-                    bool painted = false;
-                    foreach (var tex in layers)
-                        if (tex.GetPixelBilinear(p.x, p.y).a > 0f) { painted = true; break; }
-                    if (!painted) t.Add(PaintIssueKind.Unpainted, s, tri[i], tri[i + 1], tri[i + 2]);
-                }
+                for (int i = 0; i + 2 < tri.Length; i += 3)
+                    if (written == null || uv.Length == 0 || !Touches(written, w, h, uv[tri[i]], uv[tri[i + 1]], uv[tri[i + 2]]))
+                        t.Add(PaintIssueKind.Unpainted, s, tri[i], tri[i + 1], tri[i + 2]);
             }
-            foreach (var tex in layers) Destroy(tex);
         }
         lastLayersCounted = counted.Count;
         return targets;
+    }
+
+    // The texels any counted layer of the manager has written (alpha above zero); null when none can be read.
+    static bool[] Written(PaintManager pm, HashSet<int> counted, out int w, out int h)
+    {
+        w = h = 0;
+        if (pm == null || !pm.Initialized) return null;
+        var layers = pm.LayersController.Layers;
+        bool[] mask = null;
+        for (int i = 1; i < layers.Count; i++)
+        {
+            if (layers[i].Name == DiagnosisLayerRule.LayerName) continue;
+            var tex = CopyImageController.ReadBack(layers[i].RenderTexture);
+            if (tex == null) continue;
+            Color32[] px = tex.GetPixels32();
+            w = tex.width;
+            h = tex.height;
+            if (mask == null) mask = new bool[px.Length];
+            for (int k = 0; k < px.Length; k++)
+                if (px[k].a > 0) { mask[k] = true; counted.Add(i); }
+            Destroy(tex);
+        }
+        return mask;
+    }
+
+    // A written texel whose centre lies in the UV triangle, or under its centre for a sliver too thin to hold one.
+    static bool Touches(bool[] mask, int w, int h, Vector2 ua, Vector2 ub, Vector2 uc)
+    {
+        Vector2 a = new Vector2(ua.x * w, ua.y * h), b = new Vector2(ub.x * w, ub.y * h), c = new Vector2(uc.x * w, uc.y * h);
+        Vector2 m = (a + b + c) / 3f;
+        if (mask[Mathf.Clamp((int)m.y, 0, h - 1) * w + Mathf.Clamp((int)m.x, 0, w - 1)]) return true;
+        float area = (b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y);
+        if (Mathf.Abs(area) < 1e-12f) return false;
+        int x0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.x, Mathf.Min(b.x, c.x)))), x1 = Mathf.Min(w - 1, Mathf.CeilToInt(Mathf.Max(a.x, Mathf.Max(b.x, c.x))));
+        int y0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.y, Mathf.Min(b.y, c.y)))), y1 = Mathf.Min(h - 1, Mathf.CeilToInt(Mathf.Max(a.y, Mathf.Max(b.y, c.y))));
+        for (int y = y0; y <= y1; y++)
+            for (int x = x0; x <= x1; x++)
+            {
+                float px = x + 0.5f, py = y + 0.5f;
+                float w0 = ((b.x - px) * (c.y - py) - (c.x - px) * (b.y - py)) / area;
+                float w1 = ((c.x - px) * (a.y - py) - (a.x - px) * (c.y - py)) / area;
+                if (w0 >= 0f && w1 >= 0f && w0 + w1 <= 1f && mask[y * w + x]) return true;
+            }
+        return false;
     }
 }

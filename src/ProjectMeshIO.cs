@@ -31,7 +31,7 @@ public static class ProjectMeshIO
                 Vector3 q = toRootLocal.MultiplyVector(d).normalized;
                 sb.AppendFormat(ci, "vn {0} {1} {2}\n", q.x * sx, q.y, q.z);
             }
-        if (!string.IsNullOrEmpty(mtlFileName)) sb.Append("usemtl ").Append(Path.GetFileNameWithoutExtension(objPath)).Append('\n');
+        if (!string.IsNullOrEmpty(mtlFileName)) sb.Append("usemtl ").Append(MaterialName(objPath, mtlFileName)).Append('\n');
         int[] tri = mesh.GetTriangles(submesh);
         for (int i = 0; i + 2 < tri.Length; i += 3)
         {
@@ -49,6 +49,16 @@ public static class ProjectMeshIO
             Debug.LogWarning("[ProjectMeshIO] " + e.Message);
             return false;
         }
+    }
+
+    // The first material the .mtl beside the OBJ declares, else the OBJ's name.
+    static string MaterialName(string objPath, string mtlFileName)
+    {
+        string mtl = Path.Combine(Path.GetDirectoryName(objPath) ?? "", mtlFileName);
+        if (File.Exists(mtl))
+            foreach (var line in File.ReadLines(mtl))
+                if (line.StartsWith("newmtl ")) return line.Substring(7).Trim();
+        return Path.GetFileNameWithoutExtension(objPath);
     }
 
     static string Corner(int i, bool uv, bool n)
@@ -89,7 +99,7 @@ public static class ProjectMeshIO
             var child = new GameObject(mesh.name);
             child.transform.SetParent(root.transform, false);
             child.AddComponent<MeshFilter>().sharedMesh = mesh;
-            var mat = new Material(Shader.Find("Standard")) { name = mesh.name };
+            var mat = ModelImporter.NewMaterial(mesh.name);
             var tex = ImageFileLoader.Load(Path.ChangeExtension(objPaths[i], ".png"));
             if (tex != null) mat.mainTexture = tex;
             child.AddComponent<MeshRenderer>().sharedMaterial = mat;

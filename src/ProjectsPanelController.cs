@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using TriLibCore.SFB;
@@ -6,38 +8,78 @@ using UnityEngine.UIElements;
 
 public class ProjectsPanelController : MonoBehaviour
 {
-    const string DataFile = "project.txt";
+    const string RecentKey = "projects.recent";
     public ProjectManager projectManager;
     public AppManager appManager;
     public bool isOpen;
     public string currentProjectPath;
+    VisualElement root;
+    VisualElement window;
+    bool loading;
 
-    public void Initialize(UIDocument doc, ProjectManager projectManager, AppManager appManager) { }
+    public void Initialize(UIDocument doc, ProjectManager projectManager, AppManager appManager)
+    {
+        this.projectManager = projectManager;
+        this.appManager = appManager;
+        root = doc != null ? doc.rootVisualElement : null;
+        // Another model makes a new project: Save then asks for a place again.
+        if (appManager != null && appManager.modelImporter != null)
+            appManager.modelImporter.OnModelLoaded += m => { if (!loading) currentProjectPath = null; };
+    }
 
-    public void Open() { isOpen = true; }
+    // The Projects window: the recent projects, each opened by a click.
+    public void Open()
+    {
+        isOpen = true;
+        if (root == null || window != null) return;
+        window = new VisualElement();
+        window.AddToClassList("modal-overlay");
+        var box = new VisualElement();
+        box.AddToClassList("modal-box");
+        window.Add(box);
+        box.Add(new Label("Projects"));
+        foreach (string path in Recent())
+        {
+            string p = path;
+            box.Add(new Button(() => { Close(); OpenPath(p); }) { text = Path.GetFileNameWithoutExtension(p), tooltip = p });
+        }
+        box.Add(new Button(() => { Close(); OpenFromDialog(); }) { text = "Open..." });
+        box.Add(new Button(Close) { text = "Close" });
+        root.Add(window);
+    }
 
-    // A .mpaint folder or a .mpaintz archive; its source model is loaded again.
+    void Close()
+    {
+        isOpen = false;
+        if (window != null) window.RemoveFromHierarchy();
+        window = null;
+    }
+
+    // A .mpaint folder or a .mpaintz file.
     public void OpenFromDialog()
     {
         var picked = StandaloneFileBrowser.OpenFilePanel("Open Project", "", new[] { new ExtensionFilter("Projects", "mpaint", "mpaintz") }, false);
-        if (picked == null || picked.Count == 0 || !picked[0].HasData) return;
-        string path = picked[0].Name;
-        string text = null;
-        if (Directory.Exists(path) && File.Exists(Path.Combine(path, DataFile))) text = File.ReadAllText(Path.Combine(path, DataFile));
-        else if (File.Exists(path))
-            using (var zip = ZipFile.OpenRead(path))
-            {
-                var entry = zip.GetEntry(DataFile);
-                if (entry != null) using (var r = new StreamReader(entry.Open())) text = r.ReadToEnd();
-            }
-        if (text == null)
+        if (picked != null && picked.Count > 0 && picked[0].HasData) OpenPath(picked[0].Name);
+    }
+
+    public bool OpenPath(string path)
+    {
+        if (projectManager == null) return false;
+        string folder = path;
+        if (File.Exists(path))
         {
-            Debug.LogWarning("[Projects] Not a project: " + path);
-            return;
+            folder = Path.Combine(Application.temporaryCachePath, "project_" + DateTime.Now.Ticks);
+            try { ZipFile.ExtractToDirectory(path, folder); }
+            catch (Exception e) { Debug.LogWarning("[Projects] Not a project file: " + path + " (" + e.Message + ")"); return false; }
         }
-        var data = ProjectData.Parse(text);
+        loading = true;
+        bool ok;
+        try { ok = projectManager.LoadFrom(folder); }
+        finally { loading = false; }
+        if (!ok) return false;
         currentProjectPath = path;
-        if (appManager != null && File.Exists(data.sourceModelPath)) appManager.LoadModelFromPath(data.sourceModelPath);
+        Remember(path);
+        return true;
     }
 
     public void SaveCurrentOrOpen()
@@ -48,30 +90,43 @@ public class ProjectsPanelController : MonoBehaviour
 
     public void SaveAs()
     {
-        var dlg = StandaloneFileBrowser.SaveFilePanel("Save Project As", "", "Untitled", "mpaint");
+        string name = appManager != null && !string.IsNullOrEmpty(appManager.currentModelName) ? appManager.currentModelName : "Untitled";
+        var dlg = StandaloneFileBrowser.SaveFilePanel("Save Project As", "", name, "mpaint");
         if (dlg != null && dlg.HasData) Save(dlg.Name);
     }
 
-    void Save(string path)
+    bool Save(string path)
     {
-        var data = new ProjectData { projectName = Path.GetFileNameWithoutExtension(path) };
-        var importer = appManager != null ? appManager.modelImporter : null;
-        if (importer != null && !string.IsNullOrEmpty(importer.currentFilePath))
-        {
-            data.sourceModelPath = importer.currentFilePath;
-            data.sourceModelFileName = Path.GetFileName(importer.currentFilePath);
-        }
-        if (path.EndsWith(".mpaintz"))
+        if (projectManager == null) return false;
+        bool zip = path.EndsWith(".mpaintz", StringComparison.OrdinalIgnoreCase);
+        string folder = zip ? Path.Combine(Application.temporaryCachePath, "project_" + DateTime.Now.Ticks) : path;
+        if (!projectManager.SaveTo(folder)) return false;
+        if (zip)
         {
             if (File.Exists(path)) File.Delete(path);
-            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
-            using (var w = new StreamWriter(zip.CreateEntry(DataFile).Open())) w.Write(data.ToText());
-        }
-        else
-        {
-            Directory.CreateDirectory(path);
-            File.WriteAllText(Path.Combine(path, DataFile), data.ToText());
+            ZipFile.CreateFromDirectory(folder, path);
+            Directory.Delete(folder, true);
         }
         currentProjectPath = path;
+        Remember(path);
+        Debug.Log("[Projects] Saved " + path);
+        return true;
+    }
+
+    static List<string> Recent()
+    {
+        var list = new List<string>(PlayerPrefs.GetString(RecentKey, "").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+        list.RemoveAll(p => !File.Exists(p) && !Directory.Exists(p));
+        return list;
+    }
+
+    static void Remember(string path)
+    {
+        var list = Recent();
+        list.Remove(path);
+        list.Insert(0, path);
+        if (list.Count > 10) list.RemoveRange(10, list.Count - 10);
+        PlayerPrefs.SetString(RecentKey, string.Join("|", list));
+        PlayerPrefs.Save();
     }
 }

@@ -43,22 +43,18 @@ public class NativePluginTests
     }
 
     [Fact]
-    public void NativeDropReachesOnFilesDropped()
+    public void NativeDropReachesReceiverFilesDroppedInUpdate()
     {
+        EngineHost.Reset();
+        var receiver = new GameObject("DragDrop").AddComponent<CWDragDropReceiver>();
         string[] got = null;
-        Action<string[]> handler = p => got = p;
-        CWDragDropBridge.OnFilesDropped += handler;
-        try
-        {
-            Assert.Equal(1, CWDragDropBridge.Install());
-            Assert.Equal(1, CWDragAndDrop_DeliverDrop(Utf8("/tmp/a b.obj\r\n\n/tmp/c.png")));
-            Assert.Equal(new[] { "/tmp/a b.obj", "/tmp/c.png" }, got);
-        }
-        finally
-        {
-            CWDragDropBridge.OnFilesDropped -= handler;
-            CWDragDropBridge.Uninstall();
-        }
+        receiver.FilesDropped = p => got = p;
+        EngineHost.Step();
+        Assert.Equal(1, CWDragAndDrop_DeliverDrop(Utf8("/tmp/a b.obj\r\n\n/tmp/c.png")));
+        Assert.Null(got);
+        EngineHost.Step();
+        Assert.Equal(new[] { "/tmp/a b.obj", "/tmp/c.png" }, got);
+        EngineHost.Reset();
     }
 
     [Fact]

@@ -84,6 +84,8 @@ namespace UnityEngine
             QuitRequested = false;
             IsFocused = true;
             LastOpenedUrl = null;
+            UnityEngine.InputSystem.InputDevice.ResetAll();
+            UnityEngine.UIElements.Panel.ResetAll();
         }
 
         // Sends OnApplicationQuit to every behaviour, saves PlayerPrefs, then destroys everything.
@@ -212,7 +214,12 @@ namespace UnityEngine
                 if (!more)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) { Finish(co); return; }
+                    if (co.stack.Count == 0)
+                    {
+                        Finish(co);
+                        foreach (var waiter in coroutines.ToArray()) if (waiter.waitFor == (object)co && !waiter.done) Advance(waiter);
+                        return;
+                    }
                     continue;
                 }
                 object y = top.Current;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Mesh data, MeshFilter, renderers, Material, Shader, primitives.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.Rendering): Mesh data, MeshFilter, renderers, Material, Shader, primitives, Rendering enums.
 using System;
 using System.Collections.Generic;
 

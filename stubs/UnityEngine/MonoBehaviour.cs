@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): MonoBehaviour messages, coroutines and yield instructions, script attributes.
+// Stand-in for the Unity engine (UnityEngine): MonoBehaviour messages, coroutines and yield instructions, script attributes; AOT.MonoPInvokeCallbackAttribute.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for a UI Toolkit runtime panel (IPanel, picking, focus, pointer capture, scale from PanelSettings),
-// RuntimePanelUtils, PointerCaptureHelper and the element scheduler. Each frame (EngineHost.FrameStarting) runs
-// scheduled items and sends GeometryChangedEvent to elements whose style-derived rect changed.
+// RuntimePanelUtils and PointerCaptureHelper. Each frame (EngineHost.FrameStarting) sends GeometryChangedEvent
+// to elements whose style-derived rect changed.
 // PanelInput is the host side (not Unity API): what the player's input module would send to a panel.
 using System;
 using System.Collections.Generic;
@@ -42,41 +42,22 @@ namespace UnityEngine.UIElements
         public VisualElement visualTree { get; }
         public FocusController focusController { get; } = new FocusController();
 
-        // Panel pixels per panel unit.
-        internal float scale
-        {
-            get
-            {
-                PanelSettings s = settings;
-                if (s == null) return 1f;
-                float k = s.scale > 0f ? s.scale : 1f;
-                if (s.scaleMode == PanelScaleMode.ConstantPhysicalSize) return k * s.fallbackDpi / Mathf.Max(1f, s.referenceDpi);
-                if (s.scaleMode != PanelScaleMode.ScaleWithScreenSize || s.referenceResolution.x <= 0 || s.referenceResolution.y <= 0) return k;
-                double w = Screen.width / (double)s.referenceResolution.x, h = Screen.height / (double)s.referenceResolution.y;
-                double f = s.screenMatchMode == PanelScreenMatchMode.Shrink ? Math.Min(w, h)
-                    : s.screenMatchMode == PanelScreenMatchMode.Expand ? Math.Max(w, h)
-                    : Math.Pow(2.0, Math.Log(w, 2.0) + (Math.Log(h, 2.0) - Math.Log(w, 2.0)) * s.match);
-                return k * (float)f;
-            }
-        }
+        // For EngineHost.Reset.
+        internal static void ResetAll() => panels.Clear();
+
+        // Panel pixels per panel unit; ScaleWithScreenSize matches the screen width to the reference width.
+        internal float scale => settings != null && settings.scaleMode == PanelScaleMode.ScaleWithScreenSize && settings.referenceResolution.x > 0
+            ? Screen.width / (float)settings.referenceResolution.x : 1f;
 
         internal Vector2 size => new Vector2(Screen.width, Screen.height) / scale;
 
-        internal void AddDocumentRoot(TemplateContainer root, float sortingOrder)
-        {
-            root.sortingOrder = sortingOrder;
-            int i = 0;
-            while (i < visualTree.hierarchy.childCount && !(visualTree.hierarchy[i] is TemplateContainer t && t.sortingOrder > sortingOrder)) i++;
-            visualTree.hierarchy.Insert(i, root);
-        }
-
         // Topmost element under the point: later siblings before earlier ones, children before parents;
-        // display:none and hidden subtrees and PickingMode.Ignore elements are skipped.
+        // display:none subtrees and PickingMode.Ignore elements are skipped.
         public VisualElement Pick(Vector2 point) => Pick(visualTree, point);
 
         private static VisualElement Pick(VisualElement e, Vector2 point)
         {
-            if (!e.IsDisplayed() || !e.visible) return null;
+            if (!e.IsDisplayed()) return null;
             for (int i = e.hierarchy.childCount - 1; i >= 0; i--)
             {
                 VisualElement hit = Pick(e.hierarchy[i], point);
@@ -96,7 +77,6 @@ namespace UnityEngine.UIElements
             if (handler == null) captures.Remove(pointerId);
             else captures[pointerId] = handler;
             if (old != null) old.SendEvent(new PointerCaptureOutEvent { pointerId = pointerId, target = old });
-            if (handler != null) handler.SendEvent(new PointerCaptureEvent { pointerId = pointerId, target = handler });
         }
 
         internal void MarkDirty(VisualElement e) => dirty.Add(e);
@@ -115,7 +95,6 @@ namespace UnityEngine.UIElements
 
         private static void Update()
         {
-            ScheduledItem.Tick((long)(Time.unscaledTime * 1000f));
             foreach (Panel p in panels.ToArray()) p.SendGeometryEvents();
         }
 
@@ -130,10 +109,9 @@ namespace UnityEngine.UIElements
                 if (e.elementPanel != this || !seen.Add(e)) continue;
                 Rect r = e.layout;
                 if (e.laidOut && e.lastLayout == r) continue;
-                Rect old = e.laidOut ? e.lastLayout : new Rect(0f, 0f, float.NaN, float.NaN);
                 e.laidOut = true;
                 e.lastLayout = r;
-                e.SendEvent(new GeometryChangedEvent { oldRect = old, newRect = r, target = e });
+                e.SendEvent(new GeometryChangedEvent { target = e });
                 foreach (VisualElement c in e.hierarchy.Children()) queue.Enqueue(c);
             }
         }
@@ -149,89 +127,10 @@ namespace UnityEngine.UIElements
     {
         public static bool HasPointerCapture(this IEventHandler handler, int pointerId) => handler != null && Panel.Of(handler)?.GetCapture(pointerId) == handler;
         public static void CapturePointer(this IEventHandler handler, int pointerId) => Panel.Of(handler)?.SetCapture(pointerId, handler);
-        public static IEventHandler GetCapturingElement(this IPanel panel, int pointerId) => (panel as Panel)?.GetCapture(pointerId);
-        public static void ReleasePointer(this IPanel panel, int pointerId) => (panel as Panel)?.SetCapture(pointerId, null);
 
         public static void ReleasePointer(this IEventHandler handler, int pointerId)
         {
             if (HasPointerCapture(handler, pointerId)) Panel.Of(handler).SetCapture(pointerId, null);
-        }
-    }
-
-    public struct TimerState
-    {
-        public long start;
-        public long now;
-        public long deltaTime => now - start;
-    }
-
-    public interface IVisualElementScheduler
-    {
-        IVisualElementScheduledItem Execute(Action timerUpdateEvent);
-        IVisualElementScheduledItem Execute(Action<TimerState> timerUpdateEvent);
-    }
-
-    public interface IVisualElementScheduledItem
-    {
-        VisualElement element { get; }
-        bool isActive { get; }
-        void Resume();
-        void Pause();
-        void ExecuteLater(long delayMs);
-        IVisualElementScheduledItem StartingIn(long delayMs);
-        IVisualElementScheduledItem Every(long intervalMs);
-        IVisualElementScheduledItem Until(Func<bool> stopCondition);
-        IVisualElementScheduledItem ForDuration(long durationMs);
-    }
-
-    // Runs on the frame tick while its element is in a panel; once, or every interval until stopped.
-    internal sealed class ScheduledItem : IVisualElementScheduledItem
-    {
-        private static readonly List<ScheduledItem> active = new List<ScheduledItem>();
-        private readonly Action<TimerState> action;
-        private long delay, interval, duration = -1, startTime, lastRun, next = -1;
-        private Func<bool> until;
-
-        internal ScheduledItem(VisualElement element, Action<TimerState> action)
-        {
-            this.element = element;
-            this.action = action;
-            Resume();
-        }
-
-        public VisualElement element { get; }
-        public bool isActive => active.Contains(this);
-        private static long Now => (long)(Time.unscaledTime * 1000f);
-
-        public void Resume()
-        {
-            if (!active.Contains(this)) active.Add(this);
-            startTime = lastRun = Now;
-            next = startTime + delay;
-        }
-
-        public void Pause() => active.Remove(this);
-        public void ExecuteLater(long delayMs) { delay = delayMs; Resume(); }
-        public IVisualElementScheduledItem StartingIn(long delayMs) { delay = delayMs; next = startTime + delayMs; return this; }
-        public IVisualElementScheduledItem Every(long intervalMs) { interval = intervalMs; return this; }
-        public IVisualElementScheduledItem Until(Func<bool> stopCondition) { until = stopCondition; return this; }
-        public IVisualElementScheduledItem ForDuration(long durationMs) { duration = durationMs; return this; }
-
-        internal static void Tick(long now)
-        {
-            foreach (ScheduledItem it in active.ToArray())
-            {
-                if (it.element.panel == null || now < it.next || !active.Contains(it)) continue;
-                if ((it.until != null && it.until()) || (it.duration >= 0 && now - it.startTime > it.duration))
-                {
-                    it.Pause();
-                    continue;
-                }
-                it.action(new TimerState { start = it.lastRun, now = now });
-                it.lastRun = now;
-                if (it.interval > 0) it.next = now + it.interval;
-                else it.Pause();
-            }
         }
     }
 
@@ -290,17 +189,14 @@ namespace UnityEngine.UIElements
         }
 
         // KeyDown to the focused element, else to the panel root.
-        public static VisualElement KeyDown(IPanel panel, KeyCode keyCode, char character = '\0')
+        public static VisualElement KeyDown(IPanel panel, KeyCode keyCode)
         {
             VisualElement target = panel.focusController.focusedElement as VisualElement ?? panel.visualTree;
             Keyboard kb = Keyboard.current;
             Send(target, new KeyDownEvent
             {
                 keyCode = keyCode,
-                character = character,
-                altKey = Held(kb, Key.LeftAlt, Key.RightAlt),
                 ctrlKey = Held(kb, Key.LeftCtrl, Key.RightCtrl),
-                shiftKey = Held(kb, Key.LeftShift, Key.RightShift),
                 commandKey = Held(kb, Key.LeftCommand, Key.RightCommand),
             });
             return target;
@@ -323,19 +219,13 @@ namespace UnityEngine.UIElements
 
         private static T Make<T>(Vector2 position, int pointerId, int button, int clickCount) where T : PointerEventBase<T>, new()
         {
-            Keyboard kb = Keyboard.current;
-            Mouse m = Mouse.current;
             return new T
             {
                 position = position,
                 pointerId = pointerId,
                 button = button,
                 clickCount = clickCount,
-                pressedButtons = m == null ? 0 : (m.leftButton.isPressed ? 1 : 0) | (m.rightButton.isPressed ? 2 : 0) | (m.middleButton.isPressed ? 4 : 0),
-                altKey = Held(kb, Key.LeftAlt, Key.RightAlt),
-                ctrlKey = Held(kb, Key.LeftCtrl, Key.RightCtrl),
-                shiftKey = Held(kb, Key.LeftShift, Key.RightShift),
-                commandKey = Held(kb, Key.LeftCommand, Key.RightCommand),
+                altKey = Held(Keyboard.current, Key.LeftAlt, Key.RightAlt),
             };
         }
 

@@ -11,7 +11,6 @@ namespace UnityEngine.UIElements
     public enum LengthUnit { Pixel, Percent }
     public enum AngleUnit { Degree, Gradian, Radian, Turn }
     public enum DisplayStyle { Flex, None }
-    public enum Visibility { Visible, Hidden }
     public enum Position { Relative, Absolute }
     public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
     public enum Wrap { NoWrap, Wrap, WrapReverse }
@@ -19,7 +18,6 @@ namespace UnityEngine.UIElements
     public enum Justify { FlexStart, Center, FlexEnd, SpaceBetween, SpaceAround, SpaceEvenly }
     public enum Overflow { Visible, Hidden }
     public enum WhiteSpace { Normal, NoWrap, Pre, PreWrap }
-    public enum TextOverflow { Clip, Ellipsis }
     public enum PickingMode { Position, Ignore }
 
     internal interface IStyleValue
@@ -156,9 +154,7 @@ namespace UnityEngine.UIElements
         public StyleLength width { get => L(); set => S(value); }
         public StyleLength height { get => L(); set => S(value); }
         public StyleLength minWidth { get => L(); set => S(value); }
-        public StyleLength minHeight { get => L(); set => S(value); }
         public StyleLength maxWidth { get => L(); set => S(value); }
-        public StyleLength maxHeight { get => L(); set => S(value); }
         public StyleLength left { get => L(); set => S(value); }
         public StyleLength top { get => L(); set => S(value); }
         public StyleLength right { get => L(); set => S(value); }
@@ -175,7 +171,6 @@ namespace UnityEngine.UIElements
         public StyleLength borderTopRightRadius { get => L(); set => S(value); }
         public StyleLength borderBottomLeftRadius { get => L(); set => S(value); }
         public StyleLength borderBottomRightRadius { get => L(); set => S(value); }
-        public StyleLength flexBasis { get => L(); set => S(value); }
         public StyleLength fontSize { get => L(); set => S(value); }
         public StyleFloat borderLeftWidth { get => F(); set => S(value); }
         public StyleFloat borderTopWidth { get => F(); set => S(value); }
@@ -194,66 +189,37 @@ namespace UnityEngine.UIElements
         public StyleBackground backgroundImage { get => G<StyleBackground>(StyleKeyword.Null); set => S(value); }
         public StyleRotate rotate { get => G<StyleRotate>(StyleKeyword.Null); set => S(value); }
         public StyleEnum<DisplayStyle> display { get => E<DisplayStyle>(); set => S(value); }
-        public StyleEnum<Visibility> visibility { get => E<Visibility>(); set => S(value); }
         public StyleEnum<Position> position { get => E<Position>(); set => S(value); }
         public StyleEnum<FlexDirection> flexDirection { get => E<FlexDirection>(); set => S(value); }
         public StyleEnum<Wrap> flexWrap { get => E<Wrap>(); set => S(value); }
         public StyleEnum<Align> alignItems { get => E<Align>(); set => S(value); }
-        public StyleEnum<Align> alignSelf { get => E<Align>(); set => S(value); }
-        public StyleEnum<Align> alignContent { get => E<Align>(); set => S(value); }
         public StyleEnum<Justify> justifyContent { get => E<Justify>(); set => S(value); }
         public StyleEnum<Overflow> overflow { get => E<Overflow>(); set => S(value); }
         public StyleEnum<WhiteSpace> whiteSpace { get => E<WhiteSpace>(); set => S(value); }
-        public StyleEnum<TextOverflow> textOverflow { get => E<TextOverflow>(); set => S(value); }
         public StyleEnum<FontStyle> unityFontStyleAndWeight { get => E<FontStyle>(); set => S(value); }
         public StyleEnum<TextAnchor> unityTextAlign { get => E<TextAnchor>(); set => S(value); }
     }
 
-    // Unity's IResolvedStyle: the inline values, the style-derived layout rect, or the engine defaults.
+    // Unity's IResolvedStyle: the style-derived layout rect, or the inline value, else the default.
     public sealed class IResolvedStyle
     {
         private readonly VisualElement owner;
         internal IResolvedStyle(VisualElement owner) { this.owner = owner; }
-        private IStyle s => owner.style;
-        private static float Px(StyleFloat v, float d) => v.keyword == StyleKeyword.Undefined ? v.value : d;
-
         public float width => owner.layout.width;
         public float height => owner.layout.height;
         public float left => owner.layout.x;
         public float top => owner.layout.y;
-        public float opacity => Px(s.opacity, 1f);
-        public float flexGrow => Px(s.flexGrow, 0f);
-        public float flexShrink => Px(s.flexShrink, 1f);
-        public float fontSize => s.fontSize.keyword == StyleKeyword.Undefined ? s.fontSize.value.value : 12f;
-        public Color color => s.color.keyword == StyleKeyword.Undefined ? s.color.value : Color.black;
-        public Color backgroundColor => s.backgroundColor.keyword == StyleKeyword.Undefined ? s.backgroundColor.value : Color.clear;
-        public DisplayStyle display => s.display.keyword == StyleKeyword.Undefined ? s.display.value : DisplayStyle.Flex;
-        public Visibility visibility => s.visibility.keyword == StyleKeyword.Undefined ? s.visibility.value : Visibility.Visible;
-        public Position position => s.position.keyword == StyleKeyword.Undefined ? s.position.value : Position.Relative;
-        public FlexDirection flexDirection => s.flexDirection.keyword == StyleKeyword.Undefined ? s.flexDirection.value : FlexDirection.Column;
+        public Color color => owner.style.color.keyword == StyleKeyword.Undefined ? owner.style.color.value : Color.black;
     }
 
-    public enum LineCap { Butt, Round }
-    public enum LineJoin { Miter, Bevel, Round }
-    public enum ArcDirection { Clockwise, CounterClockwise }
-
-    // Vector drawing API; no drawing is done.
+    // Vector drawing API; nothing is drawn.
     public class Painter2D
     {
-        public float lineWidth { get; set; } = 1f;
-        public Color strokeColor { get; set; } = Color.black;
         public Color fillColor { get; set; } = Color.white;
-        public LineCap lineCap { get; set; }
-        public LineJoin lineJoin { get; set; }
         public void BeginPath() { }
         public void ClosePath() { }
         public void MoveTo(Vector2 pos) { }
         public void LineTo(Vector2 pos) { }
-        public void Arc(Vector2 center, float radius, Angle startAngle, Angle endAngle, ArcDirection direction = ArcDirection.Clockwise) { }
-        public void ArcTo(Vector2 p1, Vector2 p2, float radius) { }
-        public void BezierCurveTo(Vector2 p1, Vector2 p2, Vector2 p3) { }
-        public void QuadraticCurveTo(Vector2 p1, Vector2 p2) { }
-        public void Stroke() { }
         public void Fill() { }
     }
 

@@ -12,25 +12,13 @@ using UnityEngine;
 namespace UnityEngine.UIElements
 {
     public enum PanelScaleMode { ConstantPixelSize, ConstantPhysicalSize, ScaleWithScreenSize }
-    public enum PanelScreenMatchMode { MatchWidthOrHeight, Shrink, Expand }
 
     public class PanelSettings : ScriptableObject
     {
         private Panel m_Panel;
 
-        public ThemeStyleSheet themeStyleSheet { get; set; }
-        public RenderTexture targetTexture { get; set; }
         public PanelScaleMode scaleMode { get; set; } = PanelScaleMode.ConstantPixelSize;
-        public float scale { get; set; } = 1f;
-        public float referenceDpi { get; set; } = 96f;
-        public float fallbackDpi { get; set; } = 96f;
         public Vector2Int referenceResolution { get; set; } = new Vector2Int(1200, 800);
-        public PanelScreenMatchMode screenMatchMode { get; set; }
-        public float match { get; set; }
-        public float sortingOrder { get; set; }
-        public int targetDisplay { get; set; }
-        public bool clearColor { get; set; }
-        public Color colorClearValue { get; set; }
 
         internal Panel panel => m_Panel ?? (m_Panel = new Panel(this));
     }
@@ -41,8 +29,6 @@ namespace UnityEngine.UIElements
         public StyleSheet(string fullPath) { name = Path.GetFileNameWithoutExtension(fullPath); }
     }
 
-    public class ThemeStyleSheet : StyleSheet { }
-
     // The tree is built from visualTreeAsset while the component is enabled, attached to the panel of
     // panelSettings, and torn down in OnDisable (as Unity does); setting either property rebuilds at once.
     public class UIDocument : MonoBehaviour
@@ -51,21 +37,9 @@ namespace UnityEngine.UIElements
         private VisualTreeAsset built;
         private PanelSettings m_PanelSettings;
         private TemplateContainer root;
-        private float m_SortingOrder;
 
         public VisualTreeAsset visualTreeAsset { get => m_Asset; set { m_Asset = value; Refresh(); } }
         public PanelSettings panelSettings { get => m_PanelSettings; set { m_PanelSettings = value; Refresh(); } }
-
-        public float sortingOrder
-        {
-            get => m_SortingOrder;
-            set
-            {
-                m_SortingOrder = value;
-                root?.RemoveFromHierarchy();
-                Refresh();
-            }
-        }
 
         public VisualElement rootVisualElement
         {
@@ -108,7 +82,7 @@ namespace UnityEngine.UIElements
             if (root.elementPanel != p || (p != null && root.parent != p.visualTree))
             {
                 root.RemoveFromHierarchy();
-                p?.AddDocumentRoot(root, m_SortingOrder);
+                p?.visualTree.Add(root);
             }
         }
     }
@@ -204,20 +178,15 @@ namespace UnityEngine.UIElements
             return sb.ToString();
         }
 
-        // Inline "prop: value;" pairs; margin/padding/border-width/border-color/border-radius take one value.
+        // Inline "prop: value;" pairs for the longhand properties IStyle has (lengths, numbers, colours, keywords).
         internal static void ApplyInlineStyle(IStyle style, string css)
         {
-            string[] sides = { "left", "top", "right", "bottom" };
             foreach (string decl in css.Split(';'))
             {
                 int i = decl.IndexOf(':');
                 if (i < 0) continue;
                 string prop = decl.Substring(0, i).Trim(), val = decl.Substring(i + 1).Trim();
-                if (prop == "-unity-font-style") prop = "-unity-font-style-and-weight";
-                if (prop == "margin" || prop == "padding") foreach (string s in sides) SetStyle(style, prop + "-" + s, val);
-                else if (prop == "border-width" || prop == "border-color") foreach (string s in sides) SetStyle(style, "border-" + s + prop.Substring(6), val);
-                else if (prop == "border-radius") foreach (string c in new[] { "top-left", "top-right", "bottom-left", "bottom-right" }) SetStyle(style, "border-" + c + "-radius", val);
-                else SetStyle(style, prop, val);
+                SetStyle(style, prop == "-unity-font-style" ? "-unity-font-style-and-weight" : prop, val);
             }
         }
 
@@ -229,19 +198,11 @@ namespace UnityEngine.UIElements
             object v = null;
             if (t == typeof(StyleLength)) v = val == "auto" ? new StyleLength(StyleKeyword.Auto) : val.EndsWith("%") ? new StyleLength(Length.Percent(Num(val))) : new StyleLength(Num(val));
             else if (t == typeof(StyleFloat)) v = new StyleFloat(Num(val));
-            else if (t == typeof(StyleColor) && TryColor(val, out Color c)) v = new StyleColor(c);
+            else if (t == typeof(StyleColor) && ColorUtility.TryParseHtmlString(val, out Color c)) v = new StyleColor(c);
             else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(StyleEnum<>)) v = Activator.CreateInstance(t, Enum.Parse(t.GetGenericArguments()[0], Pascal(val), true));
             if (v != null) p.SetValue(style, v);
         }
 
         private static float Num(string s) => float.Parse(s.Replace("px", "").TrimEnd('%').Trim(), CultureInfo.InvariantCulture);
-
-        private static bool TryColor(string s, out Color c)
-        {
-            if (!s.StartsWith("rgb")) return ColorUtility.TryParseHtmlString(s, out c);
-            string[] n = s.Substring(s.IndexOf('(') + 1).TrimEnd(')').Split(',');
-            c = new Color(Num(n[0]) / 255f, Num(n[1]) / 255f, Num(n[2]) / 255f, n.Length > 3 ? Num(n[3]) : 1f);
-            return true;
-        }
     }
 }

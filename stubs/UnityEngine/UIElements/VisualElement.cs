@@ -1,6 +1,6 @@
 // Stand-in for UI Toolkit's element tree: CallbackEventHandler (callbacks; dispatch trickles down from the root,
 // runs at the target, then bubbles up), Focusable/FocusController, VisualElement (hierarchy, class list, inline
-// style, rects taken from the inline style as there is no layout engine, panel, focus, scheduler) and UQuery.
+// style, rects taken from the inline style as there is no layout engine, panel, focus) and Q.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,8 +11,6 @@ namespace UnityEngine.UIElements
     {
         void SendEvent(EventBase e);
         void HandleEvent(EventBase evt);
-        bool HasTrickleDownHandlers();
-        bool HasBubbleUpHandlers();
     }
 
     public enum TrickleDown { NoTrickleDown, TrickleDown }
@@ -51,9 +49,6 @@ namespace UnityEngine.UIElements
             return callbacks.FindIndex(c => c.type == type && c.trickle == trickle && c.callback.Equals(callback));
         }
 
-        public bool HasTrickleDownHandlers() => callbacks.Exists(c => c.trickle);
-        public bool HasBubbleUpHandlers() => callbacks.Exists(c => !c.trickle);
-
         public abstract void SendEvent(EventBase e);
 
         // At the target both phases run: trickle-down callbacks first, then bubble-up ones.
@@ -68,7 +63,6 @@ namespace UnityEngine.UIElements
             evt.currentTarget = this;
             foreach (Entry c in callbacks.ToArray())
             {
-                if (evt.isImmediatePropagationStopped) return;
                 if (c.trickle == trickle && c.type == evt.GetType() && callbacks.Contains(c)) c.invoke(evt);
             }
         }
@@ -78,8 +72,6 @@ namespace UnityEngine.UIElements
     {
         public abstract FocusController focusController { get; }
         public virtual bool focusable { get; set; }
-        public int tabIndex { get; set; }
-        public bool delegatesFocus { get; set; }
         public virtual bool canGrabFocus => focusable;
 
         // As in Unity, focusing an element that cannot take focus blurs the focused one.
@@ -103,21 +95,11 @@ namespace UnityEngine.UIElements
             Focusable old = focusedElement;
             if (old == f) return;
             focusedElement = f;
-            Send(old, new FocusOutEvent { relatedTarget = f });
-            Send(f, new FocusInEvent { relatedTarget = old });
-            Send(old, new BlurEvent { relatedTarget = f });
-            Send(f, new FocusEvent { relatedTarget = old });
-        }
-
-        private static void Send(Focusable f, EventBase e)
-        {
-            if (f == null) return;
-            e.target = f;
-            f.SendEvent(e);
+            if (old != null) old.SendEvent(new FocusOutEvent { target = old });
         }
     }
 
-    public class VisualElement : Focusable, IVisualElementScheduler
+    public class VisualElement : Focusable
     {
         private readonly List<VisualElement> children = new List<VisualElement>();
         private readonly List<string> classes = new List<string>();
@@ -135,8 +117,6 @@ namespace UnityEngine.UIElements
 
         public string name { get; set; }
         public string tooltip { get; set; }
-        public object userData { get; set; }
-        public string viewDataKey { get; set; }
         public PickingMode pickingMode { get; set; }
         public IStyle style { get; }
         public IResolvedStyle resolvedStyle { get; }
@@ -145,19 +125,10 @@ namespace UnityEngine.UIElements
         public override FocusController focusController => elementPanel?.focusController;
         public override bool canGrabFocus => focusable && elementPanel != null && enabledInHierarchy && IsDisplayed();
         public VisualElementStyleSheetSet styleSheets => new VisualElementStyleSheetSet(this);
-        public IVisualElementScheduler schedule => this;
 
-        public bool visible
-        {
-            get => style.visibility.keyword != StyleKeyword.Undefined || style.visibility.value == Visibility.Visible;
-            set => style.visibility = value ? Visibility.Visible : Visibility.Hidden;
-        }
-
-        public bool enabledSelf { get; private set; } = true;
+        private bool enabledSelf = true;
         public bool enabledInHierarchy => enabledSelf && (hierarchyParent == null || hierarchyParent.enabledInHierarchy);
         public void SetEnabled(bool value) { enabledSelf = value; }
-
-        public void MarkDirtyRepaint() { }
 
         // ---- hierarchy (logical children go to contentContainer, as in Unity) ----
         public VisualElement parent => hierarchyParent;
@@ -170,7 +141,6 @@ namespace UnityEngine.UIElements
         public int IndexOf(VisualElement element) => IsContainer ? children.IndexOf(element) : contentContainer.IndexOf(element);
         public IEnumerable<VisualElement> Children() => IsContainer ? children.ToArray() : contentContainer.Children();
         public void Add(VisualElement child) => Insert(childCount, child);
-        public void RemoveAt(int index) => Remove(ElementAt(index));
 
         public void Insert(int index, VisualElement element)
         {
@@ -202,25 +172,6 @@ namespace UnityEngine.UIElements
                 if (e == this) return true;
             }
             return false;
-        }
-
-        public void BringToFront() => MoveInParent(hierarchyParent?.children.Count - 1 ?? 0);
-        public void SendToBack() => MoveInParent(0);
-        public void PlaceBehind(VisualElement sibling) => PlaceNextTo(sibling, 0);
-        public void PlaceInFront(VisualElement sibling) => PlaceNextTo(sibling, 1);
-
-        private void PlaceNextTo(VisualElement sibling, int offset)
-        {
-            if (sibling == null || sibling.hierarchyParent != hierarchyParent || hierarchyParent == null) throw new ArgumentException("Cannot place an element next to one that is not its sibling");
-            hierarchyParent.children.Remove(this);
-            hierarchyParent.children.Insert(hierarchyParent.children.IndexOf(sibling) + offset, this);
-        }
-
-        private void MoveInParent(int index)
-        {
-            if (hierarchyParent == null) return;
-            hierarchyParent.children.Remove(this);
-            hierarchyParent.children.Insert(index, this);
         }
 
         public struct Hierarchy
@@ -278,20 +229,11 @@ namespace UnityEngine.UIElements
 
         internal static void SetPanel(VisualElement e, Panel p)
         {
-            Panel old = e.elementPanel;
-            if (old == p) return;
-            if (old != null)
-            {
-                e.SendEvent(new DetachFromPanelEvent { originPanel = old, destinationPanel = p, target = e });
-                old.OnDetach(e);
-            }
+            if (e.elementPanel == p) return;
+            e.elementPanel?.OnDetach(e);
             e.elementPanel = p;
             e.laidOut = false;
-            if (p != null)
-            {
-                p.MarkDirty(e);
-                e.SendEvent(new AttachToPanelEvent { originPanel = old, destinationPanel = p, target = e });
-            }
+            p?.MarkDirty(e);
             foreach (VisualElement c in e.children.ToArray()) SetPanel(c, p);
         }
 
@@ -303,9 +245,7 @@ namespace UnityEngine.UIElements
 
         public void RemoveFromClassList(string className) => classes.Remove(className);
         public bool ClassListContains(string cls) => classes.Contains(cls);
-        public void ToggleInClassList(string className) => EnableInClassList(className, !ClassListContains(className));
         public IEnumerable<string> GetClasses() => classes.ToArray();
-        public void ClearClassList() => classes.Clear();
 
         public void EnableInClassList(string className, bool enable)
         {
@@ -327,13 +267,10 @@ namespace UnityEngine.UIElements
         private static float Len0(StyleLength v, float basis) { float f = Len(v, basis); return float.IsNaN(f) ? 0f : f; }
         private static float Px0(StyleFloat v) => v.keyword == StyleKeyword.Undefined ? v.value : 0f;
 
-        private static float Size(StyleLength size, StyleLength min, StyleLength max, float basis, float a, float b, bool absolute)
+        private static float Size(StyleLength size, float basis, float a, float b, bool absolute)
         {
             float s = Len(size, basis);
             if (float.IsNaN(s)) s = absolute && !float.IsNaN(a) && !float.IsNaN(b) ? basis - a - b : 0f;
-            float mx = Len(max, basis), mn = Len(min, basis);
-            if (!float.IsNaN(mx) && s > mx) s = mx;
-            if (!float.IsNaN(mn) && s < mn) s = mn;
             return Mathf.Max(0f, s);
         }
 
@@ -347,8 +284,11 @@ namespace UnityEngine.UIElements
                 bool abs = style.position.keyword == StyleKeyword.Undefined && style.position.value == Position.Absolute;
                 float l = Len(style.left, pc.width), r = Len(style.right, pc.width);
                 float t = Len(style.top, pc.height), b = Len(style.bottom, pc.height);
-                float w = Size(style.width, style.minWidth, style.maxWidth, pc.width, l, r, abs);
-                float h = Size(style.height, style.minHeight, style.maxHeight, pc.height, t, b, abs);
+                float w = Size(style.width, pc.width, l, r, abs);
+                float h = Size(style.height, pc.height, t, b, abs);
+                float mx = Len(style.maxWidth, pc.width), mn = Len(style.minWidth, pc.width);
+                if (mx < w) w = mx;
+                if (mn > w) w = mn;
                 float x = !float.IsNaN(l) ? l : abs && !float.IsNaN(r) ? pc.width - r - w : 0f;
                 float y = !float.IsNaN(t) ? t : abs && !float.IsNaN(b) ? pc.height - b - h : 0f;
                 return new Rect(x, y, w, h);
@@ -368,8 +308,6 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public Rect localBound => layout;
-
         public Rect worldBound
         {
             get
@@ -380,14 +318,12 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public bool ContainsPoint(Vector2 localPoint) => new Rect(0f, 0f, layout.width, layout.height).Contains(localPoint);
-
         // ---- events ----
         public override void SendEvent(EventBase e)
         {
             if (e == null) return;
             VisualElement target = e.target as VisualElement ?? this;
-            if ((e is PointerDownEvent || e is PointerMoveEvent || e is PointerUpEvent || e is PointerCancelEvent) && target.elementPanel != null
+            if ((e is PointerDownEvent || e is PointerMoveEvent || e is PointerUpEvent) && target.elementPanel != null
                 && target.elementPanel.GetCapture(((IPointerEvent)e).pointerId) is VisualElement capturing)
             {
                 target = capturing;
@@ -406,21 +342,13 @@ namespace UnityEngine.UIElements
             }
             e.currentTarget = null;
         }
-
-        // ---- scheduler ----
-        IVisualElementScheduledItem IVisualElementScheduler.Execute(Action timerUpdateEvent) => new ScheduledItem(this, s => timerUpdateEvent());
-        IVisualElementScheduledItem IVisualElementScheduler.Execute(Action<TimerState> timerUpdateEvent) => new ScheduledItem(this, timerUpdateEvent);
     }
 
     public struct VisualElementStyleSheetSet
     {
         private readonly VisualElement owner;
         internal VisualElementStyleSheetSet(VisualElement owner) { this.owner = owner; }
-        public int count => owner.sheets.Count;
-        public StyleSheet this[int index] => owner.sheets[index];
         public bool Contains(StyleSheet styleSheet) => owner.sheets.Contains(styleSheet);
-        public bool Remove(StyleSheet styleSheet) => owner.sheets.Remove(styleSheet);
-        public void Clear() => owner.sheets.Clear();
 
         public void Add(StyleSheet styleSheet)
         {
@@ -429,58 +357,23 @@ namespace UnityEngine.UIElements
         }
     }
 
-    public static class VisualElementExtensions
-    {
-        public static Vector2 WorldToLocal(this VisualElement ele, Vector2 p) => p - ele.worldBound.position;
-        public static Vector2 LocalToWorld(this VisualElement ele, Vector2 p) => p + ele.worldBound.position;
-    }
-
-    // Q/Query: depth-first over the element and its descendants, matching name, class and type. (The
-    // params-classes overloads are left out: with them a call such as Q("app", null) would be ambiguous.)
+    // Q: depth-first over the element and its descendants, matching name, class and type.
     public static class UQueryExtensions
     {
         public static VisualElement Q(this VisualElement e, string name = null, string className = null) => Q<VisualElement>(e, name, className);
 
         public static T Q<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement
         {
-            foreach (T m in Matches<T>(e, name, className)) return m;
-            return null;
-        }
-
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, string className = null) => new UQueryBuilder<VisualElement>(e, name, className);
-        public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement => new UQueryBuilder<T>(e, name, className);
-
-        internal static IEnumerable<T> Matches<T>(VisualElement root, string name, string className) where T : VisualElement
-        {
-            if (root == null) yield break;
+            if (e == null) return null;
             var stack = new Stack<VisualElement>();
-            stack.Push(root);
+            stack.Push(e);
             while (stack.Count > 0)
             {
-                VisualElement e = stack.Pop();
-                if (e is T t && (name == null || e.name == name) && (className == null || e.ClassListContains(className))) yield return t;
-                for (int i = e.hierarchy.childCount - 1; i >= 0; i--) stack.Push(e.hierarchy[i]);
+                VisualElement v = stack.Pop();
+                if (v is T t && (name == null || v.name == name) && (className == null || v.ClassListContains(className))) return t;
+                for (int i = v.hierarchy.childCount - 1; i >= 0; i--) stack.Push(v.hierarchy[i]);
             }
-        }
-    }
-
-    public struct UQueryBuilder<T> where T : VisualElement
-    {
-        private readonly VisualElement root;
-        private readonly string name;
-        private readonly string className;
-
-        public UQueryBuilder(VisualElement root, string name, string className) { this.root = root; this.name = name; this.className = className; }
-
-        public List<T> ToList() => new List<T>(UQueryExtensions.Matches<T>(root, name, className));
-        public void ToList(List<T> results) => results.AddRange(UQueryExtensions.Matches<T>(root, name, className));
-        public T First() { foreach (T m in UQueryExtensions.Matches<T>(root, name, className)) return m; return null; }
-        public T Last() { List<T> l = ToList(); return l.Count > 0 ? l[l.Count - 1] : null; }
-        public T AtIndex(int index) { List<T> l = ToList(); return index >= 0 && index < l.Count ? l[index] : null; }
-
-        public void ForEach(Action<T> funcCall)
-        {
-            foreach (T m in ToList()) funcCall(m);
+            return null;
         }
     }
 }
