@@ -20,6 +20,7 @@ public class OrbitCamera : MonoBehaviour
     public float panPerPixel = 0.002f;
     public float zoomPerPixel = 0.005f;
     bool rightDragging;
+    Vector2 lastPointer;
 
     float fromYaw, fromPitch, toYaw, toPitch, animTime, animDuration;
 
@@ -45,16 +46,17 @@ public class OrbitCamera : MonoBehaviour
         var mouse = Mouse.current;
         if (mouse == null) return;
         var kb = Keyboard.current;
-        bool mod = kb != null && (kb.leftAltKey.isPressed || kb.rightAltKey.isPressed
-            || kb.leftCommandKey.isPressed || kb.rightCommandKey.isPressed);
+        bool mod = kb != null && (kb[Key.LeftAlt].isPressed || kb[Key.RightAlt].isPressed
+            || kb[Key.LeftCommand].isPressed || kb[Key.RightCommand].isPressed);
         Vector2 pos = mouse.position.ReadValue();
+        Vector2 d = pos - lastPointer;
+        lastPointer = pos;
         if (mouse.leftButton.wasPressedThisFrame && !OverUI(pos) && (mod || !HitsModel(pos))) isRotating = true;
         if (mouse.rightButton.wasPressedThisFrame && !OverUI(pos)) rightDragging = true;
         if (!mouse.leftButton.isPressed) isRotating = false;
         if (!mouse.rightButton.isPressed) rightDragging = false;
         paintSuppressedByNav = rightDragging || (mod && mouse.leftButton.isPressed);
 
-        Vector2 d = mouse.delta.ReadValue();
         if (d == Vector2.zero) return;
         if (isRotating) RotateByPixels(d.x, d.y);
         else if (rightDragging && mod) { distance = Mathf.Max(0.01f, distance * (1f - d.y * zoomPerPixel)); Apply(); }

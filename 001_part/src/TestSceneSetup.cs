@@ -557,6 +557,7 @@ public class TestSceneSetup : MonoBehaviour
         }
 
         // --- UI Toolkit subsystems ---
+        GetOrAddUI<UIThemeController>(); // looked up by the panels with FindObjectOfType
         var sidebar = GetOrAddUI<SidebarController>();
         // From here on every GetOrAddUI and AddUI call relies on uiObj having been set just above.
         // None of them may move before the UIDocument block.
@@ -3099,6 +3100,8 @@ public class TestSceneSetup : MonoBehaviour
         // reached when stampVAlign exists, which also needs decals on.
         if (stampVAlign != null)
             stampVAlign.Initialize(uiDoc, symmetry);
+        if (stampMirrorAxis != null)
+            stampMirrorAxis.Initialize(uiDoc, symmetry);
 
         if (ghostOutlineButton != null)
             ghostOutlineButton.Initialize(uiDoc);
