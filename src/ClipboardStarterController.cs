@@ -17,7 +17,7 @@ public class ClipboardStarterController : MonoBehaviour
         Texture2D tex;
         if (!CWClipboardBridge.TryGetImageTexture(out tex) || tex == null)
         {
-            Debug.Log("[ClipboardStarter] Clipboard has no image.");
+            if (alertDialog != null) alertDialog.Show("Nothing to start from", "The clipboard holds no image.");
             return false;
         }
         return StartPlane(tex);
@@ -36,14 +36,17 @@ public class ClipboardStarterController : MonoBehaviour
         return StartPlane(tex);
     }
 
+    // A square shaped to the image; the image is its base, so the paint layers are set up again from it.
     bool StartPlane(Texture2D tex)
     {
         if (appManager == null) return false;
         appManager.LoadSquare();
         var model = SceneHasModel() ? appManager.modelImporter.currentModel : null;
         if (model == null) return false;
+        model.transform.localScale = Vector3.Scale(model.transform.localScale, new Vector3((float)tex.width / tex.height, 1f, 1f));
         foreach (var r in model.GetComponentsInChildren<Renderer>())
             if (r.sharedMaterial != null) r.sharedMaterial.mainTexture = tex;
+        if (appManager.paintEngine != null) appManager.paintEngine.SetupPaintManagers(model, appManager.defaultResolution);
         return true;
     }
 }

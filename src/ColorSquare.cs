@@ -16,12 +16,13 @@ public class ColorSquare : MonoBehaviour
         this.squareKnob = squareKnob;
         this.hueStripe = hueStripe;
         this.hueKnob = hueKnob;
-        square.RegisterCallback<PointerDownEvent>(e => { draggingSquare = true; PickSquare(e.localPosition); });
+        // The pointer is captured while dragging, so the pick follows it outside the element.
+        square.RegisterCallback<PointerDownEvent>(e => { draggingSquare = true; square.CapturePointer(e.pointerId); PickSquare(e.localPosition); });
         square.RegisterCallback<PointerMoveEvent>(e => { if (draggingSquare) PickSquare(e.localPosition); });
-        square.RegisterCallback<PointerUpEvent>(e => draggingSquare = false);
-        hueStripe.RegisterCallback<PointerDownEvent>(e => { draggingHue = true; PickHue(e.localPosition); });
+        square.RegisterCallback<PointerUpEvent>(e => { draggingSquare = false; square.ReleasePointer(e.pointerId); });
+        hueStripe.RegisterCallback<PointerDownEvent>(e => { draggingHue = true; hueStripe.CapturePointer(e.pointerId); PickHue(e.localPosition); });
         hueStripe.RegisterCallback<PointerMoveEvent>(e => { if (draggingHue) PickHue(e.localPosition); });
-        hueStripe.RegisterCallback<PointerUpEvent>(e => draggingHue = false);
+        hueStripe.RegisterCallback<PointerUpEvent>(e => { draggingHue = false; hueStripe.ReleasePointer(e.pointerId); });
     }
 
     void PickSquare(Vector3 p)

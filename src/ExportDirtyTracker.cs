@@ -17,7 +17,7 @@ public class ExportDirtyTracker : MonoBehaviour
         undoJournal.OnManagerTouched += OnTouched;
     }
 
-    void OnTouched(PaintManager pm) {   }
+    void OnTouched(PaintManager pm) { isDirty = true; }
 
     public void MarkExported(string path)
     {

@@ -10,48 +10,32 @@ public class ModelOpacityController : MonoBehaviour
     public StatusBarController statusBar;
     public event Action OnChanged;
 
-    // Positional submesh indices (the paint engine's manager order) whose material shows through.
+    // Positional submesh indices (the paint engine's manager order) the user flagged Transparent.
     public readonly HashSet<int> transparentSubmeshes = new HashSet<int>();
 
     public void Initialize()
     {
-        if (modelImporter != null) modelImporter.OnModelLoaded += Detect;
+        if (modelImporter != null) modelImporter.OnModelLoaded += OnModelLoaded;
     }
 
     void OnDestroy()
     {
-        if (modelImporter != null) modelImporter.OnModelLoaded -= Detect;
+        if (modelImporter != null) modelImporter.OnModelLoaded -= OnModelLoaded;
     }
 
     public bool IsSubmeshTransparent(int submesh) { return transparentSubmeshes.Contains(submesh); }
 
-    // Walks renderers and submeshes in the order PaintEngine.SetupPaintManagers does.
-    void Detect(GameObject model)
+    // The MESHES list's Transparent toggle.
+    public void SetSubmeshTransparent(int submesh, bool transparent)
     {
-        transparentSubmeshes.Clear();
-        int positional = 0;
-        if (model != null)
-            foreach (Renderer r in model.GetComponentsInChildren<Renderer>(true))
-            {
-                var smr = r as SkinnedMeshRenderer;
-                var mf = r.GetComponent<MeshFilter>();
-                Mesh mesh = smr != null ? smr.sharedMesh : mf != null ? mf.sharedMesh : null;
-                if (mesh == null) continue;
-                Material[] mats = r.sharedMaterials;
-                for (int s = 0; s < mesh.subMeshCount; s++, positional++)
-                    if (mats != null && s < mats.Length && IsTransparent(mats[s])) transparentSubmeshes.Add(positional);
-            }
-        if (OnChanged != null) OnChanged();
+        bool changed = transparent ? transparentSubmeshes.Add(submesh) : transparentSubmeshes.Remove(submesh);
+        if (changed && OnChanged != null) OnChanged();
     }
 
-    // Transparent queue, a colour with alpha below 1, or a readable main texture with see-through texels.
-    static bool IsTransparent(Material m)
+    // A new model starts with no flags.
+    void OnModelLoaded(GameObject model)
     {
-        if (m == null) return false;
-        if (m.renderQueue >= 3000 || (m.HasProperty("_Color") && m.color.a < 1f)) return true;
-        var tex = m.mainTexture as Texture2D;
-        if (tex == null || !tex.isReadable) return false;
-        foreach (Color32 c in tex.GetPixels32()) if (c.a < 255) return true;
-        return false;
+        transparentSubmeshes.Clear();
+        if (OnChanged != null) OnChanged();
     }
 }

@@ -35,7 +35,7 @@ namespace MechaPaint.PBR
             return Make(w, h, px);
         }
 
-        // Roughness about baseValue, varied by albedo brightness; smoothness inverts the variation.
+        // baseValue plus the paint's brightness scaled by detail; smoothness (1 - roughness) subtracts it.
         public static Texture2D RoughnessFromAlbedo(Texture2D src, float baseValue, float detail, bool smoothness)
         {
             float[] lum = Luminance(src);
@@ -43,7 +43,7 @@ namespace MechaPaint.PBR
             for (int i = 0; i < lum.Length; i++)
             {
                 float d = (lum[i] - 0.5f) * detail;
-                float v = Mathf.Clamp01(smoothness ? baseValue + d : baseValue - d);
+                float v = Mathf.Clamp01(smoothness ? baseValue - d : baseValue + d);
                 px[i] = new Color(v, v, v, 1f);
             }
             return Make(src.width, src.height, px);

@@ -20,6 +20,8 @@ public class ReferenceImageWindow
         this.host = host;
         this.texture = texture;
         this.filePath = filePath;
+        // Shown at the image's own size; callers may resize it.
+        if (texture != null) { width = texture.width; height = texture.height; }
         root = new VisualElement();
         root.AddToClassList("ref-window");
         root.style.position = Position.Absolute;

@@ -4,7 +4,7 @@ public class TrialWatermark : MonoBehaviour
 {
     public RegistrationManager registrationManager;
 
-    public bool ShouldWatermark() { return false; }
+    public bool ShouldWatermark() { return registrationManager == null || !registrationManager.IsRegistered(); }
 
     public void ApplyIfTrial(Texture2D tex)
     {

@@ -88,7 +88,6 @@ public class DiagnosisTests : IDisposable
         }
         string path = Path.Combine(dir, "model.obj");
         File.WriteAllText(path, obj.ToString());
-        Application.logMessageReceived += (m, st, ty) => Console.WriteLine("LOG " + ty + " " + m);
         app.LoadModelFromPath(path);
         EngineHost.Step();
     }
@@ -242,9 +241,9 @@ public class DiagnosisTests : IDisposable
 
         var dirt = (Layer)engine.activePaintManagers[0].LayersController.Layers[1];
         Assert.Equal(corner, engine.activePaintManagers[0].ObjectForPainting);
-        // Floor texels: next to the wall (u = 0.1) and at the far edge (u = 0.45), mid-way along v.
-        float nearWall = dirt.Pixels[32 * 64 + 6].a, farEdge = dirt.Pixels[32 * 64 + 29].a;
-        Assert.True(nearWall > 0.1f && nearWall > farEdge + 0.1f, nearWall + " vs " + farEdge);
+        // Floor texels mid-way along the wall (u = 0.25): next to it (v = 0.05) and at the far edge (v = 0.9).
+        float nearWall = dirt.Pixels[3 * 64 + 16].a, farEdge = dirt.Pixels[57 * 64 + 16].a;
+        Assert.True(nearWall > 2f * farEdge + 0.05f, nearWall + " vs " + farEdge);
         foreach (var c in ((Layer)engine.activePaintManagers[1].LayersController.Layers[1]).Pixels) Assert.Equal(0f, c.a);
     }
 
