@@ -134,17 +134,35 @@ public class AppManager : MonoBehaviour
 
     public void LoadBox()
     {
-        // Each face gets its own cell of a 3x2 UV grid, so paint on one face stays there.
         var b = new ShapeBuilder();
+        AddBox(b, new Bounds(Vector3.zero, Vector3.one));
+        LoadShape("Box", b, "Box");
+    }
+
+    /// <summary>Boxes, each its own named submesh, loaded as one model.</summary>
+    public void LoadBlocks(string modelName, Bounds[] parts, string[] partNames)
+    {
+        var b = new ShapeBuilder();
+        for (int i = 0; i < parts.Length; i++)
+        {
+            if (i > 0) b.subMeshes.Add(new List<int>());
+            AddBox(b, parts[i]);
+        }
+        LoadShape(modelName, b, partNames);
+    }
+
+    static void AddBox(ShapeBuilder b, Bounds box)
+    {
+        // Each face gets its own cell of a 3x2 UV grid, so paint on one face stays there.
         Vector3[] rights = { Vector3.right, Vector3.left, Vector3.forward, Vector3.back, Vector3.right, Vector3.right };
         Vector3[] ups = { Vector3.up, Vector3.up, Vector3.up, Vector3.up, Vector3.forward, Vector3.back };
         for (int i = 0; i < 6; i++)
         {
             Vector3 normal = Vector3.Cross(ups[i], rights[i]);
             var cell = new Rect((i % 3) / 3f + 0.01f, (i / 3) / 2f + 0.01f, 1f / 3f - 0.02f, 0.5f - 0.02f);
-            b.Quad((normal - rights[i] - ups[i]) * 0.5f, rights[i], ups[i], cell);
+            b.Quad(box.center + Vector3.Scale(normal - rights[i] - ups[i], box.size) * 0.5f,
+                Vector3.Scale(rights[i], box.size), Vector3.Scale(ups[i], box.size), cell);
         }
-        LoadShape("Box", b, "Box");
     }
 
     public void LoadSphere()

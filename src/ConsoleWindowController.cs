@@ -9,9 +9,23 @@ public class ConsoleWindowController : MonoBehaviour
     public bool isOpen;
     public Filter filter;
 
-    public void Initialize(UIDocument doc, ConsoleLogBuffer buffer) { }
+    VisualElement window;
 
-    public void Open() { isOpen = true; }
+    // The window's element sits over the app, hidden until opened.
+    public void Initialize(UIDocument doc, ConsoleLogBuffer buffer)
+    {
+        logBuffer = buffer;
+        if (doc == null || window != null) return;
+        window = new VisualElement { name = "console-window" };
+        window.style.display = isOpen ? DisplayStyle.Flex : DisplayStyle.None;
+        (doc.rootVisualElement.Q(null, "app") ?? doc.rootVisualElement).Add(window);
+    }
+
+    public void Open()
+    {
+        isOpen = true;
+        if (window != null) window.style.display = DisplayStyle.Flex;
+    }
 
     public void OpenShowingErrors()
     {

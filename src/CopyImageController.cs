@@ -52,6 +52,7 @@ public class CopyImageController : MonoBehaviour
         }
         if (trialWatermark != null) trialWatermark.ApplyIfTrial(tex);
         Report(CWClipboardBridge.TrySetImage(tex) ? "Copied " + what + " to the clipboard." : "Could not copy to the clipboard.");
+        Destroy(tex);
     }
 
     void Report(string msg)

@@ -5,7 +5,25 @@ public class MeshToolsWindowController : MonoBehaviour
 {
     public MeshDiagnosisWindowController diagnosisWindow;
     public bool isOpen;
+    VisualElement window;
 
-    public void Initialize(UIDocument doc, AppManager appManager, BevelNormalBakerController bevelNormalBakerController, UVTransferController uvTransferController, UVUnwrapController uvUnwrapController, UVCombineController uvCombineController, MeshGroupExportWindow meshGroupExportWindow, ModelReloadController modelReloadController) { }
-    public void SetOpen(bool open) { isOpen = open; }
+    // The window's element sits over the app, hidden until opened; the top-bar flask button toggles it.
+    public void Initialize(UIDocument doc, AppManager appManager, BevelNormalBakerController bevelNormalBakerController, UVTransferController uvTransferController, UVUnwrapController uvUnwrapController, UVCombineController uvCombineController, MeshGroupExportWindow meshGroupExportWindow, ModelReloadController modelReloadController)
+    {
+        if (doc == null || window != null) return;
+        var root = doc.rootVisualElement;
+        var reload = root.Q<Button>("mesh-tools-reload-btn");
+        window = reload != null && reload.parent != null ? reload.parent : new VisualElement();
+        window.name = "mesh-tools-window";
+        if (window.parent == null) (root.Q(null, "app") ?? root).Add(window);
+        var open = root.Q<Button>("mesh-tools-btn");
+        if (open != null) open.clicked += () => SetOpen(!isOpen);
+        SetOpen(isOpen);
+    }
+
+    public void SetOpen(bool open)
+    {
+        isOpen = open;
+        if (window != null) window.style.display = open ? DisplayStyle.Flex : DisplayStyle.None;
+    }
 }

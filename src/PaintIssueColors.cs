@@ -8,7 +8,7 @@ public static class PaintIssueColors
     // The five Paint Issues checks; later kinds paint over earlier ones, so the worst fault shows.
     public static readonly PaintIssueKind[] PaintOrder =
     {
-        PaintIssueKind.UvOverlap,
+        PaintIssueKind.NonManifold, PaintIssueKind.FlippedNormal, PaintIssueKind.UvOverlap,
         PaintIssueKind.UvUnmapped, PaintIssueKind.Geometry
     };
 

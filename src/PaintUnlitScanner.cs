@@ -54,7 +54,7 @@ public class PaintUnlitScanner : MonoBehaviour
             if (l == null) continue;
             bool directional = l.type == LightType.Directional;
             Vector3 toLight = directional ? -l.transform.forward : l.transform.position - origin;
-            if (Vector3.Dot(n, toLight) <= 0f) continue;
+            if (Vector3.Dot(n, toLight.normalized) <= 1e-4f) continue;
             if (!Physics.Raycast(origin, toLight.normalized, directional ? 1e6f : toLight.magnitude)) return false;
         }
         return true;

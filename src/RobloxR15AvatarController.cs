@@ -11,9 +11,16 @@ public class RobloxR15AvatarController : MonoBehaviour
     public RobloxR15Guide r15Guide;
     public RobloxR15AnimationBuilder animationBuilder;
     public RobloxDynamicHeadController dynamicHead;
-    // No Roblox R15 avatar template ships with this build.
+    static readonly string[] Parts = { "Head", "UpperTorso", "LowerTorso",
+        "LeftUpperArm", "LeftLowerArm", "LeftHand", "RightUpperArm", "RightLowerArm", "RightHand",
+        "LeftUpperLeg", "LeftLowerLeg", "LeftFoot", "RightUpperLeg", "RightLowerLeg", "RightFoot" };
+    static readonly float[] Boxes = { 0f, 4f, 5f, 0f, 2.4f, 4f, 0f, 2f, 2.4f,
+        -1.5f, 3.15f, 4f, -1.5f, 2.3f, 3.15f, -1.5f, 2f, 2.3f, 1.5f, 3.15f, 4f, 1.5f, 2.3f, 3.15f, 1.5f, 2f, 2.3f,
+        -0.5f, 1.15f, 2f, -0.5f, 0.3f, 1.15f, -0.5f, 0f, 0.3f, 0.5f, 1.15f, 2f, 0.5f, 0.3f, 1.15f, 0.5f, 0f, 0.3f };
+
+    // A blocky R15 avatar, each of the 15 body parts its own paintable submesh.
     public void OpenAvatar()
     {
-        if (statusBar != null) statusBar.SetStatus("The Roblox R15 avatar template is not available.");
+        RobloxAvatarController.LoadBlockAvatar(appManager, "Roblox R15 Avatar", Parts, Boxes);
     }
 }

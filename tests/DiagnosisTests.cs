@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using UnityEngine.UIElements;
 using XDPaint.Core.Layers;
 using Xunit;
 
@@ -262,5 +263,46 @@ public class DiagnosisTests : IDisposable
         child.transform.SetParent(root.transform, false);
         UnityEngine.Object.Destroy(model);
         return child;
+    }
+}
+
+// The Diagnostic Paint window in the running program (TestSceneSetup started).
+public class DiagnosisWindowTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "diagnosis-window-" + Guid.NewGuid().ToString("N"));
+
+    public DiagnosisWindowTests()
+    {
+        EngineHost.Reset();
+        Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
+        new GameObject("Setup").AddComponent<TestSceneSetup>();
+        EngineHost.Run(3);
+        UnityEngine.Object.FindObjectOfType<AppManager>().defaultResolution = 32;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void KeyWindowOpensAndItsButtonRunsTheOneSidedCheckOnTheStarterBox()
+    {
+        var root = UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
+        PanelInput.Click(root.Q("np-box-btn"));
+        var window = root.Q("diagnosis-key-window");
+        Assert.Equal(DisplayStyle.None, window.style.display.value);
+
+        PanelInput.Click(root.Q("diagnosis-key-btn"));
+        Assert.Equal(DisplayStyle.Flex, window.style.display.value);
+        Assert.True(window.Contains(root.Q("paint-one-sided-btn")));
+        PanelInput.Click(root.Q("paint-one-sided-btn"));
+
+        // The box's faces have their own vertices, so only matching edges by position finds it closed.
+        Assert.StartsWith("Paint One-Sided Polygons: every edge is shared by exactly two faces",
+            UnityEngine.Object.FindObjectOfType<StatusBarController>().lastStatus);
     }
 }

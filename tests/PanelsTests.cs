@@ -72,8 +72,218 @@ public class PanelsTests : IDisposable
         PanelInput.Click(tools.GetToolIcon("eyedropper").parent);
         Assert.True(tools.EyedropperActive);
         Assert.Equal(PaintTool.Eyedropper, pm.Tool);
+        PanelInput.Click(tools.GetToolIcon("light").parent);
+        Assert.True(Find<ModeController>().LightingControlsActive);
         PanelInput.Click(tools.GetToolIcon("brush").parent);
+        Assert.False(Find<ModeController>().LightingControlsActive);
         Assert.Empty(ControllersOn(tools));
         Assert.Equal(PaintTool.Brush, pm.Tool);
     }
+
+    [Fact]
+    public void UndoAndRedoButtonsStepThePaint()
+    {
+        Click("np-box-btn");
+        var pm = Find<PaintEngine>().activePaintManagers[0];
+        var mesh = pm.ObjectForPainting.GetComponent<MeshFilter>().sharedMesh;
+        var layer = (XDPaint.Core.Layers.Layer)pm.LayersController.Layers[0];
+        Find<LayerManager>().FillComponentSolid(pm.ObjectForPainting.GetComponent<Renderer>(), mesh,
+            new[] { new List<int>(mesh.GetTriangles(0)) }, Color.red, null, 1f, false);
+        EngineHost.Step();
+        Assert.Equal(Color.red, layer.Pixels[5 * 32 + 5]);
+        Click("undo-btn");
+        Assert.Equal(Color.white, layer.Pixels[5 * 32 + 5]);
+        Click("redo-btn");
+        Assert.Equal(Color.red, layer.Pixels[5 * 32 + 5]);
+    }
+
+    [Fact]
+    public void NewProjectStarterBoxLoadsAndClearAsksFirst()
+    {
+        var importer = Find<ModelImporter>();
+        Click("tb-new-btn");
+        Assert.Equal(DisplayStyle.Flex, Q<VisualElement>("newproject-panel").style.display.value);
+        Click("np-box-btn");
+        Assert.Equal("Box", Find<AppManager>().currentModelName);
+        Assert.Equal(DisplayStyle.None, Q<VisualElement>("newproject-panel").style.display.value);
+
+        Click("tb-new-btn");
+        Click("np-clear-btn");
+        Assert.NotNull(importer.currentModel);
+        PanelInput.Click(ButtonWithText("Clear Everything"));
+        Assert.Null(importer.currentModel);
+        Assert.Null(ButtonWithText("Clear Everything"));
+    }
+
+    [Fact]
+    public void ImportThroughTheDialogLoadsTheModelAndItsSameNameImage()
+    {
+        string obj = Path.Combine(dir, "crate.obj"), png = Path.Combine(dir, "crate.png");
+        File.WriteAllText(obj, "v 0 0 0\nv 1 0 0\nv 1 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nf 1/1 2/2 3/3\n");
+        var tex = new Texture2D(4, 2);
+        File.WriteAllBytes(png, tex.EncodeToPNG());
+        Answer(obj + "|" + png);
+        Click("tb-new-btn");
+        Click("np-import-btn");
+        var importer = Find<ModelImporter>();
+        Assert.Equal(obj, importer.currentFilePath);
+        var mat = importer.currentModel.GetComponentInChildren<Renderer>().sharedMaterial;
+        Assert.Equal(4, (mat.GetTexture("_BaseMap") ?? mat.GetTexture("_MainTex")).width);
+        Assert.Equal(1, Find<NewProjectWindowController>().lastImageCount);
+    }
+
+    [Fact]
+    public void TypedHexGoesToTheBrushAndABadOneIsRestored()
+    {
+        var engine = Find<PaintEngine>();
+        var hex = Q<TextField>("brush-hex-field");
+        TypeAndEnter(hex, "00ff00");
+        Assert.Equal(Color.green, engine.brushColor);
+        Assert.Equal("#00FF00", hex.value);
+        TypeAndEnter(hex, "nope");
+        Assert.Equal("#00FF00", hex.value);
+        Assert.Equal(Color.green, engine.brushColor);
+    }
+
+    [Fact]
+    public void SquarePickSetsTheBrushOrTheActiveGradientStop()
+    {
+        var engine = Find<PaintEngine>();
+        var square = Q<VisualElement>("brush-square");
+        square.style.width = 100;
+        square.style.height = 100;
+        TypeAndEnter(Q<TextField>("brush-hex-field"), "0000ff");
+        PanelInput.Click(square);
+        AssertColor(new Color(0.25f, 0.25f, 0.5f), engine.brushColor);
+
+        var gradient = Find<GradientManager>();
+        gradient.SetGradientOn(true);
+        TypeAndEnter(Q<TextField>("brush-hex-field"), "ff0000");
+        PanelInput.Click(square);
+        AssertColor(new Color(0.5f, 0.25f, 0.25f), gradient.startColor);
+        AssertColor(new Color(0.25f, 0.25f, 0.5f), engine.brushColor);
+    }
+
+    [Fact]
+    public void FavouriteIsAddedAppliedAndAltClickRemoved()
+    {
+        var engine = Find<PaintEngine>();
+        var favs = Find<ColorFavoritesController>();
+        engine.SetBrushColor(Color.blue);
+        Click("color-fav-add");
+        var swatch = favs.favorites.Single().element;
+        Assert.Same(Q<VisualElement>("color-favorites"), swatch.parent);
+        engine.SetBrushColor(Color.green);
+        PanelInput.Click(swatch);
+        Assert.Equal(Color.blue, engine.brushColor);
+        swatch.SendEvent(new PointerDownEvent { altKey = true, target = swatch });
+        Assert.Empty(favs.favorites);
+        Assert.Null(swatch.parent);
+    }
+
+    [Fact]
+    public void DefaultModelsFolderIsSetAndClearedThroughThePicker()
+    {
+        Answer(dir);
+        Click("models-folder-set-btn");
+        Assert.Equal(dir, UserPreferences.GetModelsFolder());
+        Assert.Equal(dir, Q<Label>("models-folder-path").text);
+        Click("models-folder-clear-btn");
+        Assert.Equal("", UserPreferences.GetModelsFolder());
+        Assert.Equal("Not set", Q<Label>("models-folder-path").text);
+    }
+
+    [Fact]
+    public void DepthPaintToggleAndSliderAreSavedToPrefs()
+    {
+        var depthLock = Find<StrokeDepthLock>();
+        Click("depth-paint-enable");
+        Assert.True(depthLock.featureEnabled);
+        Q<Slider>("depth-paint-slider").value = 2.26f;
+        Assert.Equal(2.3f, depthLock.toleranceRadii, 3);
+        Assert.Equal("2.3 x size", Q<Label>("depth-paint-value").text);
+        string prefs = File.ReadAllText(Path.Combine(dir, "prefs.txt"));
+        Assert.Contains("smp.depthpaint.enabled", prefs);
+        Assert.Contains("smp.depthpaint.radii", prefs);
+    }
+
+    [Fact]
+    public void WireframeOnAsksFirstOnAHeavyMesh()
+    {
+        var overlay = Find<WireframeOverlay>();
+        overlay.confirmAbovePolygons = 1000;
+        Click("np-sphere-btn");
+        var on = ButtonWithText("On");
+        PanelInput.Click(on);
+        Assert.False(overlay.isOn);
+        PanelInput.Click(ButtonWithText("Cancel"));
+        Assert.False(overlay.isOn);
+        PanelInput.Click(on);
+        PanelInput.Click(ButtonWithText("Do it, I can wait"));
+        Assert.True(overlay.isOn);
+    }
+
+    [Fact]
+    public void GizmoDragOrbitsAndAFaceClickSnapsTheCamera()
+    {
+        var orbit = Find<OrbitCamera>();
+        var display = Q<VisualElement>("gizmo-display");
+        display.style.position = Position.Absolute;
+        display.style.left = 600;
+        display.style.top = 400;
+        display.style.width = 100;
+        display.style.height = 100;
+        float yaw = orbit.yaw;
+        PanelInput.PointerDown(display.panel, new Vector2(650, 450));
+        PanelInput.PointerMove(display.panel, new Vector2(670, 450));
+        PanelInput.PointerUp(display.panel, new Vector2(670, 450));
+        Assert.True(orbit.yaw > yaw);
+
+        PanelInput.PointerDown(display.panel, new Vector2(650, 405));
+        PanelInput.PointerUp(display.panel, new Vector2(650, 405));
+        EngineHost.Run(30);
+        Assert.Equal(89f, orbit.pitch, 1);
+    }
+
+    [Fact]
+    public void ToolbarExportAsksWhereAndWritesTheTexture()
+    {
+        Click("np-box-btn");
+        string png = Path.Combine(dir, "box.png");
+        Answer(png);
+        Click("tb-export-btn");
+        Assert.True(File.Exists(png));
+    }
+
+    [Fact]
+    public void RegistryHoldsTheSeededEntriesAndRunsThem()
+    {
+        var entries = Find<FeatureRegistry>().entries;
+        Assert.Equal(117, entries.Count);
+        entries.Single(e => e.name == "Fill (Paint Bucket)").invoke();
+        Assert.Equal("seedfill", Find<ToolsPanel>().CurrentTool);
+        Assert.True(Find<SeedFillController>().seedFillActive);
+
+        var folders = Q<VisualElement>("section-default-folders");
+        Assert.Equal(DisplayStyle.None, folders.parent.style.display.value);
+        entries.Single(e => e.name == "Default Folders").invoke();
+        Assert.Equal(DisplayStyle.Flex, folders.parent.style.display.value);
+        Assert.Contains("feature-reveal", folders.GetClasses());
+    }
+
+    static void TypeAndEnter(TextField field, string text)
+    {
+        field.Focus();
+        PanelInput.Type(field, text);
+        PanelInput.KeyDown(field.panel, KeyCode.Return);
+    }
+
+    static void AssertColor(Color expected, Color actual)
+    {
+        Assert.True(Mathf.Abs(expected.r - actual.r) < 0.01f && Mathf.Abs(expected.g - actual.g) < 0.01f
+            && Mathf.Abs(expected.b - actual.b) < 0.01f, expected + " != " + actual);
+    }
+
+    static IEnumerable<VisualElement> All(VisualElement e) => new[] { e }.Concat(e.hierarchy.Children().SelectMany(All));
+    Button ButtonWithText(string text) => All(root).OfType<Button>().FirstOrDefault(b => b.text == text);
 }

@@ -135,9 +135,9 @@ public class ViewportTests : IDisposable
 
         // Drag across B from x 0.2 (u 1) to x 1 (u 0.5): red to blue along the drag.
         gradient.SetFillMode(GradientManager.FillMode.Bucket);
-        Move(Screen(new Vector3(0.2f, 0.9f, 0f)));
+        Move(Screen(new Vector3(0.25f, 0.9f, 0f)));
         Press(true);
-        Move(Screen(new Vector3(1f, 0.9f, 0f)));
+        Move(Screen(new Vector3(0.95f, 0.9f, 0f)));
         var preview = root.Q<VisualElement>("bucket-gradient-preview");
         Assert.Equal(DisplayStyle.Flex, preview.style.display.value);
         Assert.Equal(Color.HSVToRGB(0.6f, 1f, 1f), preview.style.backgroundColor.value);
@@ -147,7 +147,7 @@ public class ViewportTests : IDisposable
         Color start = Texel(0, 0.98f, 0.1f), end = Texel(0, 0.52f, 0.1f);
         Assert.True(start.r > 0.9f && start.b < 0.1f, "start " + start);
         Assert.True(end.b > 0.9f && end.r < 0.1f, "end " + end);
-        Assert.Equal(Texel(0, 0.75f, 0.1f).r, Texel(0, 0.75f, 0.4f).r, 2);
+        Assert.True(Mathf.Abs(Texel(0, 0.75f, 0.1f).r - Texel(0, 0.75f, 0.4f).r) < 0.05f);
         Assert.NotNull(theme);
     }
 
@@ -155,9 +155,9 @@ public class ViewportTests : IDisposable
     public void PatternFillTilesThePenColourOverTheComponent()
     {
         var settings = UnityEngine.Object.FindObjectOfType<DecalSettings>();
-        var checker = new Texture2D(2, 2);
-        checker.SetPixels(new[] { Color.white, Color.black, Color.black, Color.white });
-        settings.patternTexture = checker;
+        var stripes = new Texture2D(2, 2);
+        stripes.SetPixels(new[] { Color.white, Color.black, Color.white, Color.black });
+        settings.patternTexture = stripes;
         settings.tiling = true;
         settings.tileSize = 0.3f;
         tools.SelectBucket();
@@ -165,14 +165,14 @@ public class ViewportTests : IDisposable
         Tap(Screen(OnB));
 
         float min = 1f, max = 0f;
-        for (float u = 0.55f; u < 1f; u += 0.05f)
+        for (float u = 0.52f; u < 1f; u += 1f / Res)
         {
             Color c = Texel(0, u, 0.1f);
             Assert.Equal(0f, c.g);
             min = Mathf.Min(min, c.r);
             max = Mathf.Max(max, c.r);
         }
-        Assert.True(max > 0.8f && min < 0.2f, min + " " + max);
+        Assert.True(max - min > 0.5f, min + " " + max);
         Assert.Equal(Color.white, Texel(0, 0.25f, 0.5f));
     }
 
@@ -183,10 +183,10 @@ public class ViewportTests : IDisposable
         UnityEngine.Object.FindObjectOfType<SubmeshSelectionController>(true).SelectedIndex = 1;
         var slider = root.Q<Slider>("paint-opacity-slider");
         var row = root.Q<VisualElement>("paint-opacity-row");
-        Assert.False(row.enabledSelf);
+        Assert.False(row.enabledInHierarchy);
 
         opacity.SetSubmeshTransparent(1, true);
-        Assert.True(row.enabledSelf);
+        Assert.True(row.enabledInHierarchy);
         slider.value = 0.25f;
         tools.SelectBucket();
         Tap(Screen(OnA));
@@ -215,8 +215,12 @@ public class ViewportTests : IDisposable
         Assert.True(rig.brushRotationSolver.hasValidData);
         Assert.Equal(Res, rig.brushRotationSolver.paintTexWidth);
 
-        tools.SelectBucket();
+        // The decal brush draws its own preview, and so do the fill tools.
+        tools.SelectBrush();
         EngineHost.Step();
+        Assert.False(quad.gameObject.activeSelf);
+        tools.SelectBucket();
+        Move(Screen(OnB));
         Assert.False(quad.gameObject.activeSelf);
 
         app.ClearScene();

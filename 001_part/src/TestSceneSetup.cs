@@ -2871,6 +2871,8 @@ public class TestSceneSetup : MonoBehaviour
 
         if (viewportToggles != null)
             viewportToggles.Initialize(uiDoc, wireframeOverlay, uvSeamOverlay, originGridRenderer);
+        GetOrAddUI<WireframeSettingsPanel>().Initialize(uiDoc, wireframeOverlay);
+        GetOrAddUI<WireframeConfirmDialogController>().Initialize(uiDoc);
 
         if (grassSettingsPanel != null) grassSettingsPanel.Initialize(uiDoc);
 
