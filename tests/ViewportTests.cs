@@ -57,8 +57,10 @@ public class ViewportTests : IDisposable
 
     public void Dispose()
     {
+        int errors = EngineHost.ErrorCount;
         EngineHost.Reset();
         Directory.Delete(dir, true);
+        Assert.Equal(0, errors);
     }
 
     Vector2 Screen(Vector3 local) => Camera.main.WorldToScreenPoint(model.TransformPoint(local));
