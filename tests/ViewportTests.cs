@@ -14,10 +14,10 @@ public class ViewportTests : IDisposable
 {
     const int Res = 64;
     readonly string dir = Path.Combine(Path.GetTempPath(), "viewport-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string prefs = Environment.GetEnvironmentVariable("PAINTTOOL_PLAYERPREFS");
     readonly AppManager app;
     readonly PaintEngine engine;
     readonly ToolsPanel tools;
-    readonly PaintBucketController bucket;
     readonly Transform model;
     readonly Mouse mouse;
     readonly VisualElement root;
@@ -36,7 +36,6 @@ public class ViewportTests : IDisposable
         app = UnityEngine.Object.FindObjectOfType<AppManager>();
         engine = UnityEngine.Object.FindObjectOfType<PaintEngine>();
         tools = UnityEngine.Object.FindObjectOfType<ToolsPanel>(true);
-        bucket = UnityEngine.Object.FindObjectOfType<PaintBucketController>(true);
         root = UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
         mouse = Mouse.current;
 
@@ -59,6 +58,7 @@ public class ViewportTests : IDisposable
     {
         int errors = EngineHost.ErrorCount;
         EngineHost.Reset();
+        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", prefs);
         Directory.Delete(dir, true);
         Assert.Equal(0, errors);
     }
@@ -119,7 +119,7 @@ public class ViewportTests : IDisposable
     [Fact]
     public void GradientTapFillsRadiallyAndBucketDragFillsLinearly()
     {
-        var theme = new GameObject("Theme").AddComponent<UIThemeController>();
+        new GameObject("Theme").AddComponent<UIThemeController>();   // no file creates one yet
         UserPreferences.SaveInterfaceColor(0.6f, 1f, 1f);
         var gradient = UnityEngine.Object.FindObjectOfType<GradientManager>();
         gradient.SetStartColor(Color.red);
@@ -150,7 +150,16 @@ public class ViewportTests : IDisposable
         Assert.True(start.r > 0.9f && start.b < 0.1f, "start " + start);
         Assert.True(end.b > 0.9f && end.r < 0.1f, "end " + end);
         Assert.True(Mathf.Abs(Texel(0, 0.75f, 0.1f).r - Texel(0, 0.75f, 0.4f).r) < 0.05f);
-        Assert.NotNull(theme);
+
+        // The next start restores the gradient from the preferences.
+        Assert.Equal(0, EngineHost.ErrorCount);
+        EngineHost.Reset();
+        new GameObject("Scene").AddComponent<TestSceneSetup>();
+        EngineHost.Step();
+        gradient = UnityEngine.Object.FindObjectOfType<GradientManager>();
+        Assert.True(gradient.gradientOn && gradient.fillMode == GradientManager.FillMode.Bucket);
+        Assert.Equal(Color.red, gradient.startColor);
+        Assert.Equal(Color.blue, gradient.endColor);
     }
 
     [Fact]

@@ -308,7 +308,15 @@ namespace UnityEngine
         readonly HashSet<string> keywords = new HashSet<string>();
         int queue = -1;
 
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        // A shader declares its main colour and texture (URP's Lit ones as _BaseColor/_BaseMap).
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            name = shader != null ? shader.name : "";
+            bool urp = name.StartsWith("Universal Render Pipeline");
+            props[urp ? Shader.PropertyToID("_BaseColor") : ColorId] = (Vector4)Color.white;
+            props[urp ? Shader.PropertyToID("_BaseMap") : MainTexId] = null;
+        }
         public Material(Material source)
         {
             shader = source.shader;
