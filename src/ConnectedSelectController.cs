@@ -14,5 +14,10 @@ public class ConnectedSelectController : MonoBehaviour
     public bool isActive;
 
     public void Initialize() { }
-    public void SetActive(bool active) { isActive = active; }
+    public void SetActive(bool active)
+    {
+        isActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.connectedSelectToolActive = active;
+    }
 }

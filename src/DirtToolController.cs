@@ -15,7 +15,12 @@ public class DirtToolController : MonoBehaviour
     public DecalBrushController seamFixBrush;
     public DirtBaker dirtBaker;
     public StatusBarController statusBar;
-    public void SetActive(bool active) { dirtActive = active; }
+    public void SetActive(bool active)
+    {
+        dirtActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.dirtToolActive = active;
+    }
     // Saved dirt settings go to the baker that uses them.
     public void LoadPreferences()
     {

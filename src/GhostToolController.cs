@@ -17,7 +17,12 @@ public class GhostToolController : MonoBehaviour
     public ReferenceImageController referenceImages;
     public DecalSettings brushSettings;
 
-    public void SetActive(bool active) { ghostActive = active; }
+    public void SetActive(bool active)
+    {
+        ghostActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.ghostToolActive = active;
+    }
     public bool TryUndo() { return false; }
     public bool TryRedo() { return false; }
 }

@@ -15,5 +15,10 @@ public class MirrorBrushController : MonoBehaviour
     public DecalBrushController seamFixBrush;
     public SymmetrizeController symmetrize;
 
-    public void SetActive(bool active) { mirrorActive = active; }
+    public void SetActive(bool active)
+    {
+        mirrorActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.mirrorBrushActive = active;
+    }
 }

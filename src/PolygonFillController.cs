@@ -15,5 +15,10 @@ public class PolygonFillController : MonoBehaviour
     public DecalSettings settings;
 
     public void Initialize(UIDocument doc) { }
-    public void SetActive(bool active) { fillActive = active; }
+    public void SetActive(bool active)
+    {
+        fillActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.fillToolActive = active;
+    }
 }

@@ -40,6 +40,8 @@ public class ProjectManager : MonoBehaviour
     public void MarkAssetsDirty() { assetsDirty = true; }
 
     static string LayerFile(int layer, int submesh) { return "layer_" + layer + "_" + submesh + ".png"; }
+    static string MeshFile(int submesh) { return "mesh_" + submesh + ".obj"; }
+    static readonly string[] Starters = { "Square", "Box", "Sphere", "NineSquare" };
 
     // The project folder: ProjectData's text, a copy of the model file, each layer's pixels per
     // submesh and the library textures as PNG.
@@ -53,7 +55,8 @@ public class ProjectManager : MonoBehaviour
             return false;
         }
         Directory.CreateDirectory(folder);
-        foreach (var old in Directory.GetFiles(folder, "*.png")) File.Delete(old);
+        foreach (string pattern in new[] { "layer_*.png", "tex_*.png", "mesh_*.obj" })
+            foreach (var old in Directory.GetFiles(folder, pattern)) File.Delete(old);
         var data = new ProjectData { projectName = Path.GetFileNameWithoutExtension(folder) };
         string src = modelImporter.currentFilePath;
         if (!string.IsNullOrEmpty(src) && File.Exists(src))
@@ -63,7 +66,18 @@ public class ProjectManager : MonoBehaviour
             string copy = Path.Combine(folder, data.sourceModelFileName);
             if (Path.GetFullPath(copy) != Path.GetFullPath(src)) File.Copy(src, copy, true);
         }
-        else data.starterKind = appManager != null ? appManager.currentModelName ?? "" : "";
+        else if (appManager != null && System.Array.IndexOf(Starters, appManager.currentModelName) >= 0) data.starterKind = appManager.currentModelName;
+        else
+            // A model with no file of its own (a UV rebuild in several files): each submesh as an OBJ.
+            for (int s = 0; s < managers.Count; s++)
+            {
+                var r = managers[s].ObjectForPainting.GetComponent<Renderer>();
+                var mats = r.sharedMaterials;
+                int sub = managers[s].SubMesh;
+                data.meshNames.Add(sub < mats.Length && mats[sub] != null ? mats[sub].name : "Submesh " + s);
+                ProjectMeshIO.WriteSubmeshObj(PaintEngine.GetPaintManagerPosedMesh(managers[s]), sub,
+                    model.transform.worldToLocalMatrix * r.transform.localToWorldMatrix, Path.Combine(folder, MeshFile(s)), null, null, true);
+            }
         data.modelPosition = model.transform.localPosition;
         data.modelRotation = model.transform.localRotation;
         data.modelScale = model.transform.localScale;
@@ -122,6 +136,12 @@ public class ProjectManager : MonoBehaviour
         else if (data.starterKind == "Box") appManager.LoadBox();
         else if (data.starterKind == "Sphere") appManager.LoadSphere();
         else if (data.starterKind == "NineSquare") appManager.LoadNineSquare();
+        else if (data.meshNames.Count > 0)
+        {
+            var paths = new System.Collections.Generic.List<string>();
+            for (int s = 0; s < data.meshNames.Count; s++) paths.Add(Path.Combine(folder, MeshFile(s)));
+            appManager.LoadRebuiltModel(ProjectMeshIO.BuildModelFromObjPaths(paths, data.meshNames, data.projectName, true), folder);
+        }
         appManager.defaultResolution = keepRes;
         var model = modelImporter != null ? modelImporter.currentModel : null;
         if (model == null) return false;

@@ -21,5 +21,10 @@ public class RegionFillController : MonoBehaviour
     public RegionReferenceCapture regionReferenceCapture;
 
     public void Initialize(UIDocument doc) { }
-    public void SetActive(bool active) { regionActive = active; }
+    public void SetActive(bool active)
+    {
+        regionActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.regionFillToolActive = active;
+    }
 }

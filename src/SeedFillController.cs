@@ -22,5 +22,10 @@ public class SeedFillController : MonoBehaviour
     public PolygonFillController polygonFill;
     public SubmeshSelectionController submeshSelection;
 
-    public void SetActive(bool active) { seedFillActive = active; }
+    public void SetActive(bool active)
+    {
+        seedFillActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.seedFillToolActive = active;
+    }
 }

@@ -16,5 +16,10 @@ public class SmudgeBrushController : MonoBehaviour
     public StrokeDepthLock depthLock;
     public bool isActive;
 
-    public void SetActive(bool active) { isActive = active; }
+    public void SetActive(bool active)
+    {
+        isActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.smudgeToolActive = active;
+    }
 }

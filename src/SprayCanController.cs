@@ -13,5 +13,10 @@ public class SprayCanController : MonoBehaviour
     public bool isActive;
 
     public void Initialize(UIDocument doc, PaintEngine paintEngine, AppManager appManager, PaintInputBlocker paintInputBlocker) { }
-    public void SetActive(bool active) { isActive = active; }
+    public void SetActive(bool active)
+    {
+        isActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.sprayToolActive = active;
+    }
 }

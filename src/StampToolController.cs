@@ -21,5 +21,10 @@ public class StampToolController : MonoBehaviour
     public SymmetrySettings symmetry;
     public SymmetryPlaneOverlay symmetryPlaneOverlay;
 
-    public void SetActive(bool active) { stampActive = active; }
+    public void SetActive(bool active)
+    {
+        stampActive = active;
+        // The tool handles the pointer itself while it is on.
+        if (paintInputBlocker != null) paintInputBlocker.stampToolActive = active;
+    }
 }

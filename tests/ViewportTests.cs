@@ -119,7 +119,6 @@ public class ViewportTests : IDisposable
     [Fact]
     public void GradientTapFillsRadiallyAndBucketDragFillsLinearly()
     {
-        new GameObject("Theme").AddComponent<UIThemeController>();   // no file creates one yet
         UserPreferences.SaveInterfaceColor(0.6f, 1f, 1f);
         var gradient = UnityEngine.Object.FindObjectOfType<GradientManager>();
         gradient.SetStartColor(Color.red);

@@ -48,6 +48,7 @@ public class PaintBucketController : MonoBehaviour
     public void SetActive(bool active)
     {
         bucketActive = active;
+        if (paintInputBlocker != null) paintInputBlocker.fillToolActive = active;
         if (!active)
         {
             CancelDrag();
