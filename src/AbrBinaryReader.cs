@@ -13,6 +13,8 @@ public class AbrBinaryReader
 
     public int Length { get { return data.Length; } }
 
+    public int Position { get { return pos; } }
+
     /// <summary>True when count more bytes remain from the current position.</summary>
     public bool CanRead(int count)
     {
@@ -34,6 +36,11 @@ public class AbrBinaryReader
         string s = Encoding.Latin1.GetString(data, pos, count);
         pos += count;
         return s;
+    }
+
+    public byte ReadByte()
+    {
+        return data[pos++];
     }
 
     public ushort ReadUInt16()

@@ -11,4 +11,12 @@ public class StampManager : MonoBehaviour
 
     public List<Texture2D> stampTextures = new List<Texture2D>();
     public List<bool> stampPreserveColor = new List<bool>();
+
+    public int AddStamp(Texture2D texture, bool preserveColor)
+    {
+        stampTextures.Add(texture);
+        stampPreserveColor.Add(preserveColor);
+        if (OnLibraryChanged != null) OnLibraryChanged();
+        return stampTextures.Count - 1;
+    }
 }

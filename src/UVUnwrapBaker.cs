@@ -88,7 +88,7 @@ public class UVUnwrapBaker : MonoBehaviour
         if (cancel) { Finish(false, "UV rebuild cancelled."); return; }
         if (task.IsFaulted || task.Result != null)
         {
-            lastFailureWasDiagnostic = true;
+            lastFailureWasDiagnostic = task.IsFaulted || jobs.Count > 0;
             Finish(false, task.IsFaulted ? "UV rebuild failed: " + task.Exception.GetBaseException().Message : task.Result);
             return;
         }

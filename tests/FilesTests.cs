@@ -240,4 +240,25 @@ public class FilesTests : IDisposable
         Assert.Equal(new Color32(0, 0, 255, 255), (Color32)tex.GetPixel(1, 0));
         Assert.Equal(Color.blue, library.textures[0].GetPixel(0, 1));
     }
+
+    // A 2x1 PSD after its header and three empty-or-short sections, then compression and the planes.
+    string Psd(int mode, int channels, int compression, params byte[] planes)
+    {
+        var d = new List<byte> { 56, 66, 80, 83, 0, 1, 0, 0, 0, 0, 0, 0, 0, (byte)channels, 0, 0, 0, 1, 0, 0, 0, 2, 0, 8, 0, (byte)mode,
+            0, 0, 0, 0, 0, 0, 0, 2, 7, 7, 0, 0, 0, 0, 0, (byte)compression };
+        d.AddRange(planes);
+        string path = Path.Combine(dir, "art.psd");
+        File.WriteAllBytes(path, d.ToArray());
+        return path;
+    }
+
+    [Fact]
+    public void PsdCompositeIsReadAndOtherModesAreRefused()
+    {
+        // RGBA, PackBits: row byte counts, then a repeat of 10 / 20 / 128 and literal 30, 31.
+        var tex = ImageFileLoader.Load(Psd(3, 4, 1, 0, 2, 0, 2, 0, 3, 0, 2, 0xFF, 10, 0xFF, 20, 1, 30, 31, 0xFF, 128));
+        Assert.Equal(new Color32(10, 20, 31, 128), (Color32)tex.GetPixel(1, 0));
+        Assert.Null(ImageFileLoader.Load(Psd(4, 4, 0, new byte[8])));
+        Assert.Contains("CMYK Color mode", ImageFileLoader.LastError);
+    }
 }

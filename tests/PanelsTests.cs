@@ -271,6 +271,35 @@ public class PanelsTests : IDisposable
         Assert.Contains("feature-reveal", folders.GetClasses());
     }
 
+    [Fact]
+    public void AbrBrushFilesBecomeStampsWithTheFirstTipSelected()
+    {
+        static byte[] Be(params int[] v) => v.SelectMany(x => new[] { (byte)(x >> 24), (byte)(x >> 16), (byte)(x >> 8), (byte)x }).ToArray();
+        // v6.1: one 'samp' item, 3x2, PackBits rows "repeat 0x80 x3" and "literal 00 40 FF", padded to 4.
+        var item = new byte[] { 1, (byte)'a' }.Concat(new byte[10]).Concat(Be(0, 0, 2, 3))
+            .Concat(new byte[] { 0, 8, 1, 0, 2, 0, 4, 0xFE, 0x80, 2, 0, 0x40, 0xFF }).ToArray();
+        var v6 = new byte[] { 0, 6, 0, 1 }.Concat(System.Text.Encoding.ASCII.GetBytes("8BIMsamp")).Concat(Be(48)).Concat(Be(item.Length))
+            .Concat(item).Concat(new byte[3]).ToArray();
+        // v1: one sampled (type 2) brush, 2x1 raw.
+        var v1 = new byte[] { 0, 1, 0, 1, 0, 2 }.Concat(Be(36)).Concat(new byte[15]).Concat(Be(0, 0, 1, 2))
+            .Concat(new byte[] { 0, 8, 0, 0x10, 0xF0 }).ToArray();
+        string p6 = Path.Combine(dir, "a.abr"), p1 = Path.Combine(dir, "b.abr"), cut = Path.Combine(dir, "cut.abr");
+        File.WriteAllBytes(p6, v6);
+        File.WriteAllBytes(p1, v1);
+        File.WriteAllBytes(cut, v6.Take(40).ToArray());
+        var stamps = Find<StampManager>();
+        int before = stamps.stampTextures.Count;
+
+        Find<NewProjectWindowController>().ImportPaths(new List<string> { p6, p1 });
+
+        Assert.Equal(before, stamps.currentStampIndex);
+        Assert.Equal(new byte[] { 0, 0x40, 0xFF, 0x80, 0x80, 0x80 }, stamps.stampTextures[before].GetPixels32().Select(c => c.a));
+        Assert.All(stamps.stampTextures[before].GetPixels32(), c => Assert.Equal(255, c.r));
+        Assert.Equal(new byte[] { 0x10, 0xF0 }, stamps.stampTextures[before + 1].GetPixels32().Select(c => c.a));
+        Assert.Equal(-1, Find<AbrImporter>().ImportFromFile(cut));
+        Assert.Equal(before + 2, stamps.stampTextures.Count);
+    }
+
     static void TypeAndEnter(TextField field, string text)
     {
         field.Focus();
