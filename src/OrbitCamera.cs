@@ -51,7 +51,7 @@ public class OrbitCamera : MonoBehaviour
         Vector2 pos = mouse.position.ReadValue();
         Vector2 d = pos - lastPointer;
         lastPointer = pos;
-        if (mouse.leftButton.wasPressedThisFrame && !OverUI(pos) && (mod || !HitsModel(pos))) isRotating = true;
+        if (mouse.leftButton.wasPressedThisFrame && !OverUI(pos) && (mod || IsInMagicArea(pos))) isRotating = true;
         if (mouse.rightButton.wasPressedThisFrame && !OverUI(pos)) rightDragging = true;
         if (!mouse.leftButton.isPressed) isRotating = false;
         if (!mouse.rightButton.isPressed) rightDragging = false;
@@ -78,8 +78,8 @@ public class OrbitCamera : MonoBehaviour
         return panel != null && panel.Pick(RuntimePanelUtils.ScreenToPanel(panel, new Vector2(pos.x, Screen.height - pos.y))) != null;
     }
 
-    // No screen region is reserved for navigation.
-    public bool IsInMagicArea(Vector2 screenPos) { return false; }
+    // Empty space around the model: a press there navigates instead of painting.
+    public bool IsInMagicArea(Vector2 screenPos) { return !HitsModel(screenPos); }
 
     public void RotateByPixels(float dx, float dy)
     {

@@ -111,6 +111,7 @@ public class ProjectManager : MonoBehaviour
             foreach (var f in colorFavorites.favorites)
                 data.favorites.Add(new ProjectData.FavoriteInfo { color = f.color, stampIndex = f.stampIndex, preserveColor = f.preserveColor,
                     hasGradient = f.hasGradient, gradientStart = f.gradientStart, gradientEnd = f.gradientEnd, gradientFillMode = f.gradientFillMode });
+        if (modelOpacity != null) data.transparentSubmeshes.AddRange(modelOpacity.transparentSubmeshes);
         File.WriteAllText(Path.Combine(folder, DataFile), data.ToText());
         assetsDirty = false;
         return true;
@@ -191,6 +192,8 @@ public class ProjectManager : MonoBehaviour
             foreach (var f in data.favorites)
                 colorFavorites.AddRestored(f.color, f.stampIndex, f.preserveColor, f.hasGradient, f.gradientStart, f.gradientEnd, f.gradientFillMode);
         }
+        if (modelOpacity != null)
+            foreach (int i in data.transparentSubmeshes) modelOpacity.SetSubmeshTransparent(i, true);
         assetsDirty = false;
         return true;
     }
