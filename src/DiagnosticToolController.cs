@@ -10,5 +10,10 @@ public class DiagnosticToolController : MonoBehaviour
     public bool isActive;
 
     public void Initialize(UIDocument doc) { }
-    public void SetActive(bool active) { isActive = active; }
+    public void SetActive(bool active)
+    {
+        isActive = active;
+        // The Info tool reads and pins with the pointer, so painting is off while it is on.
+        if (overlay != null && overlay.paintInputBlocker != null) overlay.paintInputBlocker.hoverInfoActive = active;
+    }
 }

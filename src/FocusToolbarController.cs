@@ -10,5 +10,10 @@ public class FocusToolbarController : MonoBehaviour
     public bool isActive;
 
     public void Initialize(UIDocument doc) { }
-    public void SetActive(bool active) { isActive = active; }
+    public void SetActive(bool active)
+    {
+        isActive = active;
+        // The focus tools pick with the pointer, so painting is off while the group is on.
+        if (paintInputBlocker != null) paintInputBlocker.focusToolGroupActive = active;
+    }
 }

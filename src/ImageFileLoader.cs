@@ -66,7 +66,7 @@ public static class ImageFileLoader
             int colour = h.colourMode == PsdHeader.ModeRgb ? 3 : 1, used = Math.Min(h.channels, colour + 1);
             if (h.channels < colour) return DecodedImage.Fail(PsdMessages.Damaged("This Photoshop image has too few colour channels for its mode.")
                 + "\n\nDetails: channel count " + h.channels + " at byte 12.");
-            if (compression > 1) return DecodedImage.Fail("MechaPaint cannot open this Photoshop image's compression. Save it again with "
+            if (compression > 1) return DecodedImage.Fail("This Photoshop image uses a compression that cannot be opened. Save it again with "
                 + "Maximize Compatibility on, or export it as a PNG.\n\nDetails: compression " + compression + " at byte " + (pos - 2) + ".");
             int rowBytes = w * bpc;
             var planes = new byte[used][];

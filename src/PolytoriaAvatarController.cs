@@ -7,9 +7,11 @@ public class PolytoriaAvatarController : MonoBehaviour
     public LayerManager layerManager;
     public SubmeshVisibilityController submeshVisibility;
     public StatusBarController statusBar;
-    // No Polytoria avatar template ships with this build.
+    static readonly string[] Parts = { "Head", "Torso", "LeftArm", "RightArm", "LeftLeg", "RightLeg" };
+
+    // A blocky avatar on the R6 part boxes, each body part its own paintable submesh.
     public void OpenAvatar()
     {
-        if (statusBar != null) statusBar.SetStatus("The Polytoria avatar template is not available.");
+        RobloxAvatarController.LoadBlockAvatar(appManager, "Polytoria Avatar", Parts, RobloxAvatarController.Boxes);
     }
 }

@@ -11,7 +11,7 @@ public class RobloxAvatarController : MonoBehaviour
     public RobloxTemplateGuide templateGuide;
     public RobloxAnimationBuilder animationBuilder;
     static readonly string[] Parts = { "Head", "Torso", "Left Arm", "Right Arm", "Left Leg", "Right Leg" };
-    static readonly float[] Boxes = { 0f, 4f, 5f, 0f, 2f, 4f, -1.5f, 2f, 4f, 1.5f, 2f, 4f, -0.5f, 0f, 2f, 0.5f, 0f, 2f };
+    internal static readonly float[] Boxes = { 0f, 4f, 5f, 0f, 2f, 4f, -1.5f, 2f, 4f, 1.5f, 2f, 4f, -0.5f, 0f, 2f, 0.5f, 0f, 2f };
 
     // A blocky R6 avatar, each body part its own paintable submesh.
     public void OpenAvatar()

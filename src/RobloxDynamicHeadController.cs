@@ -7,9 +7,9 @@ public class RobloxDynamicHeadController : MonoBehaviour
     public LayerManager layerManager;
     public StatusBarController statusBar;
     public RobloxDynamicHeadBuilder headBuilder;
-    // No Roblox dynamic head template ships with this build.
+    // The avatar's head block alone, to paint the face on.
     public void OpenDynamicHead()
     {
-        if (statusBar != null) statusBar.SetStatus("The Roblox dynamic head template is not available.");
+        RobloxAvatarController.LoadBlockAvatar(appManager, "Roblox Dynamic Head", new[] { "Head" }, new[] { 0f, 0f, 1f });
     }
 }

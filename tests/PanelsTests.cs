@@ -116,6 +116,17 @@ public class PanelsTests : IDisposable
     }
 
     [Fact]
+    public void PolytoriaAndDynamicHeadStartersLoadPaintableParts()
+    {
+        Click("np-polytoria-btn");
+        Assert.Equal("Polytoria Avatar", Find<AppManager>().currentModelName);
+        Assert.Equal(6, Find<PaintEngine>().activePaintManagers.Count);
+        Click("np-dynamichead-btn");
+        Assert.Equal("Roblox Dynamic Head", Find<AppManager>().currentModelName);
+        Assert.Single(Find<PaintEngine>().activePaintManagers);
+    }
+
+    [Fact]
     public void ImportThroughTheDialogLoadsTheModelAndItsSameNameImage()
     {
         string obj = Path.Combine(dir, "crate.obj"), png = Path.Combine(dir, "crate.png");

@@ -273,5 +273,13 @@ public class ViewportTests : IDisposable
         blocker.fillToolActive = true;
         EngineHost.Step();
         Assert.False(input.enabled);
+
+        blocker.fillToolActive = false;
+        tools.SelectDiagnostic();
+        EngineHost.Step();
+        Assert.False(input.enabled);
+        tools.SelectBrush();
+        EngineHost.Step();
+        Assert.True(input.enabled);
     }
 }
