@@ -7,26 +7,19 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool isFocused => EngineHost.IsFocused;
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string productName => "PaintTool";
         public static string companyName => "DefaultCompany";
-        public static string version => "1.0";
-        public static string unityVersion => "2022.3.0f1";
-        public static string identifier => "com." + companyName + "." + productName;
 
         // The Assets folder: $PAINTTOOL_ASSETS, else the nearest ancestor of the working or program directory holding Assets/.
         public static string dataPath
@@ -41,8 +34,6 @@ namespace UnityEngine
                 return Path.Combine(Directory.GetCurrentDirectory(), "Assets");
             }
         }
-
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
         public static string persistentDataPath
         {
@@ -64,13 +55,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(p);
                 return p;
             }
-        }
-
-        public static void Quit() { Quit(0); }
-        public static void Quit(int exitCode)
-        {
-            try { quitting?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
-            EngineHost.QuitRequested = true;
         }
 
         public static void OpenURL(string url)
@@ -95,16 +79,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
@@ -116,12 +93,6 @@ namespace UnityEngine
             Console.Error.Write("[Exception] " + trace);
             Application.RaiseLog(msg, exception.StackTrace ?? "", LogType.Exception);
         }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
 
         static void Write(LogType type, object message)
         {
@@ -138,11 +109,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
     }
 
     public static class GUIUtility
@@ -153,12 +121,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => (byte[])data.Clone();
-        public long dataSize => data.Length;
         public override string ToString() { return text; }
     }
 
@@ -172,7 +136,6 @@ namespace UnityEngine
         static readonly HashSet<string> imageExt = new HashSet<string> { ".png", ".jpg", ".jpeg", ".tga", ".bmp" };
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         // Reads Application.dataPath/Resources/<path>.<ext>; null when no file fits the type.
         public static Object Load(string path, Type systemTypeInstance)
@@ -224,7 +187,6 @@ namespace UnityEngine
             }
         }
 
-        public static void UnloadAsset(Object assetToUnload) { }
         internal static void ClearCache() { cache.Clear(); }
     }
 }

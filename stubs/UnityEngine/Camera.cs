@@ -3,9 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 
     public sealed class Camera : Behaviour
     {
@@ -19,15 +18,13 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float depth;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
         public RenderTexture targetTexture;
-        public bool allowMSAA = true, allowHDR = true;
+        public bool allowMSAA = true;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         float aspectOverride = -1f;
-        Matrix4x4? projOverride;
 
         internal override void OnAttach() { cameras.Add(this); }
         internal override void OnDetach() { cameras.Remove(this); }
@@ -41,9 +38,6 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera current => null;
-        public static int allCamerasCount { get { int n = 0; foreach (var c in cameras) if (c.isActiveAndEnabled) n++; return n; } }
-        public static Camera[] allCameras { get { var l = new List<Camera>(); foreach (var c in cameras) if (c.isActiveAndEnabled) l.Add(c); return l.ToArray(); } }
 
         public int pixelWidth => Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width));
         public int pixelHeight => Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.height : Screen.height) * rect.height));
@@ -56,7 +50,6 @@ namespace UnityEngine
             }
         }
         public float aspect { get { return aspectOverride > 0f ? aspectOverride : (float)pixelWidth / pixelHeight; } set { aspectOverride = value; } }
-        public void ResetAspect() { aspectOverride = -1f; }
 
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
         public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
@@ -64,14 +57,11 @@ namespace UnityEngine
         {
             get
             {
-                if (projOverride.HasValue) return projOverride.Value;
                 if (orthographic)
                     return Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
                 return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
             }
-            set { projOverride = value; }
         }
-        public void ResetProjectionMatrix() { projOverride = null; }
 
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
@@ -89,13 +79,6 @@ namespace UnityEngine
         {
             return projectionMatrix.inverse.MultiplyPoint(new Vector3(v.x * 2f - 1f, v.y * 2f - 1f, ndcZ));
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            Vector3 n = Unproject(v, -1f), f = Unproject(v, 1f);
-            float t = (-v.z - n.z) / (f.z - n.z);
-            return cameraToWorldMatrix.MultiplyPoint3x4(Vector3.LerpUnclamped(n, f, t));
-        }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
         public Ray ViewportPointToRay(Vector3 v)
         {
             Matrix4x4 c2w = cameraToWorldMatrix;
@@ -118,20 +101,12 @@ namespace UnityEngine
     {
         public LightType type = LightType.Point;
         public float intensity = 1f;
-        public Color color = Color.white;
-        public float range = 10f;
-        public float spotAngle = 30f;
-        public LightShadows shadows = LightShadows.None;
-        public float shadowStrength = 1f;
     }
 
     public static class RenderSettings
     {
         public static Rendering.AmbientMode ambientMode { get; set; } = Rendering.AmbientMode.Skybox;
         public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
-        public static float ambientIntensity { get; set; } = 1f;
-        public static Color ambientSkyColor { get { return ambientLight; } set { ambientLight = value; } }
-        public static Material skybox { get; set; }
     }
 
     public static class DynamicGI

@@ -96,12 +96,6 @@ namespace UnityEngine
             Reset();
         }
 
-        internal static void DestroyLater(Object o, float delay)
-        {
-            if (delay <= 0f) DestroyLater(o);
-            else if (!ReferenceEquals(o, null)) timedDestroy.Add(new KeyValuePair<double, Object>(Time.timeAsDouble + delay, o));
-        }
-
         internal static void DestroyLater(Object o)
         {
             if (ReferenceEquals(o, null) || o.destroyed || o.destroyPending) return;
@@ -261,17 +255,13 @@ namespace UnityEngine
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double now;
-        public static float time => (float)now;
         public static double timeAsDouble => now;
         public static float unscaledTime { get; private set; }
         public static float deltaTime => EngineHost.DeltaTime * timeScale;
         public static float unscaledDeltaTime => EngineHost.DeltaTime;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => clock.Elapsed.TotalSeconds;
 
         internal static void Advance(float dt) { now += dt * timeScale; unscaledTime += dt; }
         internal static void Reset() { now = 0; unscaledTime = 0f; frameCount = 0; timeScale = 1f; }

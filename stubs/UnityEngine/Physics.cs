@@ -7,21 +7,10 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-        int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < builtIn.Length; i++) if (builtIn[i] != null && builtIn[i] == layerName) return i;
             return -1;
-        }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < builtIn.Length ? builtIn[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
         }
     }
 
@@ -30,30 +19,22 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Vector3 barycentricCoordinate { get; set; }
         public int triangleIndex { get; internal set; }
-        public Vector2 textureCoord { get; internal set; }
-        public Vector2 textureCoord2 { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public class Collider : Component
     {
         internal static readonly List<Collider> all = new List<Collider>();
         public bool enabled = true;
-        public bool isTrigger;
         internal override void OnAttach() { all.Add(this); }
         internal override void OnDetach() { all.Remove(this); }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool RaycastInternal(Ray ray, float maxDistance, out RaycastHit hit) { hit = new RaycastHit(); return false; }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return RaycastInternal(ray, maxDistance, out hitInfo); }
     }
 
     public class MeshCollider : Collider
     {
         Mesh mesh;
-        public bool convex;
         TriangleTree tree;
         Mesh treeMesh;
         int treeMeshVersion = -1, treeTransformVersion = -1;
@@ -67,7 +48,6 @@ namespace UnityEngine
             if (mf != null) mesh = mf.sharedMesh;
         }
         public Mesh sharedMesh { get { return mesh; } set { mesh = value; tree = null; } }
-        public override Bounds bounds { get { var t = Tree(); return t != null ? t.bounds : base.bounds; } }
 
         TriangleTree Tree()
         {
@@ -98,7 +78,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
         public static bool queriesHitBackfaces = false;
 
         static bool Hits(Collider c, int layerMask)
@@ -139,10 +118,6 @@ namespace UnityEngine
             }
             return l.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-        }
 
         static List<Collider> all => Collider.all;
     }
@@ -152,10 +127,8 @@ namespace UnityEngine
     {
         readonly Vector3[] a, e1, e2;
         readonly int[] triIndex, tri;
-        readonly Vector2[] uv, uv2;
         readonly int[] order;
         readonly List<Node> nodes = new List<Node>();
-        public readonly Bounds bounds;
 
         [ThreadStatic] static List<int> Stack;
         struct Node { public Vector3 min, max; public int left, right, start, count; }
@@ -165,7 +138,6 @@ namespace UnityEngine
             Vector3[] v = mesh.vertices;
             for (int i = 0; i < v.Length; i++) v[i] = m.MultiplyPoint3x4(v[i]);
             tri = mesh.triangles;
-            uv = mesh.uv; uv2 = mesh.uv2;
             int n = tri.Length / 3;
             a = new Vector3[n]; e1 = new Vector3[n]; e2 = new Vector3[n]; triIndex = new int[n]; order = new int[n];
             var cen = new Vector3[n];
@@ -176,7 +148,6 @@ namespace UnityEngine
                 cen[i] = (p0 + p1 + p2) / 3f;
             }
             if (n > 0) Build(0, n, cen);
-            if (nodes.Count > 0) { var b = new Bounds(); b.SetMinMax(nodes[0].min, nodes[0].max); bounds = b; }
         }
 
         int Build(int start, int count, Vector3[] cen)
@@ -216,7 +187,7 @@ namespace UnityEngine
             if (nodes.Count == 0) return false;
             var inv = new Vector3(1f / d.x, 1f / d.y, 1f / d.z);
             float best = maxDist;
-            int bestTri = -1; float bu = 0f, bv = 0f;
+            int bestTri = -1;
             bool backfaces = Physics.queriesHitBackfaces;
             var stack = Stack ?? (Stack = new List<int>());
             stack.Clear();
@@ -242,26 +213,16 @@ namespace UnityEngine
                     if (v < 0f || u + v > 1f) continue;
                     float dist = Vector3.Dot(e2[t], q) * invDet;
                     if (dist < 0f || dist > best) continue;
-                    best = dist; bestTri = t; bu = u; bv = v;
+                    best = dist; bestTri = t;
                 }
             }
             if (bestTri < 0) return false;
-            Vector3 bary = new Vector3(1f - bu - bv, bu, bv);
             Vector3 n = Vector3.Cross(e1[bestTri], e2[bestTri]).normalized;
             hit.point = o + d * best;
             hit.distance = best;
             hit.normal = Vector3.Dot(n, d) > 0f ? -n : n;
-            hit.barycentricCoordinate = bary;
             hit.triangleIndex = triIndex[bestTri];
-            hit.textureCoord = Interp(uv, bestTri, bary);
-            hit.textureCoord2 = Interp(uv2, bestTri, bary);
             return true;
-        }
-
-        Vector2 Interp(Vector2[] uvs, int t, Vector3 b)
-        {
-            if (uvs.Length == 0) return Vector2.zero;
-            return uvs[tri[t * 3]] * b.x + uvs[tri[t * 3 + 1]] * b.y + uvs[tri[t * 3 + 2]] * b.z;
         }
 
         static bool HitBox(Vector3 mn, Vector3 mx, Vector3 o, Vector3 inv, float maxDist)

@@ -1,18 +1,18 @@
-// Stand-in for the Unity engine (UnityEngine): Texture, Texture2D, RenderTexture, Graphics, GL, ImageConversion (CPU pixels).
+// Stand-in for the Unity engine (UnityEngine): Texture, Texture2D, RenderTexture, Graphics, ImageConversion (CPU pixels).
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, RGBA4444 = 13, BGRA32 = 14,
-        RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, RG16 = 62, R8 = 63
+        RGB24 = 3, RGBA32 = 4, ARGB32 = 5,
+        RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20
     }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, BGRA32 = 20, RG16 = 25, DefaultHDR = 9 }
-    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, Default = 7, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, DefaultHDR = 9 }
+    public enum RenderTextureReadWrite { Default = 0 }
 
     public class Texture : Object
     {
@@ -22,13 +22,10 @@ namespace UnityEngine
         Color[] pf;
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1;
-        public float mipMapBias;
 
-        public virtual int width { get { return w; } set { throw new NotSupportedException("Texture.width cannot be set"); } }
-        public virtual int height { get { return h; } set { throw new NotSupportedException("Texture.height cannot be set"); } }
+        public virtual int width { get { return w; } }
+        public virtual int height { get { return h; } }
         public virtual bool isReadable => true;
-        public Vector2 texelSize => new Vector2(1f / w, 1f / h);
 
         internal void Init(int width, int height, bool isHdr) { w = Math.Max(1, width); h = Math.Max(1, height); hdr = isHdr; p32 = null; pf = null; }
         internal void FreePixels() { p32 = null; pf = null; }
@@ -80,7 +77,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) { Reinit(width, height, textureFormat); }
-        public Texture2D(int width, int height, TextureFormat textureFormat, int mipCount, bool linear) { Reinit(width, height, textureFormat); }
 
         void Reinit(int width, int height, TextureFormat f)
         {
@@ -90,7 +86,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format => fmt;
-        public int mipmapCount => 1;
         public override bool isReadable => readable;
         public static Texture2D whiteTexture
         {
@@ -110,40 +105,14 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y) { CheckReadable(); return Fetch(x, y); }
         public Color GetPixelBilinear(float u, float v) { CheckReadable(); return Sample(u, v); }
-        public void SetPixel(int x, int y, Color color)
-        {
-            CheckReadable();
-            if (x < 0 || y < 0 || x >= w || y >= h) return;
-            SetPx(y * w + x, color);
-        }
         public Color[] GetPixels() { CheckReadable(); var r = new Color[w * h]; for (int i = 0; i < r.Length; i++) r[i] = Px(i); return r; }
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            CheckReadable();
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = Px((y + j) * w + x + i);
-            return r;
-        }
         public Color32[] GetPixels32() { CheckReadable(); var r = new Color32[w * h]; for (int i = 0; i < r.Length; i++) r[i] = Px32(i); return r; }
         public void SetPixels(Color[] colors) { CheckReadable(); CheckLength(colors.Length, w * h); for (int i = 0; i < w * h; i++) SetPx(i, colors[i]); }
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            CheckReadable(); CheckLength(colors.Length, blockWidth * blockHeight);
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPx((y + j) * w + x + i, colors[j * blockWidth + i]);
-        }
         public void SetPixels32(Color32[] colors) { CheckReadable(); CheckLength(colors.Length, w * h); for (int i = 0; i < w * h; i++) SetPx32(i, fmt == TextureFormat.RGB24 ? new Color32(colors[i].r, colors[i].g, colors[i].b, 255) : colors[i]); }
-        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
-        {
-            CheckReadable(); CheckLength(colors.Length, blockWidth * blockHeight);
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPx((y + j) * w + x + i, colors[j * blockWidth + i]);
-        }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) readable = false; }
-        public bool Reinitialize(int width, int height) { Reinit(width, height, fmt); return true; }
         public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { Reinit(width, height, format); return true; }
-        public bool Resize(int width, int height) { return Reinitialize(width, height); }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { return Reinitialize(width, height, format, hasMipMap); }
 
         // Copies from RenderTexture.active; origin bottom-left.
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -160,30 +129,19 @@ namespace UnityEngine
                     SetPx(dy * w + dx, src.Px(y * src.w + x));
                 }
         }
-
-        internal override Object CloneObject()
-        {
-            var t = new Texture2D(w, h, fmt, false) { filterMode = filterMode, wrapMode = wrapMode };
-            t.CopyFrom(this);
-            return t;
-        }
     }
 
     public class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
-        RenderTextureFormat fmt;
-        bool created;
         public int depth;
         public int antiAliasing = 1;
-        public bool useMipMap, autoGenerateMips = true, enableRandomWrite;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
             this.depth = depth;
-            fmt = format;
             wrapMode = TextureWrapMode.Clamp;
             Init(width, height, IsHdr(format));
         }
@@ -194,18 +152,14 @@ namespace UnityEngine
                 || f == RenderTextureFormat.RFloat || f == RenderTextureFormat.RHalf || f == RenderTextureFormat.DefaultHDR;
         }
 
-        public override int width { get { return w; } set { if (value != w) Init(value, h, hdr); } }
-        public override int height { get { return h; } set { if (value != h) Init(w, value, hdr); } }
-        public RenderTextureFormat format { get { return fmt; } set { fmt = value; Init(w, h, IsHdr(value)); } }
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() { return created; }
-        public void Release() { created = false; FreePixels(); }
-        public void DiscardContents() { }
+        public override int width { get { return w; } }
+        public override int height { get { return h; } }
+        public bool Create() { return true; }
+        public void Release() { FreePixels(); }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" }; }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return GetTemporary(width, height, depthBuffer, format); }
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
 
@@ -218,16 +172,6 @@ namespace UnityEngine
             dest.CopyFrom(source);
         }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Blit(source, dest); }
-        public static void CopyTexture(Texture src, Texture dst) { if (src != null && dst != null) dst.CopyFrom(src); }
-    }
-
-    public static class GL
-    {
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
-        {
-            if (clearColor && RenderTexture.active != null) RenderTexture.active.Clear(backgroundColor);
-        }
     }
 
     public static class ImageConversion

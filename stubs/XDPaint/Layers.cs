@@ -8,10 +8,10 @@ namespace XDPaint.Core.Layers
 {
     public interface ILayer
     {
-        string Name { get; set; }
+        string Name { get; }
         bool Enabled { get; set; }
-        float Opacity { get; set; }
-        BlendingMode BlendingMode { get; set; }
+        float Opacity { get; }
+        BlendingMode BlendingMode { get; }
         RenderTexture RenderTexture { get; }
     }
 

@@ -1,8 +1,6 @@
 /* Stand-in for the native CWClipboard plugin (system clipboard image and file list), Linux build of
    the contract in RenderHeads.cs: a clipboard kept inside the process. Setting an image replaces a
-   file list and the other way round, like a new clipboard content does.
-   Host-side export: int CWClipboard_SetFilePathsUtf8(const char* pathsUtf8) puts a file list
-   ('\n'-separated UTF-8 paths; NULL or "" clears it) on the clipboard. */
+   file list, like a new clipboard content does. */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -62,13 +60,3 @@ int CWClipboard_GetFilePathsUtf8(char **text)
 }
 
 void CWClipboard_FreeText(char *text) { free(text); }
-
-int CWClipboard_SetFilePathsUtf8(const char *pathsUtf8)
-{
-    char *copy = pathsUtf8 && *pathsUtf8 ? strdup(pathsUtf8) : NULL;
-    if (pathsUtf8 && *pathsUtf8 && !copy) return 0;
-    pthread_mutex_lock(&lock);
-    clear(); files = copy;
-    pthread_mutex_unlock(&lock);
-    return 1;
-}

@@ -10,8 +10,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool isPressed => pressed;
         public bool wasPressedThisFrame => pressed && !atPreviousBoundary;
-        public bool wasReleasedThisFrame => !pressed && atPreviousBoundary;
-        public float ReadValue() => pressed ? 1f : 0f;
 
         public void SetPressed(bool value) { pressed = value; }
 
@@ -22,11 +20,7 @@ namespace UnityEngine.InputSystem.Controls
         }
     }
 
-    public class KeyControl : ButtonControl
-    {
-        internal KeyControl(Key key) { keyCode = key; }
-        public Key keyCode { get; }
-    }
+    public class KeyControl : ButtonControl { }
 
     public class Vector2Control
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Input System devices (Mouse, Keyboard, Pointer). There are no OS events: the host sets the
 // state between frames (Pointer/Mouse.SetPosition, Mouse.SetButton, Keyboard.SetKey or a control's SetPressed),
-// and each EngineHost.FrameStarting takes the frame boundary used by wasPressedThisFrame/wasReleasedThisFrame.
+// and each EngineHost.FrameStarting takes the frame boundary used by wasPressedThisFrame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,9 +10,9 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Escape, Backspace, Delete, LeftArrow, RightArrow, UpArrow, DownArrow, NumpadEnter,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl,
+        None,
+        V,
+        LeftAlt, RightAlt, LeftCtrl, RightCtrl,
         LeftMeta, RightMeta, LeftCommand = LeftMeta, RightCommand = RightMeta
     }
 
@@ -93,7 +93,7 @@ namespace UnityEngine.InputSystem
         {
             get
             {
-                if (!keys.TryGetValue(key, out KeyControl k)) keys[key] = k = new KeyControl(key);
+                if (!keys.TryGetValue(key, out KeyControl k)) keys[key] = k = new KeyControl();
                 return k;
             }
         }

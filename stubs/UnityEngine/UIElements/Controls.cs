@@ -42,8 +42,6 @@ namespace UnityEngine.UIElements
 
     public interface INotifyValueChanged<T>
     {
-        T value { get; set; }
-        void SetValueWithoutNotify(T newValue);
     }
 
     public static class INotifyValueChangedExtensions
@@ -102,7 +100,6 @@ namespace UnityEngine.UIElements
         }
 
         public bool isDelayed { get; set; }
-        public string text => pendingText ?? value;
 
         private void Commit()
         {
@@ -119,7 +116,6 @@ namespace UnityEngine.UIElements
         private float low, high;
 
         public Slider() : this(null) { }
-        public Slider(float start, float end) : this(null, start, end) { }
 
         public Slider(string label, float start = 0f, float end = 10f) : base(label)
         {
@@ -158,7 +154,5 @@ namespace UnityEngine.UIElements
     public class TemplateContainer : VisualElement
     {
         public TemplateContainer() { }
-        public TemplateContainer(string templateId) { this.templateId = templateId; }
-        public string templateId { get; }
     }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine.UIElements
     public sealed class PointerEnterEvent : PointerEventBase<PointerEnterEvent> { public PointerEnterEvent() { bubbles = false; } }
     public sealed class PointerLeaveEvent : PointerEventBase<PointerLeaveEvent> { public PointerLeaveEvent() { bubbles = false; } }
 
-    public sealed class PointerCaptureOutEvent : EventBase<PointerCaptureOutEvent> { public int pointerId { get; set; } }
+    public sealed class PointerCaptureOutEvent : EventBase<PointerCaptureOutEvent> { }
 
     public sealed class KeyDownEvent : EventBase<KeyDownEvent>
     {

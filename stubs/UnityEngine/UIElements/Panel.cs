@@ -76,7 +76,7 @@ namespace UnityEngine.UIElements
             if (old == handler) return;
             if (handler == null) captures.Remove(pointerId);
             else captures[pointerId] = handler;
-            if (old != null) old.SendEvent(new PointerCaptureOutEvent { pointerId = pointerId, target = old });
+            if (old != null) old.SendEvent(new PointerCaptureOutEvent { target = old });
         }
 
         internal void MarkDirty(VisualElement e) => dirty.Add(e);

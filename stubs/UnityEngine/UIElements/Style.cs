@@ -7,17 +7,17 @@ using UnityEngine;
 
 namespace UnityEngine.UIElements
 {
-    public enum StyleKeyword { Undefined, Null, Auto, None, Initial }
+    public enum StyleKeyword { Undefined, Null, Auto, None }
     public enum LengthUnit { Pixel, Percent }
-    public enum AngleUnit { Degree, Gradian, Radian, Turn }
+    public enum AngleUnit { Degree }
     public enum DisplayStyle { Flex, None }
     public enum Position { Relative, Absolute }
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
-    public enum Wrap { NoWrap, Wrap, WrapReverse }
-    public enum Align { Auto, FlexStart, Center, FlexEnd, Stretch }
-    public enum Justify { FlexStart, Center, FlexEnd, SpaceBetween, SpaceAround, SpaceEvenly }
+    public enum FlexDirection { Column, Row }
+    public enum Wrap { NoWrap, Wrap }
+    public enum Align { Auto, Center }
+    public enum Justify { FlexStart, Center, FlexEnd }
     public enum Overflow { Visible, Hidden }
-    public enum WhiteSpace { Normal, NoWrap, Pre, PreWrap }
+    public enum WhiteSpace { Normal }
     public enum PickingMode { Position, Ignore }
 
     internal interface IStyleValue
@@ -32,7 +32,6 @@ namespace UnityEngine.UIElements
         public Length(float value) : this(value, LengthUnit.Pixel) { }
         public Length(float value, LengthUnit unit) { this.value = value; this.unit = unit; }
         public static Length Percent(float value) => new Length(value, LengthUnit.Percent);
-        public static implicit operator Length(float value) => new Length(value);
         public override string ToString() => value + (unit == LengthUnit.Percent ? "%" : "px");
     }
 
@@ -40,10 +39,7 @@ namespace UnityEngine.UIElements
     {
         public float value;
         public AngleUnit unit;
-        public Angle(float value) : this(value, AngleUnit.Degree) { }
         public Angle(float value, AngleUnit unit) { this.value = value; this.unit = unit; }
-        public static Angle Degrees(float value) => new Angle(value);
-        public float ToDegrees() => unit == AngleUnit.Radian ? value * 180f / Mathf.PI : unit == AngleUnit.Gradian ? value * 0.9f : unit == AngleUnit.Turn ? value * 360f : value;
     }
 
     public struct Rotate
@@ -113,7 +109,6 @@ namespace UnityEngine.UIElements
         public StyleBackground(Background v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleBackground(StyleKeyword k) { value = default; keyword = k; }
         public static implicit operator StyleBackground(Texture2D v) => new StyleBackground(v);
-        public static implicit operator StyleBackground(Background v) => new StyleBackground(v);
         public static implicit operator StyleBackground(StyleKeyword k) => new StyleBackground(k);
     }
 
@@ -135,8 +130,6 @@ namespace UnityEngine.UIElements
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         internal IStyle(VisualElement owner) { this.owner = owner; }
-
-        internal bool IsSet(string property) => values.ContainsKey(property);
 
         private T G<T>(T unset, [CallerMemberName] string n = null) => values.TryGetValue(n, out object v) ? (T)v : unset;
         private StyleLength L([CallerMemberName] string n = null) => G<StyleLength>(StyleKeyword.Null, n);
@@ -227,6 +220,5 @@ namespace UnityEngine.UIElements
     {
         public VisualElement visualElement { get; }
         public Painter2D painter2D { get; } = new Painter2D();
-        internal MeshGenerationContext(VisualElement e) { visualElement = e; }
     }
 }

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace UnityEngine.UIElements
 {
-    public enum PanelScaleMode { ConstantPixelSize, ConstantPhysicalSize, ScaleWithScreenSize }
+    public enum PanelScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
     public class PanelSettings : ScriptableObject
     {
@@ -25,7 +25,6 @@ namespace UnityEngine.UIElements
 
     public class StyleSheet : ScriptableObject
     {
-        public StyleSheet() { }
         public StyleSheet(string fullPath) { name = Path.GetFileNameWithoutExtension(fullPath); }
     }
 
@@ -94,21 +93,11 @@ namespace UnityEngine.UIElements
     {
         private readonly string path;
 
-        public VisualTreeAsset() { }
 
         public VisualTreeAsset(string fullPath)
         {
             path = fullPath;
             name = Path.GetFileNameWithoutExtension(fullPath);
-        }
-
-        public TemplateContainer Instantiate() => CloneTree();
-
-        public TemplateContainer CloneTree()
-        {
-            var container = new TemplateContainer(name);
-            CloneTree(container);
-            return container;
         }
 
         public void CloneTree(VisualElement target)

@@ -79,11 +79,6 @@ namespace UnityEngine.UIElements
         {
             if (focusController != null) focusController.SwitchFocus(canGrabFocus ? this : null);
         }
-
-        public virtual void Blur()
-        {
-            if (focusController != null && focusController.focusedElement == this) focusController.SwitchFocus(null);
-        }
     }
 
     public class FocusController
@@ -136,10 +131,7 @@ namespace UnityEngine.UIElements
         public Hierarchy hierarchy => new Hierarchy(this);
         private bool IsContainer => contentContainer == this;
         public int childCount => IsContainer ? children.Count : contentContainer.childCount;
-        public VisualElement this[int index] => ElementAt(index);
-        public VisualElement ElementAt(int index) => IsContainer ? children[index] : contentContainer.ElementAt(index);
         public int IndexOf(VisualElement element) => IsContainer ? children.IndexOf(element) : contentContainer.IndexOf(element);
-        public IEnumerable<VisualElement> Children() => IsContainer ? children.ToArray() : contentContainer.Children();
         public void Add(VisualElement child) => Insert(childCount, child);
 
         public void Insert(int index, VisualElement element)
@@ -180,13 +172,9 @@ namespace UnityEngine.UIElements
 
             internal Hierarchy(VisualElement owner) { this.owner = owner; }
 
-            public VisualElement parent => owner.hierarchyParent;
             public int childCount => owner.children.Count;
             public VisualElement this[int index] => owner.children[index];
-            public VisualElement ElementAt(int index) => owner.children[index];
-            public int IndexOf(VisualElement element) => owner.children.IndexOf(element);
             public IEnumerable<VisualElement> Children() => owner.children.ToArray();
-            public void Add(VisualElement child) => Insert(owner.children.Count, child);
 
             public void Insert(int index, VisualElement child)
             {
