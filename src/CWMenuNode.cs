@@ -24,10 +24,9 @@ public class CWMenuNode
         return new CWMenuNode { kind = "selector", label = label, token = selector, key = key, modifiers = modifiers };
     }
 
-    public CWMenuNode Add(CWMenuNode child)
+    public void Add(CWMenuNode child)
     {
         children.Add(child);
-        return this;
     }
 
     public static string MenusToJson(List<CWMenuNode> menus)

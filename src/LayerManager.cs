@@ -39,11 +39,11 @@ public class LayerManager : MonoBehaviour
         return r != null && (!r.enabled || !r.gameObject.activeInHierarchy);
     }
 
-    public bool OverwriteLayerWithImage(int layerIndex, Texture2D image, int positionalSubmesh)
+    public void OverwriteLayerWithImage(int layerIndex, Texture2D image, int positionalSubmesh)
     {
         var pm = paintEngine != null ? paintEngine.GetPaintManagerByIndex(positionalSubmesh) : null;
         var layer = LayerOf(pm, layerIndex);
-        if (layer == null || image == null) return false;
+        if (layer == null || image == null) return;
         var before = (Color[])layer.Pixels.Clone();
         var px = layer.Pixels;
         if (image.width == layer.Width && image.height == layer.Height) Array.Copy(image.GetPixels(), px, px.Length);
@@ -52,7 +52,6 @@ public class LayerManager : MonoBehaviour
                 for (int x = 0; x < layer.Width; x++, i++)
                     px[i] = image.GetPixelBilinear((x + 0.5f) / layer.Width, (y + 0.5f) / layer.Height);
         Commit(pm, layer, before);
-        return true;
     }
 
     public void SetLayerBlendingMode(int layerIndex, BlendingMode mode)
@@ -101,17 +100,17 @@ public class LayerManager : MonoBehaviour
         }
     }
 
-    public bool FillComponentSolid(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Color color,
+    public void FillComponentSolid(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Color color,
         ModelOpacityController opacity, float alpha, bool seamFix)
     {
-        return Fill(renderer, mesh, trianglesPerSubmesh, seamFix, pos => (color, true), opacity, alpha);
+        Fill(renderer, mesh, trianglesPerSubmesh, seamFix, pos => (color, true), opacity, alpha);
     }
 
-    public bool FillComponentTriplanar(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Texture2D pattern,
+    public void FillComponentTriplanar(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Texture2D pattern,
         Color color, float tileSize, TextureFillMode mode, Vector3 axis, Vector2 tileOffset, float opacity, bool autoSeamFix)
     {
-        if (pattern == null) return false;
-        return Fill(renderer, mesh, trianglesPerSubmesh, autoSeamFix, t =>
+        if (pattern == null) return;
+        Fill(renderer, mesh, trianglesPerSubmesh, autoSeamFix, t =>
         {
             Vector3 n = t.normal, p = t.position;
             float ax = Mathf.Abs(n.x), ay = Mathf.Abs(n.y), az = Mathf.Abs(n.z);
@@ -123,12 +122,12 @@ public class LayerManager : MonoBehaviour
         }, null, 1f);
     }
 
-    public bool FillComponentGradient(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Color start, Color end,
+    public void FillComponentGradient(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, Color start, Color end,
         int mode, Matrix4x4 viewProj, Rect pixelRect, Vector2 p0, Vector2 p1, float radiusPx,
         ModelOpacityController opacity, float alpha, bool autoSeamFix)
     {
         Vector2 d = p1 - p0;
-        return Fill(renderer, mesh, trianglesPerSubmesh, autoSeamFix, t =>
+        Fill(renderer, mesh, trianglesPerSubmesh, autoSeamFix, t =>
         {
             Vector4 clip = viewProj * new Vector4(t.position.x, t.position.y, t.position.z, 1f);
             if (Mathf.Abs(clip.w) < 1e-8f) clip.w = 1e-8f;
@@ -148,15 +147,14 @@ public class LayerManager : MonoBehaviour
     // Paints the listed triangles of each submesh in UV space into the active layer of the paint
     // manager for (renderer, submesh): `shade` gives the colour at a texel's world position and
     // whether it replaces the texel (else it is blended over). One state group per manager.
-    private bool Fill(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, bool seamFix,
+    private void Fill(Renderer renderer, Mesh mesh, List<int>[] trianglesPerSubmesh, bool seamFix,
         Func<Texel, (Color, bool)> shade, ModelOpacityController opacity, float alpha)
     {
-        if (paintEngine == null || renderer == null || mesh == null || trianglesPerSubmesh == null) return false;
+        if (paintEngine == null || renderer == null || mesh == null || trianglesPerSubmesh == null) return;
         Vector3[] verts = mesh.vertices;
         Vector2[] uvs = mesh.uv;
-        if (uvs == null || uvs.Length != verts.Length) return false;
+        if (uvs == null || uvs.Length != verts.Length) return;
         Matrix4x4 l2w = renderer.transform.localToWorldMatrix;
-        bool any = false;
         for (int s = 0; s < trianglesPerSubmesh.Length; s++)
         {
             List<int> tris = trianglesPerSubmesh[s];
@@ -184,9 +182,7 @@ public class LayerManager : MonoBehaviour
             }
             if (seamFix) SpreadPastEdges(mesh, s, uvs, px, painted, w, h);
             Commit(pm, layer, before);
-            any = true;
         }
-        return any;
     }
 
     // Copies painted texels outward into texels no triangle of the submesh covers, a few rings deep.

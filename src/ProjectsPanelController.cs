@@ -62,24 +62,23 @@ public class ProjectsPanelController : MonoBehaviour
         if (picked != null && picked.Count > 0 && picked[0].HasData) OpenPath(picked[0].Name);
     }
 
-    public bool OpenPath(string path)
+    public void OpenPath(string path)
     {
-        if (projectManager == null) return false;
+        if (projectManager == null) return;
         string folder = path;
         if (File.Exists(path))
         {
             folder = Path.Combine(Application.temporaryCachePath, "project_" + DateTime.Now.Ticks);
             try { ZipFile.ExtractToDirectory(path, folder); }
-            catch (Exception e) { Debug.LogWarning("[Projects] Not a project file: " + path + " (" + e.Message + ")"); return false; }
+            catch (Exception e) { Debug.LogWarning("[Projects] Not a project file: " + path + " (" + e.Message + ")"); return; }
         }
         loading = true;
         bool ok;
         try { ok = projectManager.LoadFrom(folder); }
         finally { loading = false; }
-        if (!ok) return false;
+        if (!ok) return;
         currentProjectPath = path;
         Remember(path);
-        return true;
     }
 
     public void SaveCurrentOrOpen()
@@ -95,12 +94,12 @@ public class ProjectsPanelController : MonoBehaviour
         if (dlg != null && dlg.HasData) Save(dlg.Name);
     }
 
-    bool Save(string path)
+    void Save(string path)
     {
-        if (projectManager == null) return false;
+        if (projectManager == null) return;
         bool zip = path.EndsWith(".mpaintz", StringComparison.OrdinalIgnoreCase);
         string folder = zip ? Path.Combine(Application.temporaryCachePath, "project_" + DateTime.Now.Ticks) : path;
-        if (!projectManager.SaveTo(folder)) return false;
+        if (!projectManager.SaveTo(folder)) return;
         if (zip)
         {
             if (File.Exists(path)) File.Delete(path);
@@ -110,7 +109,6 @@ public class ProjectsPanelController : MonoBehaviour
         currentProjectPath = path;
         Remember(path);
         Debug.Log("[Projects] Saved " + path);
-        return true;
     }
 
     static List<string> Recent()
