@@ -172,7 +172,7 @@ public class LayerManager : MonoBehaviour
                 if (i0 < 0 || i1 < 0 || i2 < 0 || i0 >= verts.Length || i1 >= verts.Length || i2 >= verts.Length) continue;
                 Vector3 a = l2w.MultiplyPoint3x4(verts[i0]), b = l2w.MultiplyPoint3x4(verts[i1]), c = l2w.MultiplyPoint3x4(verts[i2]);
                 Vector3 normal = Vector3.Cross(b - a, c - a).normalized;
-                Raster(uvs[i0], uvs[i1], uvs[i2], w, h, (i, w0, w1, w2) =>
+                MeshBakeRasterizer.ForEachTexel(uvs[i0], uvs[i1], uvs[i2], w, h, (i, w0, w1, w2) =>
                 {
                     var (col, replace) = shade(new Texel { position = a * w0 + b * w1 + c * w2, normal = normal });
                     if (replace) px[i] = Alpha(col, opacity, alpha, positional);
@@ -191,7 +191,7 @@ public class LayerManager : MonoBehaviour
         var covered = new bool[w * h];
         int[] all = mesh.GetTriangles(submesh);
         for (int t = 0; t + 2 < all.Length; t += 3)
-            Raster(uvs[all[t]], uvs[all[t + 1]], uvs[all[t + 2]], w, h, (i, w0, w1, w2) => covered[i] = true);
+            MeshBakeRasterizer.ForEachTexel(uvs[all[t]], uvs[all[t + 1]], uvs[all[t + 2]], w, h, (i, w0, w1, w2) => covered[i] = true);
         var ring = new List<int>();
         for (int pass = 0; pass < SeamFixTexels; pass++)
         {
@@ -212,25 +212,6 @@ public class LayerManager : MonoBehaviour
                 }
             foreach (int i in ring) painted[i] = true;
         }
-    }
-
-    // Calls texel(index, barycentric weights) for every texel whose centre lies in the UV triangle.
-    private static void Raster(Vector2 u0, Vector2 u1, Vector2 u2, int w, int h, Action<int, float, float, float> texel)
-    {
-        Vector2 a = new Vector2(u0.x * w, u0.y * h), b = new Vector2(u1.x * w, u1.y * h), c = new Vector2(u2.x * w, u2.y * h);
-        float area = (b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y);
-        if (Mathf.Abs(area) < 1e-12f) return;
-        int x0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.x, Mathf.Min(b.x, c.x)))), x1 = Mathf.Min(w - 1, Mathf.CeilToInt(Mathf.Max(a.x, Mathf.Max(b.x, c.x))));
-        int y0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.y, Mathf.Min(b.y, c.y)))), y1 = Mathf.Min(h - 1, Mathf.CeilToInt(Mathf.Max(a.y, Mathf.Max(b.y, c.y))));
-        for (int y = y0; y <= y1; y++)
-            for (int x = x0; x <= x1; x++)
-            {
-                float px = x + 0.5f, py = y + 0.5f;
-                float w0 = ((b.x - px) * (c.y - py) - (c.x - px) * (b.y - py)) / area;
-                float w1 = ((c.x - px) * (a.y - py) - (a.x - px) * (c.y - py)) / area;
-                float w2 = 1f - w0 - w1;
-                if (w0 >= 0f && w1 >= 0f && w2 >= 0f) texel(y * w + x, w0, w1, w2);
-            }
     }
 
     // The fill alpha applies on transparent submeshes; opaque ones are painted at full alpha.

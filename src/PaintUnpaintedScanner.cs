@@ -61,18 +61,8 @@ public class PaintUnpaintedScanner : MonoBehaviour
         Vector2 a = new Vector2(ua.x * w, ua.y * h), b = new Vector2(ub.x * w, ub.y * h), c = new Vector2(uc.x * w, uc.y * h);
         Vector2 m = (a + b + c) / 3f;
         if (mask[Mathf.Clamp((int)m.y, 0, h - 1) * w + Mathf.Clamp((int)m.x, 0, w - 1)]) return true;
-        float area = (b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y);
-        if (Mathf.Abs(area) < 1e-12f) return false;
-        int x0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.x, Mathf.Min(b.x, c.x)))), x1 = Mathf.Min(w - 1, Mathf.CeilToInt(Mathf.Max(a.x, Mathf.Max(b.x, c.x))));
-        int y0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.y, Mathf.Min(b.y, c.y)))), y1 = Mathf.Min(h - 1, Mathf.CeilToInt(Mathf.Max(a.y, Mathf.Max(b.y, c.y))));
-        for (int y = y0; y <= y1; y++)
-            for (int x = x0; x <= x1; x++)
-            {
-                float px = x + 0.5f, py = y + 0.5f;
-                float w0 = ((b.x - px) * (c.y - py) - (c.x - px) * (b.y - py)) / area;
-                float w1 = ((c.x - px) * (a.y - py) - (a.x - px) * (c.y - py)) / area;
-                if (w0 >= 0f && w1 >= 0f && w0 + w1 <= 1f && mask[y * w + x]) return true;
-            }
-        return false;
+        bool hit = false;
+        MeshBakeRasterizer.ForEachTexel(ua, ub, uc, w, h, (k, w0, w1, w2) => hit |= mask[k]);
+        return hit;
     }
 }

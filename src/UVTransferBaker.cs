@@ -21,23 +21,12 @@ public class UVTransferBaker : MonoBehaviour
         var px = new Color[w * h];
         for (int t = 0; t + 2 < newM.indices.Length; t += 3)
         {
-            Vector2 a = Scale(newM.uvs[newM.indices[t]], w, h), b = Scale(newM.uvs[newM.indices[t + 1]], w, h), c = Scale(newM.uvs[newM.indices[t + 2]], w, h);
             Vector2 oa = oldM.uvs[oldM.indices[t]], ob = oldM.uvs[oldM.indices[t + 1]], oc = oldM.uvs[oldM.indices[t + 2]];
-            float area = (b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y);
-            if (Mathf.Abs(area) < 1e-9f) continue;
-            int x0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.x, Mathf.Min(b.x, c.x)))), x1 = Mathf.Min(w - 1, Mathf.CeilToInt(Mathf.Max(a.x, Mathf.Max(b.x, c.x))));
-            int y0 = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(a.y, Mathf.Min(b.y, c.y)))), y1 = Mathf.Min(h - 1, Mathf.CeilToInt(Mathf.Max(a.y, Mathf.Max(b.y, c.y))));
-            for (int y = y0; y <= y1; y++)
-                for (int x = x0; x <= x1; x++)
-                {
-                    Vector2 p = new Vector2(x + 0.5f, y + 0.5f);
-                    float w0 = ((b.x - p.x) * (c.y - p.y) - (c.x - p.x) * (b.y - p.y)) / area;
-                    float w1 = ((c.x - p.x) * (a.y - p.y) - (a.x - p.x) * (c.y - p.y)) / area;
-                    float w2 = 1f - w0 - w1;
-                    if (w0 < -1e-4f || w1 < -1e-4f || w2 < -1e-4f) continue;
-                    Vector2 o = oa * w0 + ob * w1 + oc * w2;
-                    px[y * w + x] = painted.GetPixelBilinear(o.x, o.y);
-                }
+            MeshBakeRasterizer.ForEachTexel(newM.uvs[newM.indices[t]], newM.uvs[newM.indices[t + 1]], newM.uvs[newM.indices[t + 2]], w, h, (k, w0, w1, w2) =>
+            {
+                Vector2 o = oa * w0 + ob * w1 + oc * w2;
+                px[k] = painted.GetPixelBilinear(o.x, o.y);
+            });
         }
         Object.Destroy(painted);
         var tex = new Texture2D(w, h, TextureFormat.RGBA32, false);
@@ -46,8 +35,6 @@ public class UVTransferBaker : MonoBehaviour
         dbg = "ok";
         return tex;
     }
-
-    static Vector2 Scale(Vector2 uv, int w, int h) { return new Vector2(uv.x * w, uv.y * h); }
 
     public int AddTransferLayer(Texture2D tex)
     {
