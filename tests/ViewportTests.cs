@@ -94,7 +94,9 @@ public class ViewportTests : IDisposable
     [Fact]
     public void BucketTapFillsTheComponentUnderThePointerButNotWhileOrbitingOrOverUI()
     {
+        tools.SelectRegionFill();
         tools.SelectBucket();
+        Assert.False(tools.regionFillTool.regionActive);
 
         // Alt held: the press orbits the camera instead.
         Keyboard.current.SetKey(Key.LeftAlt, true);

@@ -299,6 +299,7 @@ public class ToolsPanel : MonoBehaviour
         if (textDecalTool != null) textDecalTool.SetActive(false);
         if (decalManager != null) decalManager.SetBrushMode(false);
         if (bucketTool != null) bucketTool.SetActive(true);
+        if (regionFillTool != null) regionFillTool.SetActive(false);
         if (seedFillTool != null) seedFillTool.SetActive(false);
         if (connectedSelectTool != null) connectedSelectTool.SetActive(false);
         SyncSegmented(ToolBucket);
