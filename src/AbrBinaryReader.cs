@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 /// <summary>Big-endian reader over the bytes of a Photoshop (PSD/ABR) file.</summary>
@@ -55,5 +56,16 @@ public class AbrBinaryReader
         int v = (data[pos] << 24) | (data[pos + 1] << 16) | (data[pos + 2] << 8) | data[pos + 3];
         pos += 4;
         return v;
+    }
+
+    /// <summary>Decodes PackBits runs from the current position up to end into dst from offset.</summary>
+    public void UnpackBits(byte[] dst, int offset, int end)
+    {
+        while (pos < end)
+        {
+            int n = (sbyte)data[pos++];
+            if (n >= 0) { Array.Copy(data, pos, dst, offset, n + 1); pos += n + 1; offset += n + 1; }
+            else if (n > -128) { byte b = data[pos++]; for (int k = 0; k < 1 - n; k++) dst[offset++] = b; }
+        }
     }
 }

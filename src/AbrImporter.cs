@@ -88,16 +88,7 @@ public class AbrImporter : MonoBehaviour
         {
             var counts = new int[h];
             for (int y = 0; y < h; y++) counts[y] = r.ReadUInt16();
-            for (int y = 0; y < h; y++)
-            {
-                int end = r.Position + counts[y], o = y * w;
-                while (r.Position < end)
-                {
-                    int n = (sbyte)r.ReadByte();
-                    if (n >= 0) for (int k = 0; k <= n; k++) cov[o++] = r.ReadByte();
-                    else if (n > -128) { byte b = r.ReadByte(); for (int k = 0; k < 1 - n; k++) cov[o++] = b; }
-                }
-            }
+            for (int y = 0; y < h; y++) r.UnpackBits(cov, y * w, r.Position + counts[y]);
         }
         var px = new Color32[w * h];
         for (int i = 0; i < px.Length; i++) px[i] = new Color32(255, 255, 255, cov[(h - 1 - i / w) * w + i % w]);

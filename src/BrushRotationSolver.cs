@@ -11,6 +11,10 @@ public class BrushRotationSolver : MonoBehaviour
     public float worldUnitsPerUV;
     public int paintTexWidth;
     public int paintTexHeight;
+    Mesh cachedMesh;
+    int[] tris;
+    Vector3[] v;
+    Vector2[] uv;
 
     // At each paint event (left button held while XDPaint's input paints, over the painted model)
     // caches the hit triangle's surface up, world units per UV unit and paint texture size.
@@ -25,9 +29,13 @@ public class BrushRotationSolver : MonoBehaviour
         var mf = hit.collider.GetComponent<MeshFilter>();
         Mesh mesh = mf != null ? mf.sharedMesh : null;
         if (mesh == null) return;
-        int[] tris = mesh.triangles;
-        Vector3[] v = mesh.vertices;
-        Vector2[] uv = mesh.uv;
+        if (mesh != cachedMesh)
+        {
+            cachedMesh = mesh;
+            tris = mesh.triangles;
+            v = mesh.vertices;
+            uv = mesh.uv;
+        }
         int t = hit.triangleIndex * 3;
         if (t < 0 || t + 2 >= tris.Length || uv.Length != v.Length) return;
         Transform tr = hit.collider.transform;
@@ -42,13 +50,12 @@ public class BrushRotationSolver : MonoBehaviour
         Vector3 up = Vector3.up - Vector3.Dot(Vector3.up, n) * n;
         if (up.sqrMagnitude < 1e-4f) up = Vector3.forward - Vector3.Dot(Vector3.forward, n) * n;
         surfaceUp = up.normalized;
-        foreach (var pm in paintEngine.activePaintManagers)
-            if (pm != null && pm.Initialized && pm.ObjectForPainting == hit.collider.gameObject && pm.Material.SourceTexture != null)
-            {
-                paintTexWidth = pm.Material.SourceTexture.width;
-                paintTexHeight = pm.Material.SourceTexture.height;
-                break;
-            }
+        var pm = paintEngine.GetPaintManagerByIndex(paintEngine.FindManagerIndex(hit.collider.gameObject, -1, true));
+        if (pm != null && pm.Material.SourceTexture != null)
+        {
+            paintTexWidth = pm.Material.SourceTexture.width;
+            paintTexHeight = pm.Material.SourceTexture.height;
+        }
         hasValidData = true;
     }
 

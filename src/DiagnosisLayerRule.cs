@@ -24,10 +24,7 @@ public static class DiagnosisLayerRule
         if (index < 0) return false;
         Reveal(layers, index);
         // The fills paint into the active layer, so the Diagnosis layer becomes the active one.
-        var engine = UnityEngine.Object.FindObjectOfType<PaintEngine>();
-        if (engine != null)
-            foreach (var pm in engine.activePaintManagers)
-                if (pm != null && pm.Initialized) pm.LayersController.SetActiveLayer(index);
+        layers.SetActiveLayer(index);
         return layers.GetActiveLayerIndex() == index;
     }
 }

@@ -51,7 +51,7 @@ public static class FastObjImporter
             string texPath;
             materials[s] = ModelImporter.NewMaterial(sections[s].name);
             if (textures != null && sections[s].material != null && textures.TryGetValue(sections[s].material, out texPath))
-                materials[s].mainTexture = ModelImporter.LoadTexture(texPath);
+                materials[s].mainTexture = ImageFileLoader.Load(texPath);
         }
         if (normals != null) mesh.normals = normals; else mesh.RecalculateNormals();
         mesh.RecalculateBounds();

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using UnityEngine;
 
@@ -53,39 +54,34 @@ public static class ImageFileLoader
     // RGB or Grayscale at 8, 16 or 32 bits, raw or PackBits, with an optional alpha channel.
     static DecodedImage ReadPsd(byte[] d)
     {
-        var h = PsdHeader.Read(new AbrBinaryReader(d));
+        var rd = new AbrBinaryReader(d);
+        var h = PsdHeader.Read(rd);
         if (!h.ok) return DecodedImage.Fail(h.error);
         if (h.colourMode != PsdHeader.ModeRgb && h.colourMode != PsdHeader.ModeGrayscale)
             return DecodedImage.Fail(PsdMessages.UnsupportedMode(h.colourMode, null));
-        int pos = PsdHeader.HeaderBytes;
+        rd.Seek(PsdHeader.HeaderBytes);
         try
         {
-            for (int s = 0; s < 3; s++) pos += 4 + BE(d, pos, 4);
-            int compression = BE(d, pos, 2), w = h.columns, rows = h.rows, bpc = h.depth / 8;
-            pos += 2;
+            for (int s = 0; s < 3; s++) rd.Skip(rd.ReadInt32());
+            int compression = rd.ReadUInt16(), w = h.columns, rows = h.rows, bpc = h.depth / 8;
             int colour = h.colourMode == PsdHeader.ModeRgb ? 3 : 1, used = Math.Min(h.channels, colour + 1);
             if (h.channels < colour) return DecodedImage.Fail(PsdMessages.Damaged("This Photoshop image has too few colour channels for its mode.")
                 + "\n\nDetails: channel count " + h.channels + " at byte 12.");
             if (compression > 1) return DecodedImage.Fail("This Photoshop image uses a compression that cannot be opened. Save it again with "
-                + "Maximize Compatibility on, or export it as a PNG.\n\nDetails: compression " + compression + " at byte " + (pos - 2) + ".");
+                + "Maximize Compatibility on, or export it as a PNG.\n\nDetails: compression " + compression + " at byte " + (rd.Position - 2) + ".");
             int rowBytes = w * bpc;
             var planes = new byte[used][];
-            int counts = pos;
-            if (compression == 1) pos += h.channels * rows * 2;
+            var counts = new AbrBinaryReader(d);
+            counts.Seek(rd.Position);
+            if (compression == 1) rd.Skip(h.channels * rows * 2);
             for (int c = 0; c < used; c++)
             {
                 planes[c] = new byte[rowBytes * rows];
                 for (int y = 0; y < rows; y++)
                 {
-                    if (compression == 0) { Array.Copy(d, pos, planes[c], y * rowBytes, rowBytes); pos += rowBytes; continue; }
-                    int end = pos + BE(d, counts + (c * rows + y) * 2, 2), o = y * rowBytes;
-                    while (pos < end)
-                    {
-                        int n = (sbyte)d[pos++];
-                        if (n >= 0) { Array.Copy(d, pos, planes[c], o, n + 1); pos += n + 1; o += n + 1; }
-                        else if (n > -128) { byte b = d[pos++]; for (int k = 0; k < 1 - n; k++) planes[c][o++] = b; }
-                    }
-                    if (pos > d.Length) throw new IndexOutOfRangeException();
+                    if (compression == 0) { Array.Copy(d, rd.Position, planes[c], y * rowBytes, rowBytes); rd.Skip(rowBytes); continue; }
+                    rd.UnpackBits(planes[c], y * rowBytes, rd.Position + counts.ReadUInt16());
+                    if (rd.Position > d.Length) throw new IndexOutOfRangeException();
                 }
             }
             var px = new Color32[w * rows];
@@ -98,20 +94,13 @@ public static class ImageFileLoader
         }
         catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException)
         {
-            return DecodedImage.Fail(PsdMessages.Truncated("image data") + PsdMessages.Detail(Math.Min(pos, d.Length), d.Length));
+            return DecodedImage.Fail(PsdMessages.Truncated("image data") + PsdMessages.Detail(Math.Min(rd.Position, d.Length), d.Length));
         }
-    }
-
-    static int BE(byte[] d, int p, int n)
-    {
-        int v = 0;
-        for (int i = 0; i < n; i++) v = (v << 8) | d[p + i];
-        return v;
     }
 
     static byte Sample(byte[] plane, int i, int bpc)
     {
-        if (bpc == 4) return (byte)Mathf.RoundToInt(Mathf.Clamp01(BitConverter.Int32BitsToSingle(BE(plane, i * 4, 4))) * 255f);
+        if (bpc == 4) return (byte)Mathf.RoundToInt(Mathf.Clamp01(BinaryPrimitives.ReadSingleBigEndian(plane.AsSpan(i * 4))) * 255f);
         return plane[i * bpc];
     }
 }

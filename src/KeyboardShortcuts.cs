@@ -18,22 +18,22 @@ public class KeyboardShortcuts : MonoBehaviour
     public StatusBarController statusBar;
     public FeatureSearchWindow featureSearch;
 
-    // Same order as the tool dock's undo button: mask, ghost, orientation, then paint.
+    ToolsPanel toolsPanel;
+
+    // The tool dock's undo/redo, so both keep one order: mask, ghost, orientation, then paint.
+    ToolsPanel Tools()
+    {
+        if (toolsPanel == null) toolsPanel = FindObjectOfType<ToolsPanel>(true);
+        return toolsPanel;
+    }
+
     public void Undo()
     {
-        if (paintMask != null && paintMask.TryUndo()) return;
-        if (ghostTool != null && ghostTool.TryUndo()) return;
-        if (meshOrientation != null && meshOrientation.TryUndo()) return;
-        if (transparencyHistory != null) transparencyHistory.StepUndoWithPaint();
-        if (paintEngine != null) paintEngine.Undo();
+        if (Tools() != null) toolsPanel.OnUndo();
     }
 
     public void Redo()
     {
-        if (paintMask != null && paintMask.TryRedo()) return;
-        if (ghostTool != null && ghostTool.TryRedo()) return;
-        if (meshOrientation != null && meshOrientation.TryRedo()) return;
-        if (paintEngine != null) paintEngine.Redo();
-        if (transparencyHistory != null) transparencyHistory.StepRedoWithPaint();
+        if (Tools() != null) toolsPanel.OnRedo();
     }
 }

@@ -45,18 +45,31 @@ public class LayerManager : MonoBehaviour
         var layer = LayerOf(pm, layerIndex);
         if (layer == null || image == null) return;
         var before = (Color[])layer.Pixels.Clone();
+        CopyImage(image, layer);
+        Commit(pm, layer, before);
+    }
+
+    // Copies image into layer.Pixels, resampled bilinearly when the sizes differ.
+    public static void CopyImage(Texture2D image, Layer layer)
+    {
         var px = layer.Pixels;
         if (image.width == layer.Width && image.height == layer.Height) Array.Copy(image.GetPixels(), px, px.Length);
         else
             for (int y = 0, i = 0; y < layer.Height; y++)
                 for (int x = 0; x < layer.Width; x++, i++)
                     px[i] = image.GetPixelBilinear((x + 0.5f) / layer.Width, (y + 0.5f) / layer.Height);
-        Commit(pm, layer, before);
     }
 
     public void SetLayerBlendingMode(int layerIndex, BlendingMode mode)
     {
         ForEachLayer(layerIndex, (pm, layer) => layer.BlendingMode = mode);
+    }
+
+    public void SetActiveLayer(int layerIndex)
+    {
+        if (paintEngine == null) return;
+        foreach (var pm in paintEngine.activePaintManagers)
+            if (pm != null && pm.Initialized) pm.LayersController.SetActiveLayer(layerIndex);
     }
 
     public void SetLayerVisible(int layerIndex, bool visible)
@@ -158,7 +171,7 @@ public class LayerManager : MonoBehaviour
         for (int s = 0; s < trianglesPerSubmesh.Length; s++)
         {
             List<int> tris = trianglesPerSubmesh[s];
-            int positional = FindManager(renderer, s);
+            int positional = paintEngine.FindManagerIndex(renderer.gameObject, s, true);
             var pm = positional >= 0 ? paintEngine.activePaintManagers[positional] : null;
             var layer = pm != null ? pm.LayersController.ActiveLayer as Layer : null;
             if (tris == null || tris.Count < 3 || layer == null) continue;
@@ -219,15 +232,6 @@ public class LayerManager : MonoBehaviour
     {
         c.a *= opacity == null || opacity.IsSubmeshTransparent(positional) ? alpha : 1f;
         return c;
-    }
-
-    private int FindManager(Renderer renderer, int submesh)
-    {
-        var list = paintEngine.activePaintManagers;
-        for (int i = 0; i < list.Count; i++)
-            if (list[i] != null && list[i].Initialized && list[i].ObjectForPainting == renderer.gameObject && list[i].SubMesh == submesh)
-                return i;
-        return -1;
     }
 
     private static void Commit(PaintManager pm, Layer layer, Color[] before)

@@ -63,14 +63,6 @@ public class ModelImporter : MonoBehaviour
         return mat;
     }
 
-    public static Texture2D LoadTexture(string path)
-    {
-        var tex = new Texture2D(2, 2);
-        if (!tex.LoadImage(File.ReadAllBytes(path))) return null;
-        tex.name = Path.GetFileNameWithoutExtension(path);
-        return tex;
-    }
-
     /// <summary>A root named after the model with one child holding the mesh, its materials and optionally a collider.</summary>
     public static GameObject BuildModel(string name, Mesh mesh, Material[] materials, bool addCollider)
     {

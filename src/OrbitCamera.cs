@@ -29,6 +29,11 @@ public class OrbitCamera : MonoBehaviour
     void Update()
     {
         Navigate();
+        StepRecenter();
+    }
+
+    void StepRecenter()
+    {
         if (!isRecentering) return;
         animTime += Time.deltaTime;
         float t = animDuration > 0f ? Mathf.Clamp01(animTime / animDuration) : 1f;
@@ -114,7 +119,7 @@ public class OrbitCamera : MonoBehaviour
         animTime = 0f;
         animDuration = duration;
         isRecentering = true;
-        if (duration <= 0f) Update();
+        if (duration <= 0f) StepRecenter();
     }
 
     void Apply()

@@ -161,13 +161,25 @@ public class PaintEngine : MonoBehaviour
         return SharedMesh(pm.ObjectForPainting.GetComponent<Renderer>());
     }
 
+    // Index of the first manager painting obj's submesh (any submesh when below 0), optionally only an initialized one; else -1.
+    public int FindManagerIndex(GameObject obj, int submesh, bool initializedOnly)
+    {
+        for (int i = 0; i < activePaintManagers.Count; i++)
+        {
+            var pm = activePaintManagers[i];
+            if (pm != null && (!initializedOnly || pm.Initialized) && pm.ObjectForPainting == obj && (submesh < 0 || pm.SubMesh == submesh))
+                return i;
+        }
+        return -1;
+    }
+
     public Texture GetActiveBrushTexture()
     {
         var pm = GetPaintManagerByIndex(0);
         return pm != null && pm.Initialized ? pm.Brush.SourceTexture : null;
     }
 
-    private static Mesh SharedMesh(Renderer r)
+    internal static Mesh SharedMesh(Renderer r)
     {
         if (r == null) return null;
         var smr = r as SkinnedMeshRenderer;

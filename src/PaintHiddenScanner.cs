@@ -70,7 +70,7 @@ public class PaintHiddenScanner : MonoBehaviour
     {
         int total = 0, done = 0, marked = 0;
         foreach (var t in targets)
-            for (int s = 0; s < t.mesh.subMeshCount; s++) total += t.mesh.GetTriangles(s).Length / 3;
+            for (int s = 0; s < t.mesh.subMeshCount; s++) total += (int)t.mesh.GetIndexCount(s) / 3;
         say(label + ": checking " + total + " polygons - press the button again to cancel.");
         yield return null;
         foreach (var t in targets)

@@ -16,9 +16,7 @@ public class PaintTexelDensityScanner : MonoBehaviour
     public static PaintManager ManagerFor(PaintEngine engine, Renderer rend, int submesh)
     {
         if (engine == null || engine.activePaintManagers == null || rend == null) return null;
-        foreach (var pm in engine.activePaintManagers)
-            if (pm != null && pm.ObjectForPainting == rend.gameObject && pm.SubMesh == submesh) return pm;
-        return null;
+        return engine.GetPaintManagerByIndex(engine.FindManagerIndex(rend.gameObject, submesh, false));
     }
 
     // Texels per world unit for every triangle, sorted into eight bands on a log scale.

@@ -164,10 +164,7 @@ public class ProjectManager : MonoBehaviour
                 layer.Enabled = info.visible;
                 var tex = ImageFileLoader.Load(Path.Combine(folder, LayerFile(i, s)));
                 if (tex == null) continue;
-                if (tex.width == layer.Width && tex.height == layer.Height) System.Array.Copy(tex.GetPixels(), layer.Pixels, layer.Pixels.Length);
-                else for (int y = 0, k = 0; y < layer.Height; y++)
-                    for (int x = 0; x < layer.Width; x++, k++)
-                        layer.Pixels[k] = tex.GetPixelBilinear((x + 0.5f) / layer.Width, (y + 0.5f) / layer.Height);
+                LayerManager.CopyImage(tex, layer);
                 Destroy(tex);
                 layer.Apply();
             }

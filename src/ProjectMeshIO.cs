@@ -73,36 +73,23 @@ public static class ProjectMeshIO
         var root = new GameObject(name);
         for (int i = 0; i < objPaths.Count; i++)
         {
-            CWFastOBJBridge.MeshData data;
             string error;
-            if (!CWFastOBJBridge.TryLoad(objPaths[i], out data, out error))
+            var model = FastObjImporter.Load(objPaths[i], flipX ? FastObjImporter.AxisConversion.FlipX : FastObjImporter.AxisConversion.None, false, false, out error);
+            if (model == null)
             {
                 Debug.LogWarning("[ProjectMeshIO] " + objPaths[i] + ": " + error);
                 UnityEngine.Object.Destroy(root);
                 return null;
             }
-            var idx = data.indices;
-            if (flipX)
-            {
-                for (int k = 0; k < data.positions.Length; k++) data.positions[k].x = -data.positions[k].x;
-                if (data.hasNormals) for (int k = 0; k < data.normals.Length; k++) data.normals[k].x = -data.normals[k].x;
-                for (int k = 0; k + 2 < idx.Length; k += 3) { int t = idx[k + 1]; idx[k + 1] = idx[k + 2]; idx[k + 2] = t; }
-            }
-            var mesh = new Mesh { name = mtlNames != null && i < mtlNames.Count ? mtlNames[i] : Path.GetFileNameWithoutExtension(objPaths[i]) };
-            if (data.positions.Length > 65535) mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
-            mesh.vertices = data.positions;
-            if (data.hasUvs) mesh.uv = data.uvs;
-            if (data.hasNormals) mesh.normals = data.normals;
-            mesh.triangles = idx;
-            if (!data.hasNormals) mesh.RecalculateNormals();
-            mesh.RecalculateBounds();
-            var child = new GameObject(mesh.name);
+            var filter = model.GetComponentInChildren<MeshFilter>();
+            var child = filter.gameObject;
             child.transform.SetParent(root.transform, false);
-            child.AddComponent<MeshFilter>().sharedMesh = mesh;
-            var mat = ModelImporter.NewMaterial(mesh.name);
+            UnityEngine.Object.Destroy(model);
+            child.name = filter.sharedMesh.name = mtlNames != null && i < mtlNames.Count ? mtlNames[i] : Path.GetFileNameWithoutExtension(objPaths[i]);
+            var mat = child.GetComponent<MeshRenderer>().sharedMaterial;
+            mat.name = child.name;
             var tex = ImageFileLoader.Load(Path.ChangeExtension(objPaths[i], ".png"));
             if (tex != null) mat.mainTexture = tex;
-            child.AddComponent<MeshRenderer>().sharedMaterial = mat;
         }
         return root;
     }

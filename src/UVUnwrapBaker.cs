@@ -55,23 +55,24 @@ public class UVUnwrapBaker : MonoBehaviour
         jobs = new List<Job>();
         var model = appManager != null && appManager.modelImporter != null ? appManager.modelImporter.currentModel : null;
         int res = resolution > 0 ? resolution : AutoResolution();
-        if (model != null)
-            foreach (var r in model.GetComponentsInChildren<Renderer>(true))
+        if (model != null && paintEngine != null)
+            foreach (var pm in paintEngine.activePaintManagers)
             {
-                Mesh src = snapshotFromRenderers ? SkinnedMeshSnapshot.MeshFor(r) : SharedMesh(r);
+                var r = pm != null && pm.ObjectForPainting != null ? pm.ObjectForPainting.GetComponent<Renderer>() : null;
+                Mesh src = r == null ? null : snapshotFromRenderers ? SkinnedMeshSnapshot.MeshFor(r) : PaintEngine.SharedMesh(r);
                 if (src == null) continue;
                 var mats = r.sharedMaterials;
-                for (int s = 0; s < src.subMeshCount; s++)
-                    jobs.Add(new Job
+                int s = pm.SubMesh;
+                jobs.Add(new Job
+                {
+                    result = new Result
                     {
-                        result = new Result
-                        {
-                            sourceMesh = src, sourceSubmeshIndex = s, resolution = res,
-                            toRootLocal = model.transform.worldToLocalMatrix * r.transform.localToWorldMatrix,
-                            baseName = mats != null && s < mats.Length && mats[s] != null ? mats[s].name : src.name
-                        },
-                        verts = src.vertices, normals = src.normals, tris = src.GetTriangles(s)
-                    });
+                        sourceMesh = src, sourceSubmeshIndex = s, resolution = res,
+                        toRootLocal = model.transform.worldToLocalMatrix * r.transform.localToWorldMatrix,
+                        baseName = mats != null && s < mats.Length && mats[s] != null ? mats[s].name : src.name
+                    },
+                    verts = src.vertices, normals = src.normals, tris = src.GetTriangles(s)
+                });
             }
         isRunning = true;
         float pad = padding / (float)res;
@@ -126,14 +127,6 @@ public class UVUnwrapBaker : MonoBehaviour
         var pm = paintEngine != null ? paintEngine.GetPaintManagerByIndex(0) : null;
         var layer = pm != null && pm.Initialized ? pm.LayersController.ActiveLayer as XDPaint.Core.Layers.Layer : null;
         return layer != null ? layer.Width : 1024;
-    }
-
-    static Mesh SharedMesh(Renderer r)
-    {
-        var smr = r as SkinnedMeshRenderer;
-        if (smr != null) return smr.sharedMesh;
-        var mf = r.GetComponent<MeshFilter>();
-        return mf != null ? mf.sharedMesh : null;
     }
 
     // Worker: null when every job has its layout, else the failure text.

@@ -44,9 +44,7 @@ public class WireframeOverlay : MonoBehaviour
         {
             if (pm == null || pm.ObjectForPainting == null) continue;
             if (model == null) model = pm.ObjectForPainting;
-            var filter = pm.ObjectForPainting.GetComponent<MeshFilter>();
-            var skinned = pm.ObjectForPainting.GetComponent<SkinnedMeshRenderer>();
-            Mesh mesh = filter != null ? filter.sharedMesh : skinned != null ? skinned.sharedMesh : null;
+            Mesh mesh = PaintEngine.SharedMesh(pm.ObjectForPainting.GetComponent<Renderer>());
             if (mesh != null && pm.SubMesh < mesh.subMeshCount) n += (int)mesh.GetIndexCount(pm.SubMesh) / 3;
         }
         return n;

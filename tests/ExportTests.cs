@@ -5,6 +5,7 @@ using System.Linq;
 using MechaPaint.AssetForge;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // A quad OBJ with two submeshes (Hull: lower-right triangle, Visor: upper-left), loaded through
 // AppManager at 8x8, Hull filled red; the exporters wired as TestSceneSetup wires them.
@@ -27,17 +28,9 @@ public class ExportTests : IDisposable
         Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
         EngineHost.Reset();
         var go = new GameObject("backend");
-        var engine = go.AddComponent<PaintEngine>();
-        engine.undoJournal = go.AddComponent<UndoJournal>();
-        layers = go.AddComponent<LayerManager>();
-        layers.Initialize(engine);
+        app = App(go, 8, out PaintEngine engine, out layers);
         exporter = go.AddComponent<TextureExporter>();
-        app = go.AddComponent<AppManager>();
-        app.modelImporter = go.AddComponent<ModelImporter>();
-        app.paintEngine = engine;
         app.textureExporter = exporter;
-        app.defaultResolution = 8;
-        app.LateInit();
         var link = go.AddComponent<TextureExportLink>();
         dirty = go.AddComponent<ExportDirtyTracker>();
         dirty.paintEngine = engine;
@@ -85,14 +78,9 @@ public class ExportTests : IDisposable
     void Fill(int submesh, Color c)
     {
         var filter = app.modelImporter.currentModel.GetComponentInChildren<MeshFilter>();
-        var tris = new List<int>[2];
-        tris[submesh] = new List<int>(filter.sharedMesh.GetTriangles(submesh));
-        layers.FillComponentSolid(filter.GetComponent<MeshRenderer>(), filter.sharedMesh, tris, c, null, 1f, false);
+        TestScene.Fill(layers, filter.GetComponent<MeshRenderer>(), filter.sharedMesh, submesh, c);
         EngineHost.Step();
     }
-
-    // The file dialog's answer, as a person would type it.
-    static void Answer(string line) { Console.SetIn(new StringReader(line + "\n")); }
 
     string[] Pngs() { return Directory.GetFiles(dir, "*.png").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray(); }
 

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UIElements;
 using XDPaint.Core.Layers;
 using Xunit;
+using static TestScene;
 
 // The project, UV rebuild and texture library jobs, with the backend wired as TestSceneSetup wires it.
 public class FilesTests : IDisposable
@@ -23,15 +24,7 @@ public class FilesTests : IDisposable
         Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
         EngineHost.Reset();
         go = new GameObject("backend");
-        engine = go.AddComponent<PaintEngine>();
-        engine.undoJournal = go.AddComponent<UndoJournal>();
-        layers = go.AddComponent<LayerManager>();
-        layers.Initialize(engine);
-        app = go.AddComponent<AppManager>();
-        app.modelImporter = go.AddComponent<ModelImporter>();
-        app.paintEngine = engine;
-        app.defaultResolution = 64;
-        app.LateInit();
+        app = App(go, 64, out engine, out layers);
     }
 
     public void Dispose()
@@ -40,8 +33,6 @@ public class FilesTests : IDisposable
         Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
         Directory.Delete(dir, true);
     }
-
-    static void Answer(string line) { Console.SetIn(new StringReader(line + "\n")); }
 
     // Paints the listed triangles of one submesh of the current model.
     void Fill(int submesh, int submeshCount, int[] tris, Color c)
@@ -145,6 +136,11 @@ public class FilesTests : IDisposable
         Vector3[] oldVerts = oldMesh.vertices;
         // The first triangle covers the lower-right half of the texture, which every face's first triangle shares.
         Fill(0, 2, new[] { oldTris[0], oldTris[1], oldTris[2] }, Color.red);
+        // An overlay object under the model's renderer (as the Diagnosis overlay adds) is no paint part.
+        var overlay = new GameObject("DiagnosisOverlay");
+        overlay.transform.SetParent(engine.activePaintManagers[0].ObjectForPainting.transform, false);
+        overlay.AddComponent<MeshFilter>().sharedMesh = oldMesh;
+        overlay.AddComponent<MeshRenderer>();
         Answer(Path.Combine(dir, "Cube_uv"));
         controller.BeginFlow();
         RunUntilDone(baker);

@@ -17,15 +17,8 @@ public class ModelLoadingTests : IDisposable
     {
         EngineHost.Reset();
         Directory.CreateDirectory(dir);
-        var backend = new GameObject("App");
-        importer = backend.AddComponent<ModelImporter>();
-        engine = backend.AddComponent<PaintEngine>();
-        engine.undoJournal = backend.AddComponent<UndoJournal>();
-        app = backend.AddComponent<AppManager>();
-        app.modelImporter = importer;
-        app.paintEngine = engine;
-        app.defaultResolution = 16;
-        app.LateInit();
+        app = TestScene.App(new GameObject("App"), 16, out engine, out _);
+        importer = app.modelImporter;
         Application.logMessageReceived += OnLog;
     }
 

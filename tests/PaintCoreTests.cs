@@ -15,11 +15,7 @@ public class PaintCoreTests
     void Setup()
     {
         EngineHost.Reset();
-        var backend = new GameObject("backend");
-        engine = backend.AddComponent<PaintEngine>();
-        engine.undoJournal = backend.AddComponent<UndoJournal>();
-        layers = backend.AddComponent<LayerManager>();
-        layers.Initialize(engine);
+        layers = TestScene.Paint(new GameObject("backend"), out engine);
         var model = new GameObject("model");
         mesh = new Mesh();
         mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0) };
@@ -33,12 +29,7 @@ public class PaintCoreTests
         EngineHost.Step();
     }
 
-    void Fill(int submesh, Color c, bool seamFix = false)
-    {
-        var tris = new List<int>[2];
-        tris[submesh] = new List<int>(mesh.GetTriangles(submesh));
-        layers.FillComponentSolid(renderer, mesh, tris, c, null, 1f, seamFix);
-    }
+    void Fill(int submesh, Color c, bool seamFix = false) => TestScene.Fill(layers, renderer, mesh, submesh, c, seamFix);
 
     Color Texel(int submesh, int x, int y)
     {

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UIElements;
 using XDPaint.Core;
 using Xunit;
+using static TestScene;
 
 // The panels in the running program: TestSceneSetup started, then clicks and values sent to the
 // document's elements.
@@ -37,7 +38,6 @@ public class PanelsTests : IDisposable
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
     T Q<T>(string name) where T : VisualElement => root.Q<T>(name);
     void Click(string name) => PanelInput.Click(root.Q(name));
-    static void Answer(string line) => Console.SetIn(new StringReader(line + "\n"));
 
     // Controllers of the tools panel whose on/off flag is set.
     static string[] ControllersOn(ToolsPanel tools) => typeof(ToolsPanel).GetFields()

@@ -13,7 +13,7 @@ namespace UnityEngine
     using UnityEngine.Rendering;
 
     public enum MeshTopology { Triangles = 0 }
-    public enum PrimitiveType { Sphere = 0, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Quad = 5 }
 
     public sealed class Mesh : Object
     {
@@ -268,56 +268,15 @@ namespace UnityEngine
 
     internal static class Primitives
     {
+        // Only the unit quad is used: centred at the origin in the XY plane, front facing -Z as Unity winds it (clockwise seen from the front).
         public static Mesh Build(PrimitiveType type)
         {
             var m = new Mesh { name = type.ToString() };
-            var v = new List<Vector3>(); var n = new List<Vector3>(); var uv = new List<Vector2>(); var t = new List<int>();
-            switch (type)
-            {
-                case PrimitiveType.Quad:
-                    Face(v, n, uv, t, Vector3.zero, Vector3.right, Vector3.up);
-                    break;
-                case PrimitiveType.Plane:
-                    Face(v, n, uv, t, Vector3.zero, Vector3.right * 10f, Vector3.forward * 10f);
-                    break;
-                case PrimitiveType.Cube:
-                    Vector3[] dirs = { Vector3.forward, Vector3.back, Vector3.up, Vector3.down, Vector3.right, Vector3.left };
-                    foreach (var d in dirs)
-                    {
-                        Vector3 up = Mathf.Abs(d.y) > 0.5f ? Vector3.forward : Vector3.up;
-                        Face(v, n, uv, t, d * 0.5f, Vector3.Cross(d, up), up);
-                    }
-                    break;
-                default:
-                    const int seg = 24, rings = 16;
-                    for (int r = 0; r <= rings; r++)
-                        for (int s = 0; s <= seg; s++)
-                        {
-                            float th = Mathf.PI * r / rings, ph = 2f * Mathf.PI * s / seg;
-                            var p = new Vector3(Mathf.Sin(th) * Mathf.Cos(ph), -Mathf.Cos(th), Mathf.Sin(th) * Mathf.Sin(ph));
-                            v.Add(p * 0.5f); n.Add(p); uv.Add(new Vector2((float)s / seg, (float)r / rings));
-                        }
-                    for (int r = 0; r < rings; r++)
-                        for (int s = 0; s < seg; s++)
-                        {
-                            int a = r * (seg + 1) + s, b = a + seg + 1;
-                            t.AddRange(new[] { a, b, a + 1, a + 1, b, b + 1 });
-                        }
-                    break;
-            }
-            m.SetVertices(v); m.SetNormals(n); m.SetUVs(0, uv); m.SetTriangles(t, 0);
+            m.SetVertices(new List<Vector3> { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) });
+            m.SetNormals(new List<Vector3> { Vector3.back, Vector3.back, Vector3.back, Vector3.back });
+            m.SetUVs(0, new List<Vector2> { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) });
+            m.SetTriangles(new List<int> { 0, 3, 1, 3, 0, 2 }, 0);
             return m;
-        }
-
-        // A face centred at c spanned by right/up, front side facing -(right x up) as Unity winds it (clockwise seen from the front).
-        static void Face(List<Vector3> v, List<Vector3> n, List<Vector2> uv, List<int> t, Vector3 c, Vector3 right, Vector3 up)
-        {
-            int b = v.Count;
-            Vector3 nrm = -Vector3.Cross(right, up).normalized;
-            v.Add(c - right * 0.5f - up * 0.5f); v.Add(c + right * 0.5f - up * 0.5f); v.Add(c - right * 0.5f + up * 0.5f); v.Add(c + right * 0.5f + up * 0.5f);
-            for (int i = 0; i < 4; i++) n.Add(nrm);
-            uv.Add(new Vector2(0, 0)); uv.Add(new Vector2(1, 0)); uv.Add(new Vector2(0, 1)); uv.Add(new Vector2(1, 1));
-            t.AddRange(new[] { b, b + 3, b + 1, b + 3, b, b + 2 });
         }
     }
 }

@@ -126,7 +126,6 @@ namespace UnityEngine
     internal sealed class TriangleTree
     {
         readonly Vector3[] a, e1, e2;
-        readonly int[] triIndex, tri;
         readonly int[] order;
         readonly List<Node> nodes = new List<Node>();
 
@@ -137,14 +136,14 @@ namespace UnityEngine
         {
             Vector3[] v = mesh.vertices;
             for (int i = 0; i < v.Length; i++) v[i] = m.MultiplyPoint3x4(v[i]);
-            tri = mesh.triangles;
+            int[] tri = mesh.triangles;
             int n = tri.Length / 3;
-            a = new Vector3[n]; e1 = new Vector3[n]; e2 = new Vector3[n]; triIndex = new int[n]; order = new int[n];
+            a = new Vector3[n]; e1 = new Vector3[n]; e2 = new Vector3[n]; order = new int[n];
             var cen = new Vector3[n];
             for (int i = 0; i < n; i++)
             {
                 Vector3 p0 = v[tri[i * 3]], p1 = v[tri[i * 3 + 1]], p2 = v[tri[i * 3 + 2]];
-                a[i] = p0; e1[i] = p1 - p0; e2[i] = p2 - p0; triIndex[i] = i; order[i] = i;
+                a[i] = p0; e1[i] = p1 - p0; e2[i] = p2 - p0; order[i] = i;
                 cen[i] = (p0 + p1 + p2) / 3f;
             }
             if (n > 0) Build(0, n, cen);
@@ -221,7 +220,7 @@ namespace UnityEngine
             hit.point = o + d * best;
             hit.distance = best;
             hit.normal = Vector3.Dot(n, d) > 0f ? -n : n;
-            hit.triangleIndex = triIndex[bestTri];
+            hit.triangleIndex = bestTri;
             return true;
         }
 

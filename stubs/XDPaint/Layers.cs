@@ -35,7 +35,6 @@ namespace XDPaint.Core.Layers
         public int Height { get; private set; }
         // Row-major, bottom row first, like Texture2D.GetPixels.
         public Color[] Pixels { get; private set; }
-        private Texture2D upload;
 
         public Layer(string name, int width, int height)
         {
@@ -43,7 +42,6 @@ namespace XDPaint.Core.Layers
             Width = width;
             Height = height;
             Pixels = new Color[width * height];
-            upload = new Texture2D(width, height, TextureFormat.ARGB32, false);
             RenderTexture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32);
             RenderTexture.Create();
             Apply();
@@ -52,14 +50,11 @@ namespace XDPaint.Core.Layers
         // Pushes Pixels into the layer's RenderTexture.
         public void Apply()
         {
-            upload.SetPixels(Pixels);
-            upload.Apply();
-            Graphics.Blit(upload, RenderTexture);
+            for (int i = 0; i < Pixels.Length; i++) RenderTexture.SetPx(i, Pixels[i]);
         }
 
         public void Release()
         {
-            UnityEngine.Object.Destroy(upload);
             RenderTexture.Release();
         }
     }

@@ -100,6 +100,7 @@ namespace UnityEngine.UIElements
 
         private void SendGeometryEvents()
         {
+            if (dirty.Count == 0) return;
             var queue = new Queue<VisualElement>(dirty);
             var seen = new HashSet<VisualElement>();
             dirty.Clear();
