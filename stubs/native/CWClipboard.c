@@ -1,6 +1,7 @@
 /* Stand-in for the native CWClipboard plugin (system clipboard image and file list), Linux build of
    the contract in RenderHeads.cs: a clipboard kept inside the process. Setting an image replaces a
-   file list, like a new clipboard content does. */
+   file list, like a new clipboard content does, and the host copies files (as a file manager would) with
+   int CWClipboard_SetFilePathsUtf8(const char* paths)  paths joined by '\n'; replaces an image */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -39,6 +40,16 @@ int CWClipboard_SetImageBGRA(const uint8_t *data, int width, int height)
     memcpy(copy, data, n);
     pthread_mutex_lock(&lock);
     clear(); image = copy; imageW = width; imageH = height;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
+
+int CWClipboard_SetFilePathsUtf8(const char *paths)
+{
+    char *copy = paths && *paths ? strdup(paths) : NULL;
+    if (!copy) return 0;
+    pthread_mutex_lock(&lock);
+    clear(); files = copy;
     pthread_mutex_unlock(&lock);
     return 1;
 }
