@@ -1,7 +1,11 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class AnimationTransportPanel : MonoBehaviour
+// The animation transport, toggled by the animation button.
+public class AnimationTransportPanel : ToggledWindow
 {
-    public void Initialize(UIDocument doc, ModelAnimationController modelAnimationController, AnimationPoseLocker animationPoseLocker, AnimationFileLoader animationFileLoader) { }
+    public void Initialize(UIDocument doc, ModelAnimationController modelAnimationController, AnimationPoseLocker animationPoseLocker, AnimationFileLoader animationFileLoader)
+    {
+        Bind(doc, "anim-btn", "anim-transport");
+    }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class BugReportController : MonoBehaviour
+// The bug report window, toggled by the ! button.
+public class BugReportController : ToggledWindow
 {
-    public void Initialize(UIDocument doc) { }
+    public void Initialize(UIDocument doc) { Bind(doc, "bug-report-button", "bug-report-window"); }
 }

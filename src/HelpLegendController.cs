@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class HelpLegendController : MonoBehaviour
+// The controls legend popover, toggled by the ? button.
+public class HelpLegendController : ToggledWindow
 {
-    public void Initialize(UIDocument doc) { }
+    public void Initialize(UIDocument doc) { Bind(doc, "help-button", "help-legend"); }
 }

@@ -10,5 +10,19 @@ public class HoverInfoOverlay : MonoBehaviour
     public SubmeshSelectionController submeshSelection;
     public ModeController modeController;
 
-    public void Initialize(UIDocument doc) { }
+    Label label;
+
+    public void Initialize(UIDocument doc)
+    {
+        if (doc != null && doc.rootVisualElement != null) label = doc.rootVisualElement.Q<Label>("hover-info-label");
+        Show(null);
+    }
+
+    // The Info tool's reading in the label; null hides it.
+    public void Show(string text)
+    {
+        if (label == null) return;
+        label.text = text ?? "";
+        label.style.display = text != null ? DisplayStyle.Flex : DisplayStyle.None;
+    }
 }

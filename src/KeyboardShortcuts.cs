@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UIElements;
 
 public class KeyboardShortcuts : MonoBehaviour
@@ -25,6 +26,16 @@ public class KeyboardShortcuts : MonoBehaviour
     {
         if (toolsPanel == null) toolsPanel = FindObjectOfType<ToolsPanel>(true);
         return toolsPanel;
+    }
+
+    // Ctrl/Cmd+F opens the feature search; Escape closes it.
+    void Update()
+    {
+        var kb = Keyboard.current;
+        if (kb == null || featureSearch == null) return;
+        bool cmd = kb.leftCtrlKey.isPressed || kb.rightCtrlKey.isPressed || kb.leftCommandKey.isPressed || kb.rightCommandKey.isPressed;
+        if (cmd && kb.fKey.wasPressedThisFrame) featureSearch.Open();
+        else if (featureSearch.isOpen && kb.escapeKey.wasPressedThisFrame) featureSearch.Close();
     }
 
     public void Undo()

@@ -16,6 +16,8 @@ public class MeshToolsWindowController : MonoBehaviour
         window = reload != null && reload.parent != null ? reload.parent : new VisualElement();
         window.name = "mesh-tools-window";
         if (window.parent == null) (root.Q(null, "app") ?? root).Add(window);
+        var rebuild = root.Q<Button>("mesh-tools-rebuild-uvs-btn");
+        if (rebuild != null && uvUnwrapController != null) rebuild.clicked += uvUnwrapController.BeginFlow;
         var open = root.Q<Button>("mesh-tools-btn");
         if (open != null) open.clicked += () => SetOpen(!isOpen);
         SetOpen(isOpen);

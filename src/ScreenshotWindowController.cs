@@ -1,9 +1,13 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class ScreenshotWindowController : MonoBehaviour
+// The screenshot window, toggled by the camera button.
+public class ScreenshotWindowController : ToggledWindow
 {
     public StatusBarController statusBar;
 
-    public void Initialize(UIDocument doc, ScreenshotCapture screenshotCapture, ScreenshotFrameGuide screenshotFrameGuide) { }
+    public void Initialize(UIDocument doc, ScreenshotCapture screenshotCapture, ScreenshotFrameGuide screenshotFrameGuide)
+    {
+        Bind(doc, "screenshot-btn", "screenshot-window");
+    }
 }

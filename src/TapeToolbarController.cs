@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class TapeToolbarController : MonoBehaviour
+// The masking tape toolbar, toggled by the tape button.
+public class TapeToolbarController : ToggledWindow
 {
-    public void Initialize(UIDocument doc, PaintMask paintMask, MaskPanel maskPanel) { }
+    public void Initialize(UIDocument doc, PaintMask paintMask, MaskPanel maskPanel) { Bind(doc, "tape-btn", "tape-toolbar"); }
 }

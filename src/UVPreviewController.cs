@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-public class UVPreviewController : MonoBehaviour
+// The docked UV map and texture panel, toggled by the UV button.
+public class UVPreviewController : ToggledWindow
 {
     public class PreviewPanel
     {
@@ -12,5 +13,5 @@ public class UVPreviewController : MonoBehaviour
     public CopyImageController copyImage;
     public PaintOpacityController paintOpacity;
 
-    public void Initialize(UIDocument doc, PaintEngine paintEngine, AppManager appManager) { }
+    public void Initialize(UIDocument doc, PaintEngine paintEngine, AppManager appManager) { Bind(doc, "uvmap-btn", "uv-panel"); }
 }

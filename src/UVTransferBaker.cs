@@ -17,7 +17,10 @@ public class UVTransferBaker : MonoBehaviour
         if (oldM.indices.Length != newM.indices.Length) { dbg = "the two layouts have different faces"; return null; }
         var painted = ImageFileLoader.Load(paintedPngPath);
         if (painted == null) { dbg = "painted texture: " + ImageFileLoader.LastError; return null; }
-        int w = painted.width, h = painted.height;
+        // The new layout's own colour map, written blank at the size the rebuild chose, sets the size.
+        var album = ImageFileLoader.Load(System.IO.Path.ChangeExtension(newObjPath, ".png"));
+        int w = album != null ? album.width : painted.width, h = album != null ? album.height : painted.height;
+        if (album != null) Object.Destroy(album);
         var px = new Color[w * h];
         for (int t = 0; t + 2 < newM.indices.Length; t += 3)
         {

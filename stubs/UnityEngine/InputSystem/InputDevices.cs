@@ -12,6 +12,7 @@ namespace UnityEngine.InputSystem
     {
         None,
         V,
+        F, Escape,
         LeftAlt, RightAlt, LeftCtrl, RightCtrl,
         LeftMeta, RightMeta, LeftCommand = LeftMeta, RightCommand = RightMeta
     }
@@ -99,6 +100,8 @@ namespace UnityEngine.InputSystem
         }
 
         public KeyControl vKey => this[Key.V];
+        public KeyControl fKey => this[Key.F];
+        public KeyControl escapeKey => this[Key.Escape];
         public KeyControl leftCtrlKey => this[Key.LeftCtrl];
         public KeyControl rightCtrlKey => this[Key.RightCtrl];
         public KeyControl leftCommandKey => this[Key.LeftCommand];
