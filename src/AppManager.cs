@@ -44,6 +44,7 @@ public class AppManager : MonoBehaviour
     public void LateInit()
     {
         if (modelImporter != null) modelImporter.appManager = this;
+        if (UserPreferences.HasPaintResolution()) defaultResolution = UserPreferences.GetPaintResolution(defaultResolution);
     }
 
     public void ImportModel()
@@ -97,9 +98,16 @@ public class AppManager : MonoBehaviour
         currentModelName = modelName;
         modelImporter.SetCurrent(model, path);
         SetState(AppState.Painting);
-        // The resolution dialog offers no question to ask, so a flagged load takes the default too.
+        // A flagged load asks for the canvas size; the choice is remembered for later loads.
+        bool ask = askResolutionOnNextLoad && resolutionDialog != null;
         askResolutionOnNextLoad = false;
-        if (paintEngine != null) paintEngine.SetupPaintManagers(model, defaultResolution);
+        if (ask) resolutionDialog.Ask(defaultResolution, size =>
+        {
+            defaultResolution = size;
+            UserPreferences.SavePaintResolution(size);
+            if (paintEngine != null && modelImporter.currentModel == model) paintEngine.SetupPaintManagers(model, size);
+        });
+        else if (paintEngine != null) paintEngine.SetupPaintManagers(model, defaultResolution);
     }
 
     void Place(GameObject model)

@@ -35,6 +35,12 @@ public class ExportWindowController : MonoBehaviour
         if (saveDialog != null) saveDialog.Show();
     }
 
+    // The PBR set (the paint and its derived maps) for the chosen target engine.
+    public void ExportPbrSet()
+    {
+        if (pbrExporter != null && exportTargetSettings != null) pbrExporter.ExportSet(exportTargetSettings.target);
+    }
+
     public void ExportVisibleTextureOnce()
     {
         if (layeredExporter != null) layeredExporter.ExportVisibleSubmeshOnce();

@@ -8,9 +8,11 @@ public class MeshPanelController : MonoBehaviour
     public LODResolver lodResolver;
     public NewProjectWindowController newProjectWindow;
     public UVPreviewController uvPreview;
+    // Clears through the New Project window's clear, which asks first.
     public void ClearFromMenu()
     {
-        if (appManager != null) appManager.ClearScene();
+        if (newProjectWindow != null) newProjectWindow.OnClear();
+        else if (appManager != null) appManager.ClearScene();
     }
     public void Initialize(UIDocument doc, AppManager appManager) { }
 }

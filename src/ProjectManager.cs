@@ -83,6 +83,7 @@ public class ProjectManager : MonoBehaviour
         data.modelScale = model.transform.localScale;
         data.submeshCount = managers.Count;
         data.brushColor = paintEngine.brushColor;
+        if (exportTargetSettings != null) data.exportTarget = exportTargetSettings.target.ToString();
         var stack = managers[0].LayersController;
         data.activeLayer = stack.ActiveLayerIndex;
         foreach (var l in stack.Layers)
@@ -172,6 +173,8 @@ public class ProjectManager : MonoBehaviour
             managers[s].Render();
         }
         paintEngine.SetBrushColor(data.brushColor);
+        MechaPaint.AssetForge.TargetEngine target;
+        if (exportTargetSettings != null && System.Enum.TryParse(data.exportTarget, out target)) exportTargetSettings.Set(target);
         if (textureLibrary != null)
         {
             textureLibrary.ClearAll();

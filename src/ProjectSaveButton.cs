@@ -8,5 +8,10 @@ public class ProjectSaveButton : MonoBehaviour
     public PaintEngine paintEngine;
     public ProjectSaveMenu saveMenu;
 
-    public void Initialize(UIDocument doc) { }
+    // Saves the open project in place, or asks where the first time.
+    public void Initialize(UIDocument doc)
+    {
+        var save = doc != null ? doc.rootVisualElement.Q<Button>("project-save-btn") : null;
+        if (save != null && projectsPanel != null) save.clicked += projectsPanel.SaveCurrentOrOpen;
+    }
 }

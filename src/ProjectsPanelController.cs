@@ -22,6 +22,9 @@ public class ProjectsPanelController : MonoBehaviour
         this.projectManager = projectManager;
         this.appManager = appManager;
         root = doc != null ? doc.rootVisualElement : null;
+        // The top bar's Projects button opens the window.
+        var open = root != null ? root.Q<Button>("projects-btn") : null;
+        if (open != null) open.clicked += Open;
         // Another model makes a new project: Save then asks for a place again.
         if (appManager != null && appManager.modelImporter != null)
             appManager.modelImporter.OnModelLoaded += m => { if (!loading) currentProjectPath = null; };

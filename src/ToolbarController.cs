@@ -6,5 +6,10 @@ public class ToolbarController : MonoBehaviour
     public SaveDialogController saveDialog;
     public UVPreviewController uvPreviewController;
 
-    public void Initialize(UIDocument doc, AppManager appManager) { }
+    // The top bar's model button imports a model through the file dialog.
+    public void Initialize(UIDocument doc, AppManager appManager)
+    {
+        var import = doc != null ? doc.rootVisualElement.Q<Button>("mesh-btn") : null;
+        if (import != null && appManager != null) import.clicked += appManager.ImportModel;
+    }
 }

@@ -263,6 +263,7 @@ public class PanelsTests : IDisposable
         string png = Path.Combine(dir, "box.png");
         Answer(png);
         Click("tb-export-btn");
+        PanelInput.Click(All(root).OfType<Button>().Last(b => b.text == "Save")); // the save dialog's choices as they stand
         Assert.True(File.Exists(png));
     }
 

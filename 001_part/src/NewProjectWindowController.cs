@@ -368,7 +368,7 @@ public class NewProjectWindowController : MonoBehaviour
             Debug.LogWarning("[NewProject] No ClipboardStarterController wired.");
     }
 
-    void OnClear()
+    public void OnClear()
     {
         SetOpen(false);
 
