@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UIElements;
+using XDPaint;
 
 public class MeshesPanelController : MonoBehaviour
 {
@@ -12,6 +13,42 @@ public class MeshesPanelController : MonoBehaviour
     public ModeController modeController;
     public SubmeshPriorityController submeshPriority;
     public ModelOpacityController modelOpacity;
+    VisualElement list;
+    PaintManager shownFirst;
+    int shownCount;
 
-    public void Initialize(UIDocument doc, PaintEngine paintEngine, SubmeshVisibilityController submeshVisibilityController) { }
+    public void Initialize(UIDocument doc, PaintEngine paintEngine, SubmeshVisibilityController submeshVisibilityController)
+    {
+        this.paintEngine = paintEngine;
+        VisualElement section = doc.rootVisualElement.Q("section-meshes");
+        if (section == null) return;
+        list = new VisualElement { name = "meshes-list" };
+        section.Add(list);
+    }
+
+    // One row a submesh, in the paint engine's manager order, with its Transparent flag; rebuilt
+    // when another model's managers come.
+    void Update()
+    {
+        if (list == null || paintEngine == null) return;
+        PaintManager first = paintEngine.GetPaintManagerByIndex(0);
+        if (first == shownFirst && paintEngine.GetSubmeshCount() == shownCount) return;
+        shownFirst = first;
+        shownCount = paintEngine.GetSubmeshCount();
+        list.Clear();
+        for (int i = 0; i < shownCount; i++)
+        {
+            int submesh = i;
+            var row = new VisualElement { name = "mesh-row-" + i };
+            row.Add(new Label(paintEngine.GetProperSubmeshName(i)));
+            var transparent = new Toggle("Transparent") { name = "mesh-transparent-" + i };
+            transparent.SetValueWithoutNotify(modelOpacity != null && modelOpacity.IsSubmeshTransparent(i));
+            transparent.RegisterValueChangedCallback(evt =>
+            {
+                if (modelOpacity != null) modelOpacity.SetSubmeshTransparent(submesh, evt.newValue);
+            });
+            row.Add(transparent);
+            list.Add(row);
+        }
+    }
 }

@@ -19,6 +19,9 @@ public class OrbitCamera : MonoBehaviour
 
     public float panPerPixel = 0.002f;
     public float zoomPerPixel = 0.005f;
+    public float zoomPerNotch = 0.1f;
+    // Zoom steps per wheel notch, set by the Wheel Speed slider.
+    public float wheelSpeed = 1f;
     bool rightDragging;
     Vector2 lastPointer;
 
@@ -50,9 +53,7 @@ public class OrbitCamera : MonoBehaviour
     {
         var mouse = Mouse.current;
         if (mouse == null) return;
-        var kb = Keyboard.current;
-        bool mod = kb != null && (kb[Key.LeftAlt].isPressed || kb[Key.RightAlt].isPressed
-            || kb[Key.LeftCommand].isPressed || kb[Key.RightCommand].isPressed);
+        bool mod = ModifierHeld();
         Vector2 pos = mouse.position.ReadValue();
         Vector2 d = pos - lastPointer;
         lastPointer = pos;
@@ -61,11 +62,26 @@ public class OrbitCamera : MonoBehaviour
         if (!mouse.leftButton.isPressed) isRotating = false;
         if (!mouse.rightButton.isPressed) rightDragging = false;
         paintSuppressedByNav = rightDragging || (mod && mouse.leftButton.isPressed);
+        float notches = mouse.scroll.ReadValue().y / 120f;
+        if (notches != 0f && !OverUI(pos)) Scroll(notches, mod);
 
         if (d == Vector2.zero) return;
         if (isRotating) RotateByPixels(d.x, d.y);
         else if (rightDragging && mod) { distance = Mathf.Max(0.01f, distance * (1f - d.y * zoomPerPixel)); Apply(); }
         else if (rightDragging) { target -= (transform.right * d.x + transform.up * d.y) * distance * panPerPixel; Apply(); }
+    }
+
+    // Alt/Cmd+wheel zooms by the wheel speed; the plain wheel sizes the brush.
+    void Scroll(float notches, bool mod)
+    {
+        if (mod)
+        {
+            distance = Mathf.Max(0.01f, distance * Mathf.Pow(1f - zoomPerNotch, notches * wheelSpeed));
+            Apply();
+            return;
+        }
+        var brush = FindObjectOfType<BrushSettingsPanel>();
+        if (brush != null) brush.ScaleBrushRadius(notches);
     }
 
     bool HitsModel(Vector2 pos)
@@ -76,7 +92,15 @@ public class OrbitCamera : MonoBehaviour
             : Physics.Raycast(cam.ScreenPointToRay(pos)));
     }
 
-    static bool OverUI(Vector2 pos)
+    // Alt or Cmd: the navigation modifier.
+    public static bool ModifierHeld()
+    {
+        var kb = Keyboard.current;
+        return kb != null && (kb[Key.LeftAlt].isPressed || kb[Key.RightAlt].isPressed
+            || kb[Key.LeftCommand].isPressed || kb[Key.RightCommand].isPressed);
+    }
+
+    public static bool OverUI(Vector2 pos)
     {
         var doc = FindObjectOfType<UIDocument>();
         IPanel panel = doc != null && doc.rootVisualElement != null ? doc.rootVisualElement.panel : null;

@@ -11,6 +11,7 @@ public class PaintEngine : MonoBehaviour
     public List<PaintManager> activePaintManagers = new List<PaintManager>();
     public bool isPainting;
     public Color brushColor = Color.black;
+    public float brushSize = 0.1f;
     public bool useDecalEraser;
     public UndoJournal undoJournal;
     public SubmeshVisibilityController submeshVisibility;
@@ -38,6 +39,7 @@ public class PaintEngine : MonoBehaviour
                 pm.Init(r.gameObject, s, resolution, resolution);
                 pm.Tool = tool;
                 pm.Brush.Color = brushColor;
+                pm.Brush.Size = brushSize;
                 ((StatesController)pm.StatesController).Enabled = undoRecording;
                 if (undoJournal != null) undoJournal.Register(pm);
                 activePaintManagers.Add(pm);
@@ -66,6 +68,14 @@ public class PaintEngine : MonoBehaviour
         foreach (var pm in activePaintManagers)
             if (pm != null && pm.Initialized) pm.Brush.Color = color;
         if (OnBrushColorChanged != null) OnBrushColorChanged(color);
+    }
+
+    // XDPaint's brush size (brush and eraser dabs) on every manager, and on those set up later.
+    public void SetBrushSize(float size)
+    {
+        brushSize = size;
+        foreach (var pm in activePaintManagers)
+            if (pm != null && pm.Initialized) pm.Brush.Size = size;
     }
 
     public void SetBrushColorFromTool(Color color)

@@ -21,11 +21,16 @@ public class SeedFillController : MonoBehaviour
     public SymmetrySettings symmetry;
     public PolygonFillController polygonFill;
     public SubmeshSelectionController submeshSelection;
+    public PaintBucketController bucket;
 
+    // The Fill tool fills as the bucket does: taps, pattern and gradient fills go to the
+    // PaintBucketController beside it.
     public void SetActive(bool active)
     {
         seedFillActive = active;
         // The tool handles the pointer itself while it is on.
         if (paintInputBlocker != null) paintInputBlocker.seedFillToolActive = active;
+        if (bucket == null) bucket = FindObjectOfType<PaintBucketController>(true);
+        if (bucket != null) bucket.SetActive(active);
     }
 }

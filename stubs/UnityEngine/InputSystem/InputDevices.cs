@@ -71,15 +71,22 @@ namespace UnityEngine.InputSystem
         public ButtonControl leftButton => press;
         public ButtonControl rightButton { get; } = new ButtonControl();
         public ButtonControl middleButton { get; } = new ButtonControl();
+        public Vector2Control scroll { get; } = new Vector2Control();
+        private Vector2 pendingScroll;
 
         // Host side: 0 = left, 1 = right, 2 = middle.
         public void SetButton(int button, bool pressed) => (button == 0 ? leftButton : button == 1 ? rightButton : middleButton).SetPressed(pressed);
+
+        // Host side: the wheel's movement (120 a notch, +y away from the user), read as scroll in the next frame only.
+        public void SetScroll(Vector2 delta) => pendingScroll += delta;
 
         internal override void OnFrameBoundary()
         {
             base.OnFrameBoundary();
             rightButton.Roll();
             middleButton.Roll();
+            scroll.SetValue(pendingScroll);
+            pendingScroll = Vector2.zero;
         }
     }
 
