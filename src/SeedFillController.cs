@@ -23,14 +23,14 @@ public class SeedFillController : MonoBehaviour
     public SubmeshSelectionController submeshSelection;
     public PaintBucketController bucket;
 
-    // The Fill tool fills as the bucket does: taps, pattern and gradient fills go to the
-    // PaintBucketController beside it.
+    // The Fill tool fills as the bucket does: turning it on turns on the PaintBucketController
+    // (taps, pattern and gradient fills); every other tool's Select turns the bucket off.
     public void SetActive(bool active)
     {
         seedFillActive = active;
         // The tool handles the pointer itself while it is on.
         if (paintInputBlocker != null) paintInputBlocker.seedFillToolActive = active;
         if (bucket == null) bucket = FindObjectOfType<PaintBucketController>(true);
-        if (bucket != null) bucket.SetActive(active);
+        if (active && bucket != null) bucket.SetActive(true);
     }
 }

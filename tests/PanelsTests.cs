@@ -54,7 +54,7 @@ public class PanelsTests : IDisposable
         var pm = Find<PaintEngine>().activePaintManagers[0];
         var expected = new Dictionary<string, string>
         {
-            ["text"] = "TextDecalToolController", ["line"] = "LineToolController", ["seedfill"] = "SeedFillController",
+            ["text"] = "TextDecalToolController", ["line"] = "LineToolController", ["seedfill"] = "PaintBucketController,SeedFillController",
             ["region"] = "RegionFillController", ["stamp"] = "StampToolController", ["mirror"] = "MirrorBrushController",
             ["blur"] = "BlurBrushController", ["dirt"] = "DirtToolController", ["spray"] = "SprayCanController",
             ["wear"] = "WearToolController", ["focus"] = "FocusToolbarController", ["ghost"] = "GhostToolController",
@@ -64,7 +64,7 @@ public class PanelsTests : IDisposable
         {
             PanelInput.Click(tools.GetToolIcon(kv.Key).parent);
             Assert.Equal(kv.Key, tools.CurrentTool);
-            Assert.Equal(new[] { kv.Value }, ControllersOn(tools));
+            Assert.Equal(kv.Value, string.Join(",", ControllersOn(tools)));
         }
         PanelInput.Click(tools.GetToolIcon("eraser").parent);
         Assert.Empty(ControllersOn(tools));
