@@ -24,6 +24,8 @@ public class MeshesPanelController : MonoBehaviour
         if (section == null) return;
         list = new VisualElement { name = "meshes-list" };
         section.Add(list);
+        // Flags set elsewhere (an opened project) show at the next rebuild.
+        if (modelOpacity != null) modelOpacity.OnChanged += () => shownCount = -1;
     }
 
     // One row a submesh, in the paint engine's manager order, with its Transparent flag; rebuilt
