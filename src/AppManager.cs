@@ -172,15 +172,18 @@ public class AppManager : MonoBehaviour
         for (int y = 0; y <= lat; y++)
             for (int x = 0; x <= lon; x++)
             {
-                float theta = Mathf.PI * y / lat, phi = 2f * Mathf.PI * x / lon;
-                b.verts.Add(new Vector3(Mathf.Sin(theta) * Mathf.Cos(phi), Mathf.Cos(theta), Mathf.Sin(theta) * Mathf.Sin(phi)) * 0.5f);
+                // The seam column and the poles sit exactly on their partners, so the sphere is closed.
+                float theta = Mathf.PI * y / lat, phi = 2f * Mathf.PI * (x % lon) / lon, r = y % lat == 0 ? 0f : Mathf.Sin(theta);
+                b.verts.Add(new Vector3(r * Mathf.Cos(phi), Mathf.Cos(theta), r * Mathf.Sin(phi)) * 0.5f);
                 b.uvs.Add(new Vector2((float)x / lon, 1f - (float)y / lat));
             }
         for (int y = 0; y < lat; y++)
             for (int x = 0; x < lon; x++)
             {
                 int a = y * (lon + 1) + x, c = a + lon + 1;
-                b.Tris.AddRange(new[] { a, a + 1, c + 1, a, c + 1, c });
+                // The pole rows drop the triangle that would have no area.
+                if (y > 0) b.Tris.AddRange(new[] { a, a + 1, c + 1 });
+                if (y < lat - 1) b.Tris.AddRange(new[] { a, c + 1, c });
             }
         LoadShape("Sphere", b, "Sphere");
     }

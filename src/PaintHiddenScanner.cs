@@ -48,7 +48,7 @@ public class PaintHiddenScanner : MonoBehaviour
     // a partly buried face is marked, and one escaping ray is enough to call a point visible.
     bool IsHidden(Vector3 a, Vector3 b, Vector3 c)
     {
-        Vector3 n = Vector3.Cross(b - a, c - a).normalized;
+        Vector3 n = PaintIssueScanner.FaceNormal(a, b, c);
         Quaternion toNormal = Quaternion.FromToRotation(Vector3.up, n);
         Vector3 centre = (a + b + c) / 3f;
         for (int p = 0; p < 4; p++)
@@ -86,8 +86,8 @@ public class PaintHiddenScanner : MonoBehaviour
                     Vector3 a = m.MultiplyPoint3x4(v[tri[i]]), b = m.MultiplyPoint3x4(v[tri[i + 1]]), c = m.MultiplyPoint3x4(v[tri[i + 2]]);
                     bool backfaces = Physics.queriesHitBackfaces;
                     Physics.queriesHitBackfaces = true;
-                    // Zero-area faces have no side to test; they are Bad geometry's.
-                    if (Vector3.Cross(b - a, c - a).sqrMagnitude > 1e-20f && test(a, b, c))
+                    // Broken faces have no side to test; they are Bad geometry's.
+                    if (!PaintIssueScanner.Broken(a, b, c) && test(a, b, c))
                     {
                         t.Add(kind, s, tri[i], tri[i + 1], tri[i + 2]);
                         marked++;

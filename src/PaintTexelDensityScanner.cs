@@ -44,9 +44,10 @@ public class PaintTexelDensityScanner : MonoBehaviour
                 for (int i = 0; i + 2 < tri.Length; i += 3)
                 {
                     int a = tri[i], b = tri[i + 1], c = tri[i + 2];
-                    float world = Vector3.Cross(m.MultiplyPoint3x4(v[b]) - m.MultiplyPoint3x4(v[a]), m.MultiplyPoint3x4(v[c]) - m.MultiplyPoint3x4(v[a])).magnitude * 0.5f;
+                    Vector3 pa = m.MultiplyPoint3x4(v[a]), pb = m.MultiplyPoint3x4(v[b]), pc = m.MultiplyPoint3x4(v[c]);
+                    float world = Vector3.Cross(pb - pa, pc - pa).magnitude * 0.5f;
                     float uvArea = uv.Length == v.Length ? Mathf.Abs((uv[b].x - uv[a].x) * (uv[c].y - uv[a].y) - (uv[c].x - uv[a].x) * (uv[b].y - uv[a].y)) * 0.5f : 0f;
-                    if (world <= 1e-12f || uvArea <= 1e-12f) { lastSkipped++; continue; }
+                    if (PaintIssueScanner.Broken(pa, pb, pc) || uvArea <= 1e-12f) { lastSkipped++; continue; }
                     // Texels per unit of length: the square root of texels per unit of area.
                     measured.Add((bands, s, a, b, c, Mathf.Sqrt(uvArea * rt.width * rt.height / world)));
                 }

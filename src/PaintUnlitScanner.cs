@@ -46,7 +46,7 @@ public class PaintUnlitScanner : MonoBehaviour
     // Unlit when the face turns away from every light or something blocks each path; ambient is ignored.
     bool IsUnlit(Vector3 a, Vector3 b, Vector3 c)
     {
-        Vector3 n = Vector3.Cross(b - a, c - a).normalized;
+        Vector3 n = PaintIssueScanner.FaceNormal(a, b, c);
         Vector3 origin = (a + b + c) / 3f + n * 1e-4f;
         foreach (var l in lights)
         {
