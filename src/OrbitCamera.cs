@@ -76,7 +76,7 @@ public class OrbitCamera : MonoBehaviour
             : Physics.Raycast(cam.ScreenPointToRay(pos)));
     }
 
-    static bool OverUI(Vector2 pos)
+    public static bool OverUI(Vector2 pos)
     {
         var doc = FindObjectOfType<UIDocument>();
         IPanel panel = doc != null && doc.rootVisualElement != null ? doc.rootVisualElement.panel : null;

@@ -3,7 +3,9 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UIElements;
+using XDPaint.Core.Layers;
 using Xunit;
 
 // Diagnosis scans and the dirt tools in the running program (TestSceneSetup started); models come
@@ -84,5 +86,70 @@ public class DiagnosisDirtTests : IDisposable
         Click("np-sphere-btn");
         Assert.Equal(new int[8], Scan("paint-issues-btn"));
         Assert.Equal(new int[8], Scan("paint-hidden-btn"));
+    }
+
+    // A floor (UV u 0..0.5, v = z) meeting a wall (u 0.5..1) at its far edge, z = 1; the dirt baker made quick and
+    // its grain turned off and its tightness eased from the Dirt section.
+    DirtBaker Corner()
+    {
+        Drop("corner.obj", "v 0 0 0\nv 0 0 1\nv 1 0 1\nv 1 0 0\nv 0 1 1\nv 1 1 1\nvt 0 0\nvt 0 1\nvt 0.5 1\nvt 0.5 0\nvt 1 0\nvt 1 1\n" +
+            "vn 0 1 0\nvn 0 0 -1\nf 1/1/1 2/2/1 3/3/1 4/4/1\nf 2/4/2 5/3/2 6/6/2 3/5/2\n");
+        var baker = Find<DirtBaker>();
+        baker.cavityResolution = 32;
+        baker.sampleCount = 16;
+        root.Q<Slider>("dirt-grunge-slider").value = 0f;
+        root.Q<Slider>("dirt-tightness-slider").value = 0.5f;
+        Assert.Equal((0f, 0.5f), (baker.grunge, baker.tightness));
+        return baker;
+    }
+
+    static Layer Active() => (Layer)Find<PaintEngine>().activePaintManagers[0].LayersController.ActiveLayer;
+
+    // Texels of the 32 x 32 layer on the floor half-way along the wall: row 30 by the wall, row 3 far from it.
+    const int ByWall = 30, OpenFloor = 3;
+    static float FloorAlpha(int row) => Active().Pixels[row * 32 + 8].a;
+
+    [Fact]
+    public void DirtAllButtonGrimesTheCreviceAndUndoRestoresTheLayer()
+    {
+        Corner();
+        var before = (Color[])Active().Pixels.Clone();
+
+        Click("dirt-all-btn");
+        Assert.NotEqual(before[ByWall * 32 + 8], Active().Pixels[ByWall * 32 + 8]);
+        Assert.True(FloorAlpha(ByWall) > 2f * FloorAlpha(OpenFloor) + 0.05f, FloorAlpha(ByWall) + " vs " + FloorAlpha(OpenFloor));
+
+        EngineHost.Step();
+        Click("undo-btn");
+        Assert.Equal(before, Active().Pixels);
+    }
+
+    [Fact]
+    public void DirtStrokeLaysGrimeByTheWallAndAlmostNoneOnOpenFloor()
+    {
+        var baker = Corner();
+        Find<LayerManager>().AddLayer("Grime");
+        Find<ToolsPanel>().SelectDirt();
+        for (int i = 0; i < 5 && baker.PendingCavityCount() > 0; i++) EngineHost.Step();
+        Assert.Equal(0, baker.PendingCavityCount());
+
+        var model = Find<AppManager>().modelImporter.currentModel.GetComponentInChildren<MeshRenderer>().transform;
+        void Stroke(int row)
+        {
+            // The importer mirrors x: column 8 (u 0.27) lies at x -0.53.
+            Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(model.TransformPoint(new Vector3(-8.5f / 16f, 0f, (row + 0.5f) / 32f))));
+            EngineHost.Step();
+            Mouse.current.SetButton(0, true);
+            EngineHost.Step();
+            Mouse.current.SetButton(0, false);
+            EngineHost.Step();
+        }
+        Stroke(ByWall);
+        Assert.True(FloorAlpha(ByWall) > 0.1f, "by the wall " + FloorAlpha(ByWall));
+        Click("undo-btn");
+        Assert.Equal(0f, FloorAlpha(ByWall));
+
+        Stroke(OpenFloor);
+        Assert.True(FloorAlpha(OpenFloor) < 0.02f, "open floor " + FloorAlpha(OpenFloor));
     }
 }
