@@ -129,7 +129,7 @@ public class DiagnosisDirtTests : IDisposable
     {
         var baker = Corner();
         Find<LayerManager>().AddLayer("Grime");
-        Find<ToolsPanel>().SelectDirt();
+        PanelInput.Click(Find<ToolsPanel>().GetToolIcon("dirt").parent);
         for (int i = 0; i < 5 && baker.PendingCavityCount() > 0; i++) EngineHost.Step();
         Assert.Equal(0, baker.PendingCavityCount());
 
