@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
@@ -57,6 +58,8 @@ public class DiagnosisDirtTests : IDisposable
         File.WriteAllText(path, obj);
         Assert.Equal(1, CWDragAndDrop_DeliverDrop(Encoding.UTF8.GetBytes(path + "\0")));
         EngineHost.Step();
+        // A dropped model asks for its canvas size.
+        PanelInput.Click(TestScene.All(root).OfType<Button>().First(b => b.text == "512"));
     }
 
     [Fact]
@@ -105,9 +108,10 @@ public class DiagnosisDirtTests : IDisposable
 
     static Layer Active() => (Layer)Find<PaintEngine>().activePaintManagers[0].LayersController.ActiveLayer;
 
-    // Texels of the 32 x 32 layer on the floor half-way along the wall: row 30 by the wall, row 3 far from it.
+    // Floor texels half-way along the wall, in 32 rows of the 512 x 512 layer: row 30 by the wall, row 3 far from it.
     const int ByWall = 30, OpenFloor = 3;
-    static float FloorAlpha(int row) => Active().Pixels[row * 32 + 8].a;
+    static int Texel(int row) => (row * 16 + 8) * 512 + 136;
+    static float FloorAlpha(int row) => Active().Pixels[Texel(row)].a;
 
     [Fact]
     public void DirtAllButtonGrimesTheCreviceAndUndoRestoresTheLayer()
@@ -116,7 +120,7 @@ public class DiagnosisDirtTests : IDisposable
         var before = (Color[])Active().Pixels.Clone();
 
         Click("dirt-all-btn");
-        Assert.NotEqual(before[ByWall * 32 + 8], Active().Pixels[ByWall * 32 + 8]);
+        Assert.NotEqual(before[Texel(ByWall)], Active().Pixels[Texel(ByWall)]);
         Assert.True(FloorAlpha(ByWall) > 2f * FloorAlpha(OpenFloor) + 0.05f, FloorAlpha(ByWall) + " vs " + FloorAlpha(OpenFloor));
 
         EngineHost.Step();

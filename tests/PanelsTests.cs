@@ -325,6 +325,5 @@ public class PanelsTests : IDisposable
             && Mathf.Abs(expected.b - actual.b) < 0.01f, expected + " != " + actual);
     }
 
-    static IEnumerable<VisualElement> All(VisualElement e) => new[] { e }.Concat(e.hierarchy.Children().SelectMany(All));
     Button ButtonWithText(string text) => All(root).OfType<Button>().FirstOrDefault(b => b.text == text);
 }

@@ -50,7 +50,6 @@ public class SearchToolsTests : IDisposable
         EngineHost.Step();
     }
 
-    static IEnumerable<VisualElement> All(VisualElement e) => new[] { e }.Concat(e.hierarchy.Children().SelectMany(All));
 
     Button ByText(string text) => All(root).OfType<Button>().First(b => b.text == text);
 

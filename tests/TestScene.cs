@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UIElements;
 
 // The paint backend on one object as TestSceneSetup wires it, and steps the tests share.
 static class TestScene
@@ -36,4 +38,7 @@ static class TestScene
         tris[submesh] = new List<int>(mesh.GetTriangles(submesh));
         layers.FillComponentSolid(renderer, mesh, tris, c, null, 1f, seamFix);
     }
+
+    // An element and all below it, in document order.
+    public static IEnumerable<VisualElement> All(VisualElement e) => new[] { e }.Concat(e.hierarchy.Children().SelectMany(All));
 }

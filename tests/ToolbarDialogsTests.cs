@@ -48,7 +48,6 @@ public class ToolbarDialogsTests : IDisposable
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
     void Click(string name) => PanelInput.Click(root.Q(name));
     void ClickText(string text) => PanelInput.Click(WithText<Button>(text));
-    static IEnumerable<VisualElement> All(VisualElement e) => new[] { e }.Concat(e.hierarchy.Children().SelectMany(All));
     T WithText<T>(string text) where T : VisualElement =>
         All(root).OfType<T>().LastOrDefault(b => (b as TextElement)?.text == text || (b as BaseField<bool>)?.label == text);
     string[] Files(string pattern) => Directory.GetFiles(dir, pattern).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
