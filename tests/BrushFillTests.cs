@@ -10,52 +10,34 @@ using static TestScene;
 
 // The brush and fill controls as a user reaches them in the started program: a model of two separate
 // quads (A left, B right) is loaded, panels are clicked, the pointer and wheel are set and frames run.
-public class BrushFillTests : IDisposable
+public class BrushFillTests : ProgramTests
 {
     const int Res = 128;
-    readonly string dir = Path.Combine(Path.GetTempPath(), "brushfill-tests-" + Guid.NewGuid().ToString("N"));
-    readonly TextReader stdin = Console.In;
     AppManager app;
     PaintEngine engine;
     ToolsPanel tools;
-    VisualElement root;
     Transform model;
     Mouse mouse;
 
     // Unity-space points (the importer mirrors x): A spans x -1..-0.2 (u 0.5..0), B x 0.2..1 (u 1..0.5).
     static readonly Vector3 OnA = new Vector3(-0.6f, 0.5f, 0f), OnB = new Vector3(0.6f, 0.5f, 0f);
 
-    public BrushFillTests()
+    public BrushFillTests() : base(Res)
     {
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
+        noErrors = true;
         File.WriteAllText(Path.Combine(dir, "m.obj"),
             "v 0.2 0 0\nv 1 0 0\nv 1 1 0\nv 0.2 1 0\nv -1 0 0\nv -0.2 0 0\nv -0.2 1 0\nv -1 1 0\n" +
             "vt 0 0\nvt 0.5 0\nvt 0.5 1\nvt 0 1\nvt 0.5 0\nvt 1 0\nvt 1 1\nvt 0.5 1\n" +
             "f 4/4 3/3 2/2 1/1\nf 8/8 7/7 6/6 5/5\n");
-        Start();
+        Load();
     }
 
-    public void Dispose()
+    // The model loaded in the started program.
+    void Load()
     {
-        int errors = EngineHost.ErrorCount;
-        EngineHost.Reset();
-        Console.SetIn(stdin);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-        Assert.Equal(0, errors);
-    }
-
-    // The program started afresh with the model loaded.
-    void Start()
-    {
-        EngineHost.Reset();
-        new GameObject("Scene").AddComponent<TestSceneSetup>();
-        EngineHost.Step();
-        app = UnityEngine.Object.FindObjectOfType<AppManager>();
-        engine = UnityEngine.Object.FindObjectOfType<PaintEngine>();
-        tools = UnityEngine.Object.FindObjectOfType<ToolsPanel>(true);
-        root = UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
+        app = Find<AppManager>();
+        engine = Find<PaintEngine>();
+        tools = Find<ToolsPanel>();
         mouse = Mouse.current;
         app.defaultResolution = Res;
         app.LoadModelFromPath(Path.Combine(dir, "m.obj"));
@@ -108,6 +90,7 @@ public class BrushFillTests : IDisposable
         root.Q<Slider>("scroll-speed-slider").value = 2f;
 
         Start();
+        Load();
         Tap(OnB);
         Assert.Equal(large, PaintedTexels(false));
         Assert.Equal(2f, root.Q<Slider>("scroll-speed-slider").value);

@@ -11,36 +11,13 @@ using Xunit;
 
 // Diagnosis scans and the dirt tools in the running program (TestSceneSetup started); models come
 // from the starter buttons or are dropped as OBJ files.
-public class DiagnosisDirtTests : IDisposable
+public class DiagnosisDirtTests : ProgramTests
 {
     [DllImport("CWDragAndDrop")] static extern int CWDragAndDrop_DeliverDrop(byte[] utf8Paths);
 
-    readonly string dir = Path.Combine(Path.GetTempPath(), "diagnosis-dirt-" + Guid.NewGuid().ToString("N"));
-    readonly VisualElement root;
     readonly PaintDiagnosisController diagnosis;
 
-    public DiagnosisDirtTests()
-    {
-        EngineHost.Reset();
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
-        new GameObject("Setup").AddComponent<TestSceneSetup>();
-        EngineHost.Run(3);
-        root = Find<UIDocument>().rootVisualElement;
-        Find<AppManager>().defaultResolution = 32;
-        diagnosis = Find<PaintDiagnosisController>();
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-    }
-
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
-
-    void Click(string name) => PanelInput.Click(root.Q(name));
+    public DiagnosisDirtTests() { diagnosis = Find<PaintDiagnosisController>(); }
 
     // Runs a check from its button in the Diagnosis Key window until the scan is done; its counts.
     int[] Scan(string button)

@@ -9,30 +9,13 @@ using Xunit;
 
 // What the OS side of the native stand-ins holds and delivers: a menu key equivalent, a copied file
 // list, the menu's check marks and labels; the program started as the host starts it.
-public class NativeStandInTests : IDisposable
+public class NativeStandInTests : ProgramTests
 {
     [DllImport("CWMenuBar")] static extern int CWMenuBar_DeliverKey(byte[] utf8Key, byte[] utf8Modifiers);
     [DllImport("CWMenuBar")] static extern IntPtr CWMenuBar_GetMenuJson();
     [DllImport("CWClipboard")] static extern int CWClipboard_SetFilePathsUtf8(byte[] utf8Paths);
 
-    readonly string dir = Path.Combine(Path.GetTempPath(), "native-standin-tests-" + Guid.NewGuid().ToString("N"));
-
-    public NativeStandInTests()
-    {
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
-        EngineHost.Reset();
-        new GameObject("Setup").AddComponent<TestSceneSetup>();
-        EngineHost.Run(3);
-        UnityEngine.Object.FindObjectOfType<AppManager>().defaultResolution = 16;
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-    }
+    public NativeStandInTests() : base(16) { }
 
     static byte[] Utf8(string s) => Encoding.UTF8.GetBytes(s + "\0");
 

@@ -10,34 +10,9 @@ using static TestScene;
 
 // The panels in the running program: TestSceneSetup started, then clicks and values sent to the
 // document's elements.
-public class PanelsTests : IDisposable
+public class PanelsTests : ProgramTests
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "panels-tests-" + Guid.NewGuid().ToString("N"));
-    readonly TextReader stdin = Console.In;
-    readonly VisualElement root;
-
-    public PanelsTests()
-    {
-        EngineHost.Reset();
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
-        new GameObject("Setup").AddComponent<TestSceneSetup>();
-        EngineHost.Run(3);
-        root = Find<UIDocument>().rootVisualElement;
-        Find<AppManager>().defaultResolution = 32;
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        Console.SetIn(stdin);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-    }
-
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
     T Q<T>(string name) where T : VisualElement => root.Q<T>(name);
-    void Click(string name) => PanelInput.Click(root.Q(name));
 
     // Controllers of the tools panel whose on/off flag is set.
     static string[] ControllersOn(ToolsPanel tools) => typeof(ToolsPanel).GetFields()

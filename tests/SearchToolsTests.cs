@@ -11,37 +11,15 @@ using static TestScene;
 
 // The feature search, the windows its entries press open, Mesh Tools' Rebuild UVs and the Info
 // tool's readout, in the running program.
-public class SearchToolsTests : IDisposable
+public class SearchToolsTests : ProgramTests
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "search-tools-tests-" + Guid.NewGuid().ToString("N"));
-    readonly TextReader stdin = Console.In;
-    readonly VisualElement root;
     readonly AppManager app;
 
     public SearchToolsTests()
     {
-        EngineHost.Reset();
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
-        new GameObject("Setup").AddComponent<TestSceneSetup>();
-        EngineHost.Run(3);
-        root = Find<UIDocument>().rootVisualElement;
+        noErrors = true;
         app = Find<AppManager>();
-        app.defaultResolution = 32;
     }
-
-    public void Dispose()
-    {
-        int errors = EngineHost.ErrorCount;
-        EngineHost.Reset();
-        Console.SetIn(stdin);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-        Assert.Equal(0, errors);
-    }
-
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
-    void Click(string name) => PanelInput.Click(root.Q(name));
     bool Shown(string name) => root.Q(name).style.display.value != DisplayStyle.None;
 
     static void Keys(bool down, params Key[] keys)

@@ -13,40 +13,10 @@ using static TestScene;
 
 // The top bar, the export caret, the paste button, the status line and the dialogs that ask the
 // user, in the running program: TestSceneSetup started, the document's elements clicked.
-public class ToolbarDialogsTests : IDisposable
+public class ToolbarDialogsTests : ProgramTests
 {
     [DllImport("CWMenuBar")] static extern int CWMenuBar_DeliverClick(byte[] utf8Token);
 
-    readonly string dir = Path.Combine(Path.GetTempPath(), "toolbar-tests-" + Guid.NewGuid().ToString("N"));
-    readonly TextReader stdin = Console.In;
-    VisualElement root;
-
-    public ToolbarDialogsTests()
-    {
-        EngineHost.Reset();
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", Path.Combine(dir, "prefs.txt"));
-        Start();
-        Find<AppManager>().defaultResolution = 32;
-    }
-
-    void Start()
-    {
-        new GameObject("Setup").AddComponent<TestSceneSetup>();
-        EngineHost.Run(3);
-        root = Find<UIDocument>().rootVisualElement;
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        Console.SetIn(stdin);
-        Environment.SetEnvironmentVariable("PAINTTOOL_PLAYERPREFS", null);
-        Directory.Delete(dir, true);
-    }
-
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
-    void Click(string name) => PanelInput.Click(root.Q(name));
     void ClickText(string text) => PanelInput.Click(WithText<Button>(text));
     T WithText<T>(string text) where T : VisualElement =>
         All(root).OfType<T>().LastOrDefault(b => (b as TextElement)?.text == text || (b as BaseField<bool>)?.label == text);
@@ -229,7 +199,6 @@ public class ToolbarDialogsTests : IDisposable
         Click("np-box-btn");
         Assert.Equal(512, FirstLayer().Width);
 
-        EngineHost.Reset();
         Start();
         Click("np-square-btn");
         Assert.Equal(512, FirstLayer().Width);
