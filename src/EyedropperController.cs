@@ -34,9 +34,9 @@ public class EyedropperController : MonoBehaviour
         if (cam == null || OrbitCamera.OverUI(pos) || PaintController.Instance == null
             || !paintEngine.PaintRaycast(cam.ScreenPointToRay(pos), Mathf.Infinity, Physics.DefaultRaycastLayers, out hit)
             || !PaintController.Instance.TryGetHit(hit, out PaintManager pm, out Vector2 uv)) return;
-        var painted = pm.Material.SourceTexture as Texture2D;
-        if (painted == null) return;
+        Texture2D painted = pm.GetResultTexture(true);
         Color c = painted.GetPixel((int)(uv.x * painted.width), (int)(uv.y * painted.height));
+        Destroy(painted);
         paintEngine.SetBrushColorFromTool(c);
         if (brushSettings != null) brushSettings.color = c;
     }
