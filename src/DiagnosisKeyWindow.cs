@@ -7,11 +7,9 @@ using UnityEngine.UIElements;
 /// summary, detail, colour chips) holding that check's button, which runs the check, and Clear.
 /// Hidden until opened; the last counts show beside their chips.
 /// </summary>
-public class DiagnosisKeyWindow : MonoBehaviour
+public class DiagnosisKeyWindow : ToggledWindow
 {
     public PaintDiagnosisController diagnosis;
-    public bool isOpen;
-    VisualElement window;
     readonly Label[] countLabels = new Label[PaintIssueColors.Count];
     Label rangeLabel;
 
@@ -23,8 +21,7 @@ public class DiagnosisKeyWindow : MonoBehaviour
         window = clear.parent ?? new VisualElement();
         if (window.parent == null) root.Add(window);
         window.name = "diagnosis-key-window";
-        var close = new Button(Close) { text = "Close" };
-        window.Add(close);
+        window.Add(new Button(() => SetOpen(false)) { text = "Close" });
         foreach (var block in DiagnosisKeyEntries.Build())
         {
             var section = new VisualElement();
@@ -63,20 +60,10 @@ public class DiagnosisKeyWindow : MonoBehaviour
             diagnosis.OnCounts += ShowCounts;
             diagnosis.OnDensityRange += (min, max) => rangeLabel.text = max > 0f ? min.ToString("0.##") + " to " + max.ToString("0.##") + " texels per unit" : "";
         }
-        window.style.display = isOpen ? DisplayStyle.Flex : DisplayStyle.None;
+        SetOpen(isOpen);
     }
 
-    public void Open()
-    {
-        isOpen = true;
-        if (window != null) window.style.display = DisplayStyle.Flex;
-    }
-
-    void Close()
-    {
-        isOpen = false;
-        if (window != null) window.style.display = DisplayStyle.None;
-    }
+    public void Open() { SetOpen(true); }
 
     Action RunFor(DiagnosisKeyEntries.Action action)
     {

@@ -4,12 +4,10 @@ using UnityEngine.UIElements;
 
 // The feature finder: a search field over the registry's entries, listing those whose name,
 // description, keywords or place hold every typed word. Choosing one runs it, or reveals its control.
-public class FeatureSearchWindow : MonoBehaviour
+public class FeatureSearchWindow : ToggledWindow
 {
     public FeatureRegistry registry;
     public FeatureRevealHighlighter revealer;
-    public bool isOpen;
-    VisualElement window;
     TextField field;
     VisualElement results;
 
@@ -31,12 +29,6 @@ public class FeatureSearchWindow : MonoBehaviour
     }
 
     public void Close() { SetOpen(false); }
-
-    void SetOpen(bool open)
-    {
-        isOpen = open;
-        if (window != null) window.style.display = open ? DisplayStyle.Flex : DisplayStyle.None;
-    }
 
     void Refresh()
     {

@@ -1,18 +1,27 @@
 using UnityEngine;
 using UnityEngine.UIElements;
 
-// A window or popover whose element shows while it is open; its button toggles it.
+// A window or popover whose element shows while it is open; its button, if any, toggles it.
 public abstract class ToggledWindow : MonoBehaviour
 {
     public bool isOpen;
-    VisualElement window;
+    protected VisualElement window;
 
+    // The document's window element and the button that toggles it.
     protected void Bind(UIDocument doc, string buttonName, string windowName)
     {
         if (doc == null || doc.rootVisualElement == null || window != null) return;
-        window = doc.rootVisualElement.Q(windowName);
         var button = doc.rootVisualElement.Q<Button>(buttonName);
         if (button != null) button.clicked += Toggle;
+        window = doc.rootVisualElement.Q(windowName);
+        SetOpen(isOpen);
+    }
+
+    // A new window element over the app, hidden until opened.
+    protected void AddOverApp(UIDocument doc, string windowName)
+    {
+        window = new VisualElement { name = windowName };
+        ModalBox.AppRoot(doc).Add(window);
         SetOpen(isOpen);
     }
 
