@@ -25,22 +25,7 @@ public class CopyImageController : MonoBehaviour
     public void CopyLayerToClipboard(int layerIndex)
     {
         var pm = CurrentManager();
-        Texture2D tex = null;
-        if (pm != null && pm.LayersController != null && layerIndex >= 0 && layerIndex < pm.LayersController.Layers.Count)
-            tex = ReadBack(pm.LayersController.Layers[layerIndex].RenderTexture);
-        Copy(tex, "layer");
-    }
-
-    public static Texture2D ReadBack(RenderTexture rt)
-    {
-        if (rt == null) return null;
-        var tex = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
-        var prev = RenderTexture.active;
-        RenderTexture.active = rt;
-        tex.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0, false);
-        tex.Apply();
-        RenderTexture.active = prev;
-        return tex;
+        Copy(pm == null ? null : LayeredTextureExporter.ReadLayer(pm, layerIndex), "layer");
     }
 
     void Copy(Texture2D tex, string what)

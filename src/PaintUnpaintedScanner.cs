@@ -42,7 +42,7 @@ public class PaintUnpaintedScanner : MonoBehaviour
         for (int i = 1; i < layers.Count; i++)
         {
             if (layers[i].Name == DiagnosisLayerRule.LayerName) continue;
-            var tex = CopyImageController.ReadBack(layers[i].RenderTexture);
+            var tex = LayeredTextureExporter.ReadLayer(pm, i);
             if (tex == null) continue;
             Color32[] px = tex.GetPixels32();
             w = tex.width;

@@ -288,7 +288,7 @@ public class LayeredTextureExporter : MonoBehaviour
     }
 
     // Reads any layer's own RenderTexture back into a new Texture2D.
-    Texture2D ReadLayer(PaintManager pm, int layerIndex)
+    public static Texture2D ReadLayer(PaintManager pm, int layerIndex)
     {
         var controller = pm.LayersController;
         if (controller == null || controller.Layers == null || layerIndex < 0 || layerIndex >= controller.Layers.Count) return null;
