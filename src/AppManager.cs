@@ -63,6 +63,7 @@ public class AppManager : MonoBehaviour
             string message = "Could not open " + Path.GetFileName(path) + ": " + error;
             Debug.LogWarning("[AppManager] " + message);
             if (importErrorDialog != null) importErrorDialog.Show("Import failed", message);
+            askResolutionOnNextLoad = false;
             return;
         }
         Adopt(model, path, Path.GetFileNameWithoutExtension(path), true);

@@ -21,10 +21,11 @@ public class DiagnosticToolController : MonoBehaviour
     }
 
     // Each frame the mesh under the pointer is read into the overlay; a click pins the reading, the next lets it go.
+    // A click on the UI does neither.
     void Update()
     {
         if (!isActive || overlay == null || probe == null) return;
-        bool click = PointerInput.WasPressedThisFrame();
+        bool click = PointerInput.WasPressedThisFrame() && !OrbitCamera.OverUI(PointerInput.Position());
         if (click) pinned = !pinned;
         if (!pinned || click) overlay.Show(probe.Describe(PointerInput.Position()));
     }

@@ -125,8 +125,20 @@ public class SearchToolsTests : ProgramTests
         Assert.Contains("1 mapped, 1 unmapped triangles", label.text);
         Assert.Contains("collapsed", label.text);
 
+        // A click on a document element neither pins nor lets go.
+        var info = Find<DiagnosticToolController>();
+        var status = root.Q<Label>("status-bar").worldBound.center;
+        mouse.SetPosition(new Vector2(status.x, UnityEngine.Screen.height - status.y));
         mouse.SetButton(0, true);
         EngineHost.Step();
+        mouse.SetButton(0, false);
+        Assert.False(info.pinned);
+        mouse.SetPosition(Screen(-0.7f));
+        EngineHost.Step();
+
+        mouse.SetButton(0, true);
+        EngineHost.Step();
+        Assert.True(info.pinned);
         mouse.SetButton(0, false);
         mouse.SetPosition(Screen(0.7f));
         EngineHost.Step();

@@ -188,6 +188,18 @@ public class ToolbarDialogsTests : ProgramTests
     }
 
     [Fact]
+    public void FailedFlaggedImportLeavesTheNextLoadUnasked()
+    {
+        Answer(Path.Combine(dir, "missing.obj"));
+        Click("tb-new-btn");
+        Click("np-import-btn");
+        ClickText("OK");
+        Answer(Robot());
+        Menu("file.openmodel");
+        Assert.Equal(32, FirstLayer().Width);
+    }
+
+    [Fact]
     public void FlaggedLoadAsksTheCanvasSizeAndLaterLoadsKeepIt()
     {
         Answer(Robot());
