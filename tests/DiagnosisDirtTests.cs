@@ -113,6 +113,9 @@ public class DiagnosisDirtTests : ProgramTests
         PanelInput.Click(Find<ToolsPanel>().GetToolIcon("dirt").parent);
         for (int i = 0; i < 5 && baker.PendingCavityCount() > 0; i++) EngineHost.Step();
         Assert.Equal(0, baker.PendingCavityCount());
+        baker.cavityFalloffPower = 3f;
+        Assert.Equal(1, baker.PendingCavityCount());
+        baker.cavityFalloffPower = 1.5f;
 
         var model = Find<AppManager>().modelImporter.currentModel.GetComponentInChildren<MeshRenderer>().transform;
         void Stroke(int row)

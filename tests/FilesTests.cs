@@ -235,6 +235,12 @@ public class FilesTests : IDisposable
         Assert.Equal(new Color32(255, 0, 0, 255), (Color32)tex.GetPixel(0, 0));
         Assert.Equal(new Color32(0, 0, 255, 255), (Color32)tex.GetPixel(1, 0));
         Assert.Equal(Color.blue, library.textures[0].GetPixel(0, 1));
+
+        // A built-in added later goes to the front and tells listeners that the list has changed.
+        int changes = 0;
+        library.OnLibraryChanged += () => changes++;
+        Assert.Equal(0, library.AddBuiltInTexture(new Texture2D(1, 1)));
+        Assert.Equal(1, changes);
     }
 
     // A 2x1 PSD after its header and three empty-or-short sections, then compression and the planes.

@@ -78,7 +78,7 @@ public class FirstFilesTests
     [Fact]
     public void ProjectDataTextRoundTripsWithLiveRegion()
     {
-        ProjectData p = new ProjectData { projectName = "a\\b\nc", canvasWidth = 512 };
+        ProjectData p = new ProjectData { projectName = "a\\b\nc", canvasWidth = 512, exportAllLayers = true };
         p.layers.Add(new ProjectData.LayerInfo { name = "Dirt", opacity = 0.3f, visible = false });
         LiveRegionData r = new LiveRegionData { name = "Door", hasCamera = true, camYaw = 12.5f, overlayFile = "door.png" };
         r.points.Add(new Vector2(0.25f, 1f));
@@ -91,6 +91,7 @@ public class FirstFilesTests
         Assert.Equal(0.3f, q.layers[0].opacity);
         Assert.Equal(new Vector2(2f, -3f), q.liveRegions[0].points[1]);
         Assert.Equal(12.5f, q.liveRegions[0].camYaw);
+        Assert.True(q.exportAllLayers);
         Assert.Equal(text, q.ToText());
     }
 

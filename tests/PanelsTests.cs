@@ -162,8 +162,18 @@ public class PanelsTests : ProgramTests
         engine.SetBrushColor(Color.green);
         PanelInput.Click(swatch);
         Assert.Equal(Color.blue, engine.brushColor);
+
+        // A favorite saved with a stamp brings back the stamp and its preserve-color setting.
+        var stamps = Find<StampManager>();
+        int stamp = stamps.AddStamp(new Texture2D(2, 2), true);
+        stamps.currentStampIndex = stamp;
+        Click("color-fav-add");
+        stamps.currentStampIndex = -1;
+        stamps.stampPreserveColor[stamp] = false;
+        PanelInput.Click(favs.favorites[1].element);
+        Assert.Equal((stamp, true), (stamps.currentStampIndex, stamps.stampPreserveColor[stamp]));
         swatch.SendEvent(new PointerDownEvent { altKey = true, target = swatch });
-        Assert.Empty(favs.favorites);
+        Assert.Single(favs.favorites);
         Assert.Null(swatch.parent);
     }
 

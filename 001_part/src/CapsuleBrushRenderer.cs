@@ -11,6 +11,7 @@ public class CapsuleBrushRenderer : MonoBehaviour
     public int maskSize = 256;
 
     private RenderTexture maskRT;
+    private bool ownsMaterial;   // material was created here, so OnDestroy destroys it
 
     private static readonly int ID_AxA = Shader.PropertyToID("_AxA");
     private static readonly int ID_AxB = Shader.PropertyToID("_AxB");
@@ -32,6 +33,7 @@ public class CapsuleBrushRenderer : MonoBehaviour
         {
             material = new Material(sh);
             material.name = "SMP_CapsuleBrush";
+            ownsMaterial = true;
         }
         else
         {
@@ -48,7 +50,10 @@ public class CapsuleBrushRenderer : MonoBehaviour
             return;
 
         if (maskRT != null)
+        {
             maskRT.Release();
+            Destroy(maskRT);
+        }
 
         maskRT = new RenderTexture(want, want, 0, RenderTextureFormat.ARGB32);
         maskRT.name = "SMP_CapsuleMask";
@@ -117,7 +122,9 @@ public class CapsuleBrushRenderer : MonoBehaviour
         if (maskRT != null)
         {
             maskRT.Release();
+            Destroy(maskRT);
             maskRT = null;
         }
+        if (ownsMaterial && material != null) Destroy(material);
     }
 }

@@ -209,6 +209,14 @@ public class ColorFavoritesController : MonoBehaviour
             else gradientManager.SetGradientOn(false);                   // fallback (panel not wired)
         }
 
+        // A favorite saved with a stamp selects that stamp again, with its preserve-color setting.
+        if (fav.stamp != null && stampManager != null && fav.stampIndex < stampManager.stampPreserveColor.Count)
+        {
+            stampManager.stampPreserveColor[fav.stampIndex] = fav.preserveColor;
+            if (stampsPanel != null) stampsPanel.RefreshAndSelect(fav.stampIndex);
+            else stampManager.currentStampIndex = fav.stampIndex;
+        }
+
         if (paintEngine != null)
             paintEngine.SetBrushColorFromTool(fav.color);
     }

@@ -48,8 +48,9 @@ public class ColorReadout : MonoBehaviour
     private void OnHexEntered(string text)
     {
         string s = text == null ? "" : text.Trim();
-        // Accepts "FF8800" as well as "#FF8800" by adding the hash before parsing.
-        if (s.Length > 0 && s[0] != '#') s = "#" + s;
+        // Accepts "FF8800" as well as "#FF8800" by adding the hash to text that does not parse as
+        // it stands.
+        if (s.Length > 0 && s[0] != '#' && !ColorUtility.TryParseHtmlString(s, out _)) s = "#" + s;
 
         // TryParseHtmlString also accepts named and short forms, so "red" or "#F80" are taken too
         // and rewritten as six-digit hex.

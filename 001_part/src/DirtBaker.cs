@@ -114,11 +114,12 @@ public class DirtBaker : MonoBehaviour
     public int SettingsSignature()
     {
         // Bake inputs are folded with a 31-multiplier hash. Floats are quantised first so tiny
-        // slider jitter doesn't invalidate the data: reachFraction to 1/10000, the angle to 0.1
-        // degree. Any new input that changes cavity or convex output must be added here, or stale
-        // caches pass as fresh.
-        return (((((17 * 31 + cavityResolution) * 31 + sampleCount) * 31 + Mathf.RoundToInt(reachFraction * 10000f)) * 31
-            + Mathf.RoundToInt(convexAngleLimit * 10f)) * 31 + convexBandPixels);
+        // slider jitter doesn't invalidate the data: reachFraction and normalBias to 1/10000, the
+        // falloff power to 1/1000, the angle to 0.1 degree. Any new input that changes cavity or
+        // convex output must be added here, or stale caches pass as fresh.
+        return (((((((17 * 31 + cavityResolution) * 31 + sampleCount) * 31 + Mathf.RoundToInt(reachFraction * 10000f)) * 31
+            + Mathf.RoundToInt(convexAngleLimit * 10f)) * 31 + convexBandPixels) * 31
+            + Mathf.RoundToInt(normalBias * 10000f)) * 31 + Mathf.RoundToInt(cavityFalloffPower * 1000f));
     }
 
     /// <summary>True when this submesh already has a cached cavity baked against the current

@@ -55,6 +55,8 @@ public class OrientationGizmoPanel : MonoBehaviour
         display.RegisterCallback<PointerDownEvent>(OnPointerDown);
         display.RegisterCallback<PointerMoveEvent>(OnPointerMove);
         display.RegisterCallback<PointerUpEvent>(OnPointerUp);
+        // A drag whose capture is lost never sees its pointer-up, so it ends here.
+        display.RegisterCallback<PointerCaptureOutEvent>(_ => { dragging = false; activePointerId = -1; });
     }
 
     private void OnPointerDown(PointerDownEvent evt)

@@ -186,6 +186,7 @@ public class ProjectData
         Line(sb, "exportFolder", Escape(exportFolder));
         Line(sb, "exportStem", Escape(exportStem));
         Line(sb, "exportAllSubmeshes", B(exportAllSubmeshes));
+        Line(sb, "exportAllLayers", B(exportAllLayers));
         Line(sb, "exportMerge", B(exportMerge));
         Line(sb, "exportTarget", Escape(exportTarget));
         Line(sb, "avatarKind", Escape(avatarKind));

@@ -184,6 +184,7 @@ public class TextureLibraryManager : MonoBehaviour
         // texture.
         if (currentTextureIndex >= branchIndex)
             currentTextureIndex++;
+        RaiseLibraryChanged();
         return branchIndex;
     }
 

@@ -83,8 +83,8 @@ public static class TextureOrientation
         outTex.wrapMode = tex.wrapMode;
         outTex.filterMode = tex.filterMode;
         outTex.SetPixels32(dst);
-        // Uploads without recalculating mip levels.
-        outTex.Apply(false);
+        // Uploads, computing the mip levels when the copy has a mip chain.
+        outTex.Apply(mipmaps);
         // The source is destroyed only after the copy is fully built. After a bake, any reference
         // the caller still holds to tex is dead.
         DestroyTexture(tex);

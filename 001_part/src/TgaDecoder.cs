@@ -170,7 +170,7 @@ public static class TgaDecoder
 
         // Alpha was declared but never non-zero: fill opaque so an empty alpha channel isn't
         // mistaken for a transparent image.
-        bool alphaMeansSomething = (baseType == 1 ? (cmapEntryBits == 32 || cmapEntryBits == 16) : (pixelDepth == 32 && attributeBits > 0 || (pixelDepth == 16 && attributeBits == 1)));
+        bool alphaMeansSomething = (baseType == 1 ? (cmapEntryBits == 32 || cmapEntryBits == 16) : (pixelDepth == 32 && attributeBits > 0 || (pixelDepth == 16 && (attributeBits == 1 || baseType == 3 && attributeBits > 0))));
         if (alphaMeansSomething && !sawAlpha)
         {
             for (int i = 0; i < total; i++) dst[i].a = 255;

@@ -62,9 +62,10 @@ public class WireframeConfirmDialogController : MonoBehaviour
         box.AddToClassList("modal-box");
         overlay.Add(box);
 
-        BuildView(polygons, onConfirm);
-
+        // Attached before the view is built, so the confirm button can take focus.
         appRoot.Add(overlay);
+
+        BuildView(polygons, onConfirm);
     }
 
     public void Hide()
