@@ -210,9 +210,10 @@ public class ColorFavoritesController : MonoBehaviour
         }
 
         // A favorite saved with a stamp selects that stamp again, with its preserve-color setting.
-        if (fav.stamp != null && stampManager != null && fav.stampIndex < stampManager.stampPreserveColor.Count)
+        if (fav.stamp != null && stampManager != null)
         {
-            stampManager.stampPreserveColor[fav.stampIndex] = fav.preserveColor;
+            if (fav.stampIndex < stampManager.stampPreserveColor.Count)
+                stampManager.stampPreserveColor[fav.stampIndex] = fav.preserveColor;
             if (stampsPanel != null) stampsPanel.RefreshAndSelect(fav.stampIndex);
             else stampManager.currentStampIndex = fav.stampIndex;
         }
