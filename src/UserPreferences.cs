@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Tiny persistence helper for per-machine UI setup (version 7.4).
+// Tiny persistence helper for per-machine UI setup.
 //
 // PlayerPrefs under the hood: a per-user value on every platform Unity supports (the registry
 // on Windows, a plist on macOS, a prefs file on Linux), and absent on a fresh install, so the
@@ -14,7 +14,7 @@ public static class UserPreferences
     /// saved, and they silently get the caller's fallback. Every key must stay unique.
     /// </summary>
     private const string KeyUIScale = "smp.ui.scale";
-    // Remembered sidebar width (v8.1 pass 4) - a personal physical-size call, like the scale
+    // Remembered sidebar width - a personal physical-size call, like the scale
     // factor itself.
     private const string KeySidebarWidth = "smp.ui.sidebarwidth";
     private const string KeyWelcomeHidden = "smp.welcome.hide";
@@ -24,18 +24,18 @@ public static class UserPreferences
     private const string KeyTintVal = "smp.tint.val";
     private const string KeyPaintResolution = "smp.paint.resolution";
     private const string KeyLineDensity = "smp.line.density";
-    // Version 8.15: the gizmo hit tolerance in physical pixels - machine-specific, so it lives
+    // The gizmo hit tolerance in physical pixels - machine-specific, so it lives
     // in PlayerPrefs like everything else UI-shaped.
     private const string KeyGizmoClickThreshold = "smp.gizmo.clickthreshold";
     private const string KeyGrassDensity = "smp.grass.density";
     private const string KeyGrassHeightVar = "smp.grass.heightvar";
     private const string KeyGrassWidthVar = "smp.grass.widthvar";
     private const string KeyGrassWind = "smp.grass.wind";
-    // Version 13.0: the gradient colour block (one shared start/end pair).
+    // The gradient colour block (one shared start/end pair).
     private const string KeyGradientOn = "smp.grad.on";
     private const string KeyGradientStart = "smp.grad.start";
     private const string KeyGradientEnd = "smp.grad.end";
-    // Version 15.5: where the Linear gradient anchors.
+    // Where the Linear gradient anchors.
     private const string KeyGradientFillMode = "smp.grad.fillmode";
     private const string KeyBrushRadius = "smp.brush.radius";
     private const string KeyBrushOpacity = "smp.brush.opacity";
@@ -80,7 +80,7 @@ public static class UserPreferences
     private const string KeyWireframeOverlay = "smp.wireframe.overlay";
     private const string KeyClayTrueBlack = "smp.clay.trueblack";
     private const string KeyPbrDisplay = "smp.pbr.display";
-    // Version 26.7: the per-machine preference-save batch. Each getter returns the fallback when
+    // The per-machine preference-save batch. Each getter returns the fallback when
     // the key is absent.
     private const string KeyUVSeamOverlay = "smp.uvseams.overlay";
     private const string KeyOriginGrid = "smp.grid.overlay";
@@ -90,14 +90,14 @@ public static class UserPreferences
     private const string KeyTrackballRotate = "smp.view.trackball";
     private const string KeyPenPressure = "smp.pen.pressure";
     private const string KeyPenDevice = "smp.pen.device";
-    // Version 27.2: the saved pen-mapping sliders.
+    // The saved pen-mapping sliders.
     private const string KeyPenPressureDebug = "smp.pen.pressuredebug";
     private const string KeyPenFullAt = "smp.pen.fullat";
     private const string KeyPenGamma = "smp.pen.gamma";
     private const string KeyPenMinSize = "smp.pen.minsize";
     private const string KeyPenSmoothing = "smp.pen.smoothing";
     private const string KeyPenThreshold = "smp.pen.threshold";
-    // Version 27.6: the pen drag dead zone.
+    // The pen drag dead zone.
     private const string KeyPenDragDeadZone = "smp.pen.dragdeadzone";
     private const string KeyPenStylusReticle = "smp.pen.stylusreticle";
     private const string KeyOrthographic = "smp.view.orthographic";
@@ -109,13 +109,13 @@ public static class UserPreferences
     private const string KeyBrushFollowDist = "smp.brush.followdist";
     private const string KeyBrushFollowEase = "smp.brush.followease";
     private const string KeyAutoSelectSubmesh = "smp.submesh.autoselect";
-    // Version 35.7: the hover info readout and its verbosity.
+    // The hover info readout and its verbosity.
     private const string KeyHoverInfo = "smp.hover.info";
     private const string KeyHoverInfoVerbose = "smp.hover.verbose";
     // Generator magnitudes below are remembered-controls only: magnitudes, never a click or a
     // model decision.
     private const string KeyAOReach = "smp.ao.reach";
-    // v8.17: the remembered AO generator strength/falloff pair.
+    // The remembered AO generator strength/falloff pair.
     private const string KeyAOStrength = "smp.ao.strength";
     private const string KeyAOFalloff = "smp.ao.falloff";
     private const string KeyDirtReach = "smp.dirt.reach";
@@ -127,10 +127,10 @@ public static class UserPreferences
     // A sixth remembered Dirt single - the edge angle.
     private const string KeyDirtEdgeAngle = "smp.dirt.edgeangle";
     private const string KeyEdgeWearAngle = "smp.edgewear.angle";
-    // Version 13.0: the Edge Wear magnitudes.
+    // The Edge Wear magnitudes.
     private const string KeyEdgeWearStrength = "smp.edgewear.strength";
     private const string KeyEdgeWearWidth = "smp.edgewear.width";
-    // Version 15.0: the UV-seam weld radius.
+    // The UV-seam weld radius.
     private const string KeyEdgeWearWeld = "smp.edgewear.weld";
     private const string KeySmartWearAmount = "smp.smartwear.amount";
     private const string KeySmartWearSharpness = "smp.smartwear.sharpness";
@@ -140,9 +140,9 @@ public static class UserPreferences
     private const string KeySmartWearExposure = "smp.smartwear.exposure";
     // The "round the corners" dial:
     private const string KeySmartWearCorners = "smp.smartwear.corners";
-    // Version 14.8: the Smart Wear model height dial.
+    // The Smart Wear model height dial.
     private const string KeySmartWearModelHeight = "smp.smartwear.modelheight";
-    // Hard-surface bake (v7.50.10): the bake's resolution, cage and flip-green settings.
+    // Hard-surface bake: the bake's resolution, cage and flip-green settings.
     private const string KeyHPBakeResolution = "smp.hpbake.res";
     private const string KeyHPBakeCage = "smp.hpbake.cage";
     private const string KeyHPBakeFlipGreen = "smp.hpbake.flipgreen";
@@ -150,30 +150,30 @@ public static class UserPreferences
     private const string KeyGrimeAmount = "smp.grime.amount";
     private const string KeyGrimeSharpness = "smp.grime.sharpness";
     private const string KeyGrimeSoftness = "smp.grime.softness";
-    // Version 13.2: the breakup generator's settings - its enable flag and the
+    // The breakup generator's settings - its enable flag and the
     // amount/grain/contrast/seed dials.
     private const string KeyBreakupEnable = "smp.breakup.enable";
     private const string KeyBreakupAmount = "smp.breakup.amount";
     private const string KeyBreakupGrain = "smp.breakup.grain";
     private const string KeyBreakupContrast = "smp.breakup.contrast";
     private const string KeyBreakupSeed = "smp.breakup.seed";
-    // Version 14.7: the capture drawer's settings - the pixel width and three dropdown selections.
+    // The capture drawer's settings - the pixel width and three dropdown selections.
     private const string KeyScreenshotWidth = "smp.screenshot.width";
     private const string KeyScreenshotAspect = "smp.screenshot.aspect";
     private const string KeyScreenshotBg = "smp.screenshot.bg";
     private const string KeyScreenshotMode = "smp.screenshot.mode";
     private const string KeyDiagnosisKeyX = "smp.diagnosis.key.x";
     private const string KeyDiagnosisKeyY = "smp.diagnosis.key.y";
-    // Export target (v14.8): the last export mode.
+    // Export target: the last export mode.
     private const string KeyExportTarget = "smp.export.target";
-    // The opt-in model-file watcher (v14.15). Per-machine UI setup, stored in PlayerPrefs along
+    // The opt-in model-file watcher. Per-machine UI setup, stored in PlayerPrefs along
     // with its siblings.
     private const string KeyModelWatch = "smp.modelwatch.auto";
     // Three remembered default folders.
     private const string KeyModelsFolder = "smp.folder.models";
     private const string KeyTexturesFolder = "smp.folder.refs";
     private const string KeyAnimationsFolder = "smp.folder.animations";
-    // v40.2 skybox maker's remembered control setup.
+    // Skybox maker's remembered control setup.
     private const string KeySkyboxViewGuide = "smp.skybox.vguide";
     private const string KeySkyboxAspectIndex = "smp.skybox.aspect";
     private const string KeySkyboxVertical = "smp.skybox.vertical";
@@ -247,7 +247,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 14.7: the capture drawer's settings. Three dropdown indexes and the pixel width,
+    // The capture drawer's settings. Three dropdown indexes and the pixel width,
     // returning the caller's fallback when absent; writes flush to disk immediately like every
     // other preference here.
     public static int GetScreenshotWidth(int fallback) => PlayerPrefs.GetInt(KeyScreenshotWidth, fallback);
@@ -324,7 +324,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Update check on startup (v7.50.1): a single toggle; the caller supplies the default.
+    // Update check on startup: a single toggle; the caller supplies the default.
     public static bool GetUpdateCheckOnStartup(bool fallback) => PlayerPrefs.GetInt(KeyUpdateCheckOnStartup, fallback ? 1 : 0) != 0;
 
     public static void SaveUpdateCheckOnStartup(bool v)
@@ -333,7 +333,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // The opt-in model-file watcher (v14.15; the auto-update toggle's sibling pattern).
+    // The opt-in model-file watcher (the auto-update toggle's sibling pattern).
     public static bool GetModelWatch(bool fallback) => PlayerPrefs.GetInt(KeyModelWatch, fallback ? 1 : 0) != 0;
 
     public static void SaveModelWatch(bool v)
@@ -342,7 +342,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // The remembered interface colour (v10.3). Present only once a colour has been saved, so the
+    // The remembered interface colour. Present only once a colour has been saved, so the
     // uncoloured default can be restored exactly.
     public static bool HasInterfaceColor() => PlayerPrefs.HasKey(KeyTintHue);
 
@@ -361,7 +361,7 @@ public static class UserPreferences
 
     public static float GetTintValue(float fallback) => PlayerPrefs.GetFloat(KeyTintVal, fallback);
 
-    // The remembered chosen canvas size (v7.1). HasPaintResolution lets the very first launch,
+    // The remembered chosen canvas size. HasPaintResolution lets the very first launch,
     // with nothing saved yet, fall back to the built-in default.
     public static bool HasPaintResolution() => PlayerPrefs.HasKey(KeyPaintResolution);
 
@@ -377,7 +377,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Line Drawing's remembered density (v7.7) - same present-only-once-set shape as the canvas
+    // Line Drawing's remembered density - same present-only-once-set shape as the canvas
     // size above.
     public static bool HasLineDensity() => PlayerPrefs.HasKey(KeyLineDensity);
 
@@ -393,7 +393,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 13.0: the gradient colour block (a checkbox and two HTML colour strings;
+    // The gradient colour block (a checkbox and two HTML colour strings;
     // ColorUtility round-trips RGBA).
     public static bool GetGradientOn(bool fallback) => PlayerPrefs.GetInt(KeyGradientOn, fallback ? 1 : 0) != 0;
 
@@ -492,7 +492,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Remembered Hardness (version 7.47).
+    // Remembered Hardness.
     public static float GetBrushHardness(float fallback) => PlayerPrefs.GetFloat(KeyBrushHardness, fallback);
 
     public static void SaveBrushHardness(float v)
@@ -501,7 +501,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Remembered Wrapping (version 9.4) - last-used wins.
+    // Remembered Wrapping - last-used wins.
     public static float GetBrushWrapping(float fallback) => PlayerPrefs.GetFloat(KeyBrushWrapping, fallback);
 
     public static void SaveBrushWrapping(float v)
@@ -819,7 +819,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 26.6: the Clay view's black mode, remembered.
+    // The Clay view's black mode, remembered.
     public static bool GetClayTrueBlack(bool fallback) => PlayerPrefs.GetInt(KeyClayTrueBlack, fallback ? 1 : 0) != 0;
 
     public static void SaveClayTrueBlack(bool v)
@@ -828,7 +828,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 26.5: the PBR-Display checkbox, remembered.
+    // The PBR-Display checkbox, remembered.
     public static bool GetPbrDisplay(bool fallback) => PlayerPrefs.GetInt(KeyPbrDisplay, fallback ? 1 : 0) != 0;
 
     public static void SavePbrDisplay(bool v)
@@ -837,7 +837,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 26.7: the per-machine preference-save batch.
+    // The per-machine preference-save batch.
     public static bool GetUVSeamOverlay(bool fallback) => PlayerPrefs.GetInt(KeyUVSeamOverlay, fallback ? 1 : 0) != 0;
 
     public static void SaveUVSeamOverlay(bool v)
@@ -905,7 +905,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 27.2: the remembered pen-mapping settings. FullAt/Gamma/MinSize/Smoothing/Threshold
+    // The remembered pen-mapping settings. FullAt/Gamma/MinSize/Smoothing/Threshold
     // are floats, fallbacks supplied by the caller.
     public static bool GetPenPressureDebug(bool fallback) => PlayerPrefs.GetInt(KeyPenPressureDebug, fallback ? 1 : 0) != 0;
 
@@ -955,7 +955,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 27.6: the remembered pen drag dead zone.
+    // The remembered pen drag dead zone.
     public static float GetPenDragDeadZone(float fallback) => PlayerPrefs.GetFloat(KeyPenDragDeadZone, fallback);
 
     public static void SavePenDragDeadZone(float v)
@@ -964,7 +964,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Remembered stylus reticle setting (v26.8).
+    // Remembered stylus reticle setting.
     public static bool GetPenStylusReticle(bool fallback) => PlayerPrefs.GetInt(KeyPenStylusReticle, fallback ? 1 : 0) != 0;
 
     public static void SavePenStylusReticle(bool v)
@@ -973,7 +973,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 27.0: the orthographic camera checkbox, remembered with the trackball sibling.
+    // The orthographic camera checkbox, remembered with the trackball sibling.
     public static bool GetOrthographic(bool fallback) => PlayerPrefs.GetInt(KeyOrthographic, fallback ? 1 : 0) != 0;
 
     public static void SaveOrthographic(bool v)
@@ -982,7 +982,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Symmetry (version 27.19.11): both knobs remembered.
+    // Symmetry: both knobs remembered.
     public static bool GetSymmetryEnabled(bool fallback) => PlayerPrefs.GetInt(KeySymmetryEnabled, fallback ? 1 : 0) != 0;
 
     public static void SaveSymmetryEnabled(bool v)
@@ -1002,7 +1002,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Which side the brush sliders sit on (version 8.4) - last used wins.
+    // Which side the brush sliders sit on - last used wins.
     public static int GetBrushSlidersSide(int fallback) => PlayerPrefs.GetInt(KeyBrushSlidersSide, fallback);
 
     /// <summary>
@@ -1014,7 +1014,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 35.12: the reticle circle under the cursor.
+    // The reticle circle under the cursor.
     public static bool GetBrushReticle(bool fallback) => PlayerPrefs.GetInt(KeyBrushReticle, fallback ? 1 : 0) != 0;
 
     public static void SaveBrushReticle(bool v)
@@ -1023,7 +1023,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 35.12: brush follow, remembered per-machine; the distance and ease knobs ride along.
+    // Brush follow, remembered per-machine; the distance and ease knobs ride along.
     public static bool GetBrushFollow(bool fallback) => PlayerPrefs.GetInt(KeyBrushFollow, fallback ? 1 : 0) != 0;
 
     public static void SaveBrushFollow(bool v)
@@ -1072,7 +1072,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 7.21: the stretched mesh-cut checkbox.
+    // The stretched mesh-cut checkbox.
     public static bool GetPhotoMeshCutStretched(bool fallback) => PlayerPrefs.GetInt(KeyPhotoMeshCutStretched, fallback ? 1 : 0) != 0;
 
     public static void SavePhotoMeshCutStretched(bool v)
@@ -1122,7 +1122,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 13.1: the Dirt Generator's colour (the hex round trip).
+    // The Dirt Generator's colour (the hex round trip).
     public static Color GetDirtColor(Color fallback) => ReadColor(KeyDirtColor, fallback);
 
     /// <summary>
@@ -1147,7 +1147,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 13.0: the Edge Wear magnitudes.
+    // The Edge Wear magnitudes.
     public static float GetEdgeWearStrength(float fallback) => PlayerPrefs.GetFloat(KeyEdgeWearStrength, fallback);
 
     public static void SaveEdgeWearStrength(float v)
@@ -1217,7 +1217,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Version 14.8: the Smart Wear model height dial, saved directly on each change.
+    // The Smart Wear model height dial, saved directly on each change.
     public static float GetSmartWearModelHeight(float fallback) => PlayerPrefs.GetFloat(KeySmartWearModelHeight, fallback);
 
     public static void SaveSmartWearModelHeight(float v)
@@ -1283,7 +1283,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // The breakup generator's settings (version 13.2), saved directly like every other single.
+    // The breakup generator's settings, saved directly like every other single.
     public static bool GetBreakupEnable(bool fallback) => PlayerPrefs.GetInt(KeyBreakupEnable, fallback ? 1 : 0) != 0;
 
     public static void SaveBreakupEnable(bool v)
@@ -1327,7 +1327,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // The AO generator's reach (v8.9).
+    // The AO generator's reach.
     public static float GetAOReach(float fallback) => PlayerPrefs.GetFloat(KeyAOReach, fallback);
 
     public static void SaveAOReach(float v)
@@ -1336,7 +1336,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // v8.17: strength and falloff next to reach.
+    // Strength and falloff next to reach.
     public static float GetAOStrength(float fallback) => PlayerPrefs.GetFloat(KeyAOStrength, fallback);
 
     public static void SaveAOStrength(float v)
@@ -1362,7 +1362,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // Grass (version 12.0): the generator's dial magnitudes, saved directly.
+    // Grass: the generator's dial magnitudes, saved directly.
     public static float GetGrassDensity(float fallback) => PlayerPrefs.GetFloat(KeyGrassDensity, fallback);
 
     public static void SaveGrassDensity(float v)
@@ -1395,7 +1395,7 @@ public static class UserPreferences
         PlayerPrefs.Save();
     }
 
-    // v40.2 skybox maker's remembered control setup.
+    // Skybox maker's remembered control setup.
     public static bool GetSkyboxViewGuide(bool fallback) =>
         PlayerPrefs.GetInt(KeySkyboxViewGuide, fallback ? 1 : 0) != 0;
 
