@@ -92,8 +92,8 @@ public class PaintOpacityController : MonoBehaviour
         if (submeshSelection != null)
         {
             // A negative value means nothing is selected.
-            int off = submeshSelection.SelectedIndex;
-            if (off >= 0) return off;
+            int selected = submeshSelection.SelectedIndex;
+            if (selected >= 0) return selected;
         }
         if (uvPreview != null && uvPreview.previewPanel != null)
             return uvPreview.previewPanel.currentSubmeshIndex;
