@@ -87,11 +87,10 @@ public class CapsuleBrushRenderer : MonoBehaviour
         // example, seg 100 with radii 20 and 10 gives 50 + 20 + 2 = 72. Callers read
         // lastHalfExtentPx to map the mask back to pixels.
         lastHalfExtentPx = Mathf.Max(1f, segLenPx * 0.5f + maxR + 2f);
-        float halfExtent = lastHalfExtentPx;
 
         // Every length sent to the shader is divided by the half extent, so the capsule fits in
         // the -1 to 1 range.
-        float iH = 1f / halfExtent;
+        float iH = 1f / lastHalfExtentPx;
 
         // endpoints are at (0, ±segLenPx / 2), normalized by the half extent
         float ya = -(segLenPx * 0.5f) * iH;
