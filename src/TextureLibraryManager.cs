@@ -178,14 +178,14 @@ public class TextureLibraryManager : MonoBehaviour
         builtIns.Add(texture);
         // New built-ins go straight after the existing ones; with 2 built-ins the third is
         // inserted at index 2.
-        int branchIndex = builtIns.Count - 1;
-        textures.Insert(branchIndex, texture);
+        int insertIndex = builtIns.Count - 1;
+        textures.Insert(insertIndex, texture);
         // A selection at or after the insert point shifts by one so it still names the same
         // texture.
-        if (currentTextureIndex >= branchIndex)
+        if (currentTextureIndex >= insertIndex)
             currentTextureIndex++;
         RaiseLibraryChanged();
-        return branchIndex;
+        return insertIndex;
     }
 
     /// <summary>Returns true when this texture is scene-owned (never a user import).</summary>
