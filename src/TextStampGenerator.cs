@@ -195,13 +195,13 @@ public class TextStampGenerator : MonoBehaviour
     {
         // The width has a floor so that a softness of zero or less never divides by zero; the
         // result is then a hard step at edgeCutoff.
-        float lo = Mathf.Max(0.001f, edgeSoftness);
+        float softness = Mathf.Max(0.001f, edgeSoftness);
         for (int i = 0; i < px.Length; i++)
         {
             float a = px[i].a / 255f;
             // With cutoff 0.5 and softness 0.06, coverage 0.47 maps to alpha 0, 0.5 to 128 and
             // 0.53 to 255.
-            byte hard = (byte)Mathf.RoundToInt(Mathf.Clamp01((a - edgeCutoff) / lo + 0.5f) * 255f);
+            byte hard = (byte)Mathf.RoundToInt(Mathf.Clamp01((a - edgeCutoff) / softness + 0.5f) * 255f);
             px[i] = new Color32(255, 255, 255, hard);
         }
     }
