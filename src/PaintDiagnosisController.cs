@@ -561,9 +561,9 @@ public class PaintDiagnosisController : MonoBehaviour
     /// </summary>
     private void PaintBands(List<PaintDensityBands> bands)
     {
-        // Eight is the band count; the same literal appears in PaintCleanBaseForBands and the two
-        // must match, or triangles in a missing band get neither white nor colour.
-        for (int band = 0; band < 8; band++)
+        // The same band count is used in PaintCleanBaseForBands and the two must match, or
+        // triangles in a missing band get neither white nor colour.
+        for (int band = 0; band < PaintDensityBands.BandCount; band++)
         {
             Color color = PaintDensityRamp.Band(band);
             for (int i = 0; i < bands.Count; i++)
@@ -602,7 +602,7 @@ public class PaintDiagnosisController : MonoBehaviour
             // A renderer with no bands leaves the list empty, so the complement is the whole mesh
             // and it is painted white.
             if (band != null)
-                for (int d = 0; d < 8; d++)
+                for (int d = 0; d < PaintDensityBands.BandCount; d++)
                     otherBands.Add(band.TrianglesFor(d));
 
             // All submeshes are passed, so the white base covers every material slot and not only
