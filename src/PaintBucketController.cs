@@ -190,13 +190,13 @@ public class PaintBucketController : MonoBehaviour
             float tileSize = Mathf.Max(0.0001f, settings.tileSize);
             // A fresh tile offset is rolled for each fill.
             settings.RollTileOffset();
-            float opacy = Mathf.Clamp01(settings.opacity);
+            float patternOpacity = Mathf.Clamp01(settings.opacity);
 
             layerManager.FillComponentTriplanar(
                 hc.renderer, hc.mesh, hc.triangleIndicesPerSubmesh,
                 settings.patternTexture, patternColor, tileSize,
                 LayerManager.TextureFillMode.Triplanar, Vector3.up,
-                settings.tileOffset, opacy, autoSeamFix);
+                settings.tileOffset, patternOpacity, autoSeamFix);
             return;
         }
 
