@@ -108,7 +108,7 @@ public class FeatureRegistrySeeder : MonoBehaviour
         // The fallback lambda captures revealer by field, not by value. A revealer assigned after
         // seeding is still used when the entry is run.
         return registry.Register(name, desc, keys, loc,
-            invoke != null ? invoke : (System.Action)(() =>
+            invoke != null ? invoke : (() =>
             {
                 if (revealer != null) revealer.RevealElement(revealElement);
             }),

@@ -88,7 +88,7 @@ public class PaintBucketController : MonoBehaviour
             || orbitCamera.paintSuppressedByNav || orbitCamera.IsInMagicArea(pos))) || IsPointerOverUI(pos))
             return;
 
-        FillThingAt(pos);
+        FillComponentAt(pos);
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ public class PaintBucketController : MonoBehaviour
     }
 
     /// <summary>Public fill hook: resolve the hit to its component and fill it once.</summary>
-    public void FillThingAt(Vector2 screenPos)
+    public void FillComponentAt(Vector2 screenPos)
     {
         MeshComponentResolver.HitComponent hc = ResolveComponentAt(screenPos);
         if (hc == null) return;
