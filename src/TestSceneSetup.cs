@@ -2802,7 +2802,7 @@ public class TestSceneSetup : MonoBehaviour
         var lightOptionBar = GetOrAddUI<LightOptionBar>();
         lightOptionBar.Initialize(uiDoc, toolsPanel, paintEngine, lightingPanel);
 
-        var toolSettingsEdgeTint = GetOrAddUI<ToolSettingsEdgeTint>();
+        GetOrAddUI<ToolSettingsEdgeTint>();
 
         if (textDecalWindow != null) textDecalWindow.Initialize(uiDoc);
         if (textDecalTool != null) textDecalTool.Initialize(uiDoc);
