@@ -235,7 +235,7 @@ public class NewProjectWindowController : MonoBehaviour
 
         dragging     = true;
         dragPointerId = evt.pointerId;
-        PointerCaptureHelper.CapturePointer((IEventHandler)header, evt.pointerId);
+        PointerCaptureHelper.CapturePointer(header, evt.pointerId);
         evt.StopPropagation();
     }
 
@@ -256,8 +256,8 @@ public class NewProjectWindowController : MonoBehaviour
         dragging      = false;
         dragPointerId = -1;
         // The capture is released only if the header still holds it for this pointer.
-        if (PointerCaptureHelper.HasPointerCapture((IEventHandler)header, evt.pointerId))
-            PointerCaptureHelper.ReleasePointer((IEventHandler)header, evt.pointerId);
+        if (PointerCaptureHelper.HasPointerCapture(header, evt.pointerId))
+            PointerCaptureHelper.ReleasePointer(header, evt.pointerId);
         evt.StopPropagation();
     }
 
