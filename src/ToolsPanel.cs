@@ -458,8 +458,7 @@ public class ToolsPanel : MonoBehaviour
         ExitLightingIfActive();
         // Leave mask editing (closing the mask panel if it is open) and clear
         // the active reference overlay before the stamp tool takes over.
-        var maskPanelOpen = maskPanel != null && maskPanel.IsOpen;
-        if (maskPanelOpen) maskPanel.Close();
+        if (maskPanel != null && maskPanel.IsOpen) maskPanel.Close();
         else if (paintMask != null && paintMask.maskEditMode) paintMask.SetMaskEditMode(false);
         // The active reference overlay is cleared before the stamp tool is switched on.
         if (referenceImages != null) referenceImages.ClearActiveOverlay();
