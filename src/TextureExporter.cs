@@ -273,7 +273,7 @@ public class TextureExporter : MonoBehaviour
                 File.WriteAllBytes(path, pngData);
                 // A write that did not throw counts as saved even if the encoded data was empty.
                 savedCount++;
-                long encodedBytes = pngData == null ? -1L : (long)pngData.Length;
+                long encodedBytes = pngData == null ? -1L : pngData.Length;
                 string diskEvidence;
                 try
                 {
